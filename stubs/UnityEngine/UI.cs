@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.UI and TextMeshPro: UI components that keep their values.
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : Behaviour
+    {
+        public bool raycastTarget { get; set; } = true;
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite { get; set; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { }
+}
+
+namespace TMPro
+{
+    public class TMP_Text : UnityEngine.UI.Graphic
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+}
