@@ -69,10 +69,12 @@ public class PrefabComponentTests
         Registration.Config.Pins.Value = true;
         var go = new GameObject("mm_wolf_white_mount");
         go.SetActive(false);
-        go.AddComponent<Character>().m_tamed = true;
+        go.AddComponent<ZNetView>();
+        var character = go.AddComponent<Character>();
         go.AddComponent<Tameable>();
         go.AddComponent<CreatureIcon.CreatureIcon>();
         go.SetActive(true);
+        character.SetTamed(true);
         var before = Minimap.instance.m_pins.Count;
         go.transform.position = new Vector3(10f, 0f, 5f);
         EngineLoop.Step();

@@ -15,6 +15,11 @@ namespace UnityEngine
         private readonly HashSet<string> m_enteredStates = new();
 
         public float speed { get; set; } = 1f;
+
+        /// <summary>The parameters set so far, as the controller would list them.</summary>
+        public AnimatorControllerParameter[] parameters =>
+            m_names.Select(n => new AnimatorControllerParameter { name = n }).ToArray();
+        private readonly HashSet<string> m_names = new();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public static int StringToHash(string name)
@@ -29,11 +34,11 @@ namespace UnityEngine
 
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => m_floats.TryGetValue(id, out var v) ? v : 0f;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public void SetFloat(string name, float value) { m_names.Add(name); SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) => m_floats[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => m_bools.TryGetValue(id, out var v) && v;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        public void SetBool(string name, bool value) { m_names.Add(name); SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) => m_bools[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => m_ints.TryGetValue(id, out var v) ? v : 0;

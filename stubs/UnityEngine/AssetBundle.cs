@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,6 +28,9 @@ namespace UnityEngine
             }
             return asset;
         }
+
+        /// <summary>The placeholders handed out so far.</summary>
+        public T[] LoadAllAssets<T>() where T : Object => m_assets.Values.OfType<T>().ToArray();
 
         public void Unload(bool unloadAllLoadedObjects) { }
     }

@@ -20,3 +20,143 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Velocity that the physics step integrates into the position, with gravity down
+    /// to the ground plane.</summary>
+    public class Rigidbody : Component
+    {
+        public Vector3 linearVelocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public float mass { get; set; } = 1f;
+        public RigidbodyConstraints constraints { get; set; }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
+            linearVelocity += mode switch
+            {
+                ForceMode.VelocityChange => force,
+                ForceMode.Impulse => force / mass,
+                ForceMode.Acceleration => force * Time.fixedDeltaTime,
+                _ => force * Time.fixedDeltaTime / mass
+            };
+
+        public void MovePosition(Vector3 p) => position = p;
+        public void MoveRotation(Quaternion r) => rotation = r;
+
+        internal void Step(float dt)
+        {
+            if (isKinematic || !gameObject.activeInHierarchy) return;
+            var v = linearVelocity;
+            var p = transform.position;
+            if (useGravity && p.y > Physics.GroundHeight) v.y += Physics.gravity.y * dt;
+            p += v * dt;
+            if (p.y < Physics.GroundHeight)
+            {
+                p.y = Physics.GroundHeight;
+                if (v.y < 0f) v.y = 0f;
+            }
+            transform.position = p;
+            linearVelocity = v;
+        }
+    }
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+    public class CapsuleCollider : Collider { }
+    public class Renderer : Component { }
+    public class SkinnedMeshRenderer : Renderer { }
+    public class Material : Object { }
+    public class AudioClip : Object { }
+    public class AudioSource : Behaviour
+    {
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+    }
+    public class Canvas : Behaviour { }
+    public class Camera : Behaviour { }
+    public class Gradient { }
+    public class AnimatorControllerParameter
+    {
+        public string name { get; set; } = "";
+    }
+    public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+    public enum RigidbodyConstraints { None = 0 }
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+
+    public struct LayerMask
+    {
+        private static readonly System.Collections.Generic.List<string> s_layers = new() { "Default" };
+
+        /// <summary>Layers are numbered in the order they are first named.</summary>
+        public static int GetMask(params string[] layerNames)
+        {
+            var mask = 0;
+            foreach (var name in layerNames)
+            {
+                if (!s_layers.Contains(name)) s_layers.Add(name);
+                mask |= 1 << s_layers.IndexOf(name);
+            }
+            return mask;
+        }
+    }
+    /// <summary>No physics engine: the ground is a plane at height 0, the only thing rays hit.</summary>
+    public static class Physics
+    {
+        public const float GroundHeight = 0f;
+        public static Vector3 gravity { get; set; } = new(0f, -9.81f, 0f);
+
+        /// <summary>A ray hits the ground plane when it points at it within the distance.</summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            var dir = direction.normalized;
+            if (dir.y >= -1e-6f || origin.y < GroundHeight) return false;
+            var distance = (origin.y - GroundHeight) / -dir.y;
+            if (distance > maxDistance) return false;
+            hitInfo = new RaycastHit { point = origin + dir * distance, normal = Vector3.up, distance = distance };
+            return true;
+        }
+
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
+            Raycast(origin - Vector3.up * radius, direction, out hitInfo, maxDistance, layerMask);
+    }
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+    }
+
+    /// <summary>Player preferences, kept for the session.</summary>
+    public static class PlayerPrefs
+    {
+        private static readonly System.Collections.Generic.Dictionary<string, float> s_floats = new();
+        public static bool HasKey(string key) => s_floats.ContainsKey(key);
+        public static float GetFloat(string key, float defaultValue = 0f) => s_floats.TryGetValue(key, out var v) ? v : defaultValue;
+        public static void SetFloat(string key, float value) => s_floats[key] = value;
+        public static void Save() { }
+    }
+    public static class GUI { }
+}
+
+namespace UnityEngine.UI
+{
+    public class Button : Behaviour { }
+    public class Toggle : Behaviour { }
+    public class ContentSizeFitter : Behaviour { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager { }
+}

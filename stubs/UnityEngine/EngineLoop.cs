@@ -48,6 +48,7 @@ namespace UnityEngine
                 Time.Advance();
                 foreach (var b in Live()) if (!b.m_started) { b.m_started = true; Call(b, "Start"); }
                 foreach (var b in Live()) Call(b, "FixedUpdate");
+                foreach (var body in Object.FindObjectsByType<Rigidbody>(FindObjectsSortMode.None)) body.Step(Time.fixedDeltaTime);
                 RunCoroutines(Phase.Fixed);
                 foreach (var b in Live()) Call(b, "Update");
                 RunCoroutines(Phase.Update);

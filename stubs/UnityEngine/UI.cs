@@ -28,7 +28,22 @@ namespace TMPro
     public class TMP_Text : UnityEngine.UI.Graphic
     {
         public string text { get; set; } = "";
+        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly System.Collections.Generic.Dictionary<string, AudioMixerGroup> m_groups = new();
+
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+        {
+            if (!m_groups.TryGetValue(subPath, out var group)) m_groups[subPath] = group = new AudioMixerGroup { name = subPath };
+            return new[] { group };
+        }
+    }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's session: Game spawns the local player from its prefab on the first
-// respawn request, ObjectDB holds the item prefabs, ZInput maps the game's buttons to keys.
+// respawn request, ZInput maps the game's buttons to keys.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -43,16 +43,6 @@ public class Game : MonoBehaviour
     }
 }
 
-public class ObjectDB : MonoBehaviour
-{
-    public static ObjectDB instance;
-    public List<GameObject> m_items = new();
-
-    private void Awake() => instance = this;
-
-    public GameObject GetItemPrefab(string name) => m_items.Find(i => i && i.name == name);
-}
-
 /// <summary>The game's named buttons, each bound to a key.</summary>
 public static class ZInput
 {
@@ -63,6 +53,11 @@ public static class ZInput
         ["Attack"] = KeyCode.Mouse0, ["SecondaryAttack"] = KeyCode.Mouse2, ["Block"] = KeyCode.Mouse1, ["Use"] = KeyCode.E
     };
 
+    public static bool GetKey(KeyCode key, bool logWarning = true) => Input.GetKey(key);
+    public static bool GetKeyDown(KeyCode key, bool logWarning = true) => Input.GetKeyDown(key);
+    public static bool GetMouseButton(int button) => Input.GetMouseButton(button);
+    public static float GetJoyLeftStickX(bool smooth = false) => 0f;
+    public static float GetJoyLeftStickY(bool smooth = true) => 0f;
     public static bool GetButton(string name) => s_buttons.TryGetValue(name, out var key) && Input.GetKey(key);
     public static bool GetButtonDown(string name) => s_buttons.TryGetValue(name, out var key) && Input.GetKeyDown(key);
     public static bool GetButtonUp(string name) => s_buttons.TryGetValue(name, out var key) && Input.GetKeyUp(key);

@@ -36,20 +36,47 @@ public class ZNetScene : MonoBehaviour
     public readonly Dictionary<int, GameObject> m_namedPrefabs = new();
     public readonly Dictionary<ZDO, ZNetView> m_instances = new();
 
-    private void Awake()
+    public void Awake()
     {
         instance = this;
         foreach (var prefab in m_prefabs.Concat(m_nonNetViewPrefabs))
             if (prefab) m_namedPrefabs[prefab.name.GetStableHashCode()] = prefab;
     }
 
+    private void Update() => CreateDestroyObjects();
+
     public GameObject GetPrefab(string name) => GetPrefab(name.GetStableHashCode());
     public GameObject GetPrefab(int hash) => m_namedPrefabs.TryGetValue(hash, out var prefab) ? prefab : null;
+
+    public GameObject FindInstance(ZDOID id) =>
+        m_instances.FirstOrDefault(p => p.Key.m_uid == id && p.Value).Value?.gameObject;
+
+    public void Destroy(GameObject go)
+    {
+        var view = go.GetComponent<ZNetView>();
+        if (view && view.GetZDO() != null) m_instances.Remove(view.GetZDO());
+        Object.Destroy(go);
+    }
+
+    /// <summary>Removes the instances whose objects are gone, as the game does each frame.</summary>
+    public void CreateDestroyObjects()
+    {
+        var near = m_instances.Keys.ToList();
+        RemoveObjects(near, new List<ZDO>());
+    }
+
+    public void RemoveObjects(List<ZDO> currentNearObjects, List<ZDO> currentDistantObjects)
+    {
+        foreach (var zdo in m_instances.Keys.ToList())
+            if (!m_instances[zdo]) m_instances.Remove(zdo);
+    }
 }
 
 public class ZNetView : MonoBehaviour
 {
     public ZDO m_zdo;
+    /// <summary>The RPC handlers, keyed by the stable hash of their names.</summary>
+    public readonly Dictionary<int, System.Delegate> m_functions = new();
 
     private void Awake()
     {
@@ -63,21 +90,146 @@ public class ZNetView : MonoBehaviour
     }
 
     public ZDO GetZDO() => m_zdo;
+    public string GetPrefabName() => Utils.GetPrefabName(gameObject);
     public bool IsValid() => m_zdo != null;
-    public bool IsOwner() => true;
+    public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
+    public void ClaimOwnership() => m_zdo?.SetOwner(ZDOMan.GetSessionID());
+
+    public void Register(string name, System.Action<long> f) => m_functions[name.GetStableHashCode()] = f;
+    public void Register<T>(string name, System.Action<long, T> f) => m_functions[name.GetStableHashCode()] = f;
+    public void Register<T, U>(string name, System.Action<long, T, U> f) => m_functions[name.GetStableHashCode()] = f;
+    public void Register<T, U, V>(string name, System.Action<long, T, U, V> f) => m_functions[name.GetStableHashCode()] = f;
+
+    /// <summary>One machine: the RPC is delivered to this object at once.</summary>
+    public void InvokeRPC(string method, params object[] parameters)
+    {
+        if (!m_functions.TryGetValue(method.GetStableHashCode(), out var f)) return;
+        var args = new object[parameters.Length + 1];
+        args[0] = ZDOMan.GetSessionID();
+        parameters.CopyTo(args, 1);
+        f.DynamicInvoke(args);
+    }
 }
 
+public static class ZDOMan
+{
+    private static uint s_nextId = 1;
+    public static long GetSessionID() => 1L;
+    internal static ZDOID NextId() => new(GetSessionID(), s_nextId++);
+}
+
+public struct ZDOID : System.IEquatable<ZDOID>
+{
+    public static readonly ZDOID None = new(0L, 0U);
+
+    public ZDOID(long userID, uint id)
+    {
+        UserID = userID;
+        ID = id;
+    }
+
+    public long UserID { get; }
+    public uint ID { get; }
+    public bool IsNone() => UserID == 0L && ID == 0U;
+    public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
+    public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
+    public override int GetHashCode() => System.HashCode.Combine(UserID, ID);
+    public static bool operator ==(ZDOID a, ZDOID b) => a.Equals(b);
+    public static bool operator !=(ZDOID a, ZDOID b) => !a.Equals(b);
+    public override string ToString() => UserID + ":" + ID;
+}
+
+/// <summary>A networked object's stored values, kept by name.</summary>
 public class ZDO
 {
     private readonly Dictionary<int, object> m_values = new();
     public int m_prefab;
+    public ZDOID m_uid = ZDOMan.NextId();
+    private long m_owner = ZDOMan.GetSessionID();
 
     public int GetPrefab() => m_prefab;
-    public void Set(string name, bool value) => m_values[name.GetStableHashCode()] = value;
-    public bool GetBool(string name, bool defaultValue = false) => Get(name, defaultValue);
+    public long GetOwner() => m_owner;
+    public void SetOwner(long uid) => m_owner = uid;
+    public bool IsOwner() => m_owner == ZDOMan.GetSessionID();
 
-    private T Get<T>(string name, T defaultValue) =>
-        m_values.TryGetValue(name.GetStableHashCode(), out var v) && v is T t ? t : defaultValue;
+    public void Set(string name, bool value) => Set(name.GetStableHashCode(), value);
+    public void Set(string name, int value) => Set(name.GetStableHashCode(), value);
+    public void Set(string name, long value) => Set(name.GetStableHashCode(), value);
+    public void Set(string name, float value) => Set(name.GetStableHashCode(), value);
+    public void Set(string name, string value) => Set(name.GetStableHashCode(), value);
+    public void Set(string name, Vector3 value) => Set(name.GetStableHashCode(), value);
+    public void Set(int hash, bool value) => m_values[hash] = value;
+    public void Set(int hash, int value) => m_values[hash] = value;
+    public void Set(int hash, long value) => m_values[hash] = value;
+    public void Set(int hash, float value) => m_values[hash] = value;
+    public void Set(int hash, string value) => m_values[hash] = value;
+    public void Set(int hash, Vector3 value) => m_values[hash] = value;
+    public bool GetBool(string name, bool defaultValue = false) => Get(name.GetStableHashCode(), defaultValue);
+    public int GetInt(string name, int defaultValue = 0) => Get(name.GetStableHashCode(), defaultValue);
+    public long GetLong(string name, long defaultValue = 0L) => Get(name.GetStableHashCode(), defaultValue);
+    public float GetFloat(string name, float defaultValue = 0f) => Get(name.GetStableHashCode(), defaultValue);
+    public string GetString(string name, string defaultValue = "") => Get(name.GetStableHashCode(), defaultValue);
+    public bool GetBool(int hash, bool defaultValue = false) => Get(hash, defaultValue);
+    public int GetInt(int hash, int defaultValue = 0) => Get(hash, defaultValue);
+    public long GetLong(int hash, long defaultValue = 0L) => Get(hash, defaultValue);
+    public float GetFloat(int hash, float defaultValue = 0f) => Get(hash, defaultValue);
+    public string GetString(int hash, string defaultValue = "") => Get(hash, defaultValue);
+    public Vector3 GetVec3(int hash, Vector3 defaultValue) => Get(hash, defaultValue);
+
+    private T Get<T>(int hash, T defaultValue) => m_values.TryGetValue(hash, out var v) && v is T t ? t : defaultValue;
+}
+
+/// <summary>The hashed names of the values the game keeps on its objects.</summary>
+public static class ZDOVars
+{
+    public static readonly int s_follow = "follow".GetStableHashCode();
+    public static readonly int s_items = "items".GetStableHashCode();
+    public static readonly int s_patrol = "patrol".GetStableHashCode();
+    public static readonly int s_stamina = "stamina".GetStableHashCode();
+    public static readonly int s_tamedName = "TamedName".GetStableHashCode();
+    public static readonly int s_user = "user".GetStableHashCode();
+}
+
+/// <summary>Routed RPCs on one machine: every call reaches the local handler at once.</summary>
+public class ZRoutedRpc
+{
+    public static ZRoutedRpc instance;
+    private readonly Dictionary<string, System.Delegate> m_functions = new();
+
+    public void Register<T, U, V>(string name, System.Action<long, T, U, V> f) => m_functions[name] = f;
+    public void Register<T, U, V, W, X>(string name, System.Action<long, T, U, V, W, X> f) => m_functions[name] = f;
+
+    public void InvokeRoutedRPC(ZDOID targetZDO, string methodName, params object[] parameters) =>
+        InvokeRoutedRPC(ZDOMan.GetSessionID(), methodName, parameters);
+
+    public void InvokeRoutedRPC(long targetPeerID, string methodName, params object[] parameters)
+    {
+        if (!m_functions.TryGetValue(methodName, out var f)) return;
+        var args = new object[parameters.Length + 1];
+        args[0] = ZDOMan.GetSessionID();
+        parameters.CopyTo(args, 1);
+        f.DynamicInvoke(args);
+    }
+}
+
+/// <summary>A buffer of values written and read back in order.</summary>
+public class ZPackage
+{
+    private readonly List<object> m_values = new();
+    private int m_read;
+
+    public ZPackage() { }
+    public ZPackage(string base64) { foreach (var part in base64.Split('|')) if (part.Length > 0) m_values.Add(part); }
+
+    public void Write(int v) => m_values.Add(v.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    public void Write(float v) => m_values.Add(v.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+    public void Write(bool v) => m_values.Add(v ? "1" : "0");
+    public void Write(string v) => m_values.Add(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v ?? "")));
+    public int ReadInt() => int.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
+    public float ReadSingle() => float.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
+    public bool ReadBool() => (string)m_values[m_read++] == "1";
+    public string ReadString() => System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String((string)m_values[m_read++]));
+    public string GetBase64() => string.Join("|", m_values);
 }
 
 public static class Utils
@@ -90,4 +242,27 @@ public static class Utils
     }
 
     public static string GetPrefabName(GameObject gameObject) => GetPrefabName(gameObject.name);
+
+    public enum IterativeSearchType { Disabled, BreadthFirst, DepthFirst }
+
+    /// <summary>The first child below the transform with that name, searched depth first.</summary>
+    public static Transform FindChild(Transform aParent, string aName, IterativeSearchType searchType = IterativeSearchType.Disabled)
+    {
+        foreach (Transform child in aParent)
+        {
+            if (child.name == aName) return child;
+            var found = FindChild(child, aName, searchType);
+            if (found) return found;
+        }
+        return null;
+    }
+
+    public static Camera GetMainCamera() => GameCamera.instance ? GameCamera.instance.m_camera : null;
+
+    /// <summary>Where a world point lies on the screen: the stand-in camera looks straight ahead.</summary>
+    public static Vector3 WorldToScreenPointScaled(this Camera camera, Vector3 point)
+    {
+        var local = camera.transform.InverseTransformPoint(point);
+        return new Vector3(Screen.width / 2f + local.x * 100f, Screen.height / 2f + local.y * 100f, local.z);
+    }
 }

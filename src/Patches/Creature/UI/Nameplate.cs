@@ -240,7 +240,7 @@ public static class Nameplate
     /// The head point is a fixed 1.5 units above the center point for every creature, not a
     /// per-creature height.
     /// </summary>
-    private static void UpdatePosition(Character character, EnemyHud.HudData hudData, Camera mainCamera)
+    private static void UpdatePosition(Character character, EnemyHud.HudData hudData, UnityEngine.Camera mainCamera)
     {
         // Calculate position above character's head
         var characterHeight = 1.5f;

@@ -1,0 +1,146 @@
+// Stand-in for the game's world services: localization (text is kept as it is), biomes, the
+// ground (flat at height 0), time of day, sound, footsteps and equipment visuals.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class Localization
+{
+    public static readonly Localization instance = new();
+
+    /// <summary>The stand-in has no translations: tokens stay as they are.</summary>
+    public string Localize(string text) => text;
+}
+
+public class Heightmap : MonoBehaviour
+{
+    [System.Flags]
+    public enum Biome
+    {
+        None = 0, Meadows = 1, Swamp = 2, Mountain = 4, BlackForest = 8, Plains = 16, AshLands = 32, DeepNorth = 64,
+        Ocean = 256, Mistlands = 512, All = 895
+    }
+
+    public enum BiomeArea { Edge = 1, Median = 2, Everything = 3 }
+}
+
+public class ZoneSystem : MonoBehaviour
+{
+    public static ZoneSystem instance;
+    /// <summary>The biome the whole stand-in world lies in.</summary>
+    public Heightmap.Biome m_biome = Heightmap.Biome.Meadows;
+    public readonly HashSet<string> m_globalKeys = new();
+
+    private void Awake() => instance = this;
+
+    /// <summary>The world is flat: the ground lies at height 0.</summary>
+    public static float GroundHeight(Vector3 p) => 0f;
+
+    public float GetGroundHeight(Vector3 p) => GroundHeight(p);
+    public bool GetGroundHeight(Vector3 p, out float height)
+    {
+        height = GroundHeight(p);
+        return true;
+    }
+
+    public Heightmap.Biome GetBiome(Vector3 point) => m_biome;
+    public bool GetGlobalKey(string name) => m_globalKeys.Contains(name);
+}
+
+public class EnvMan : MonoBehaviour
+{
+    public static EnvMan instance;
+    /// <summary>The time of day as a fraction, 0.5 at noon; it stays as set.</summary>
+    public float m_dayFraction = 0.5f;
+    public string m_currentEnv = "Clear";
+
+    private void Awake() => instance = this;
+    public float GetDayFraction() => m_dayFraction;
+    public bool IsDay() => m_dayFraction > 0.25f && m_dayFraction < 0.75f;
+}
+
+public class Skills : MonoBehaviour
+{
+    public enum SkillType { None, Swords, Knives, Clubs, Polearms, Spears, Blocking, Axes, Bows, Ride = 110 }
+
+    /// <summary>Skill levels from 0 to 100; the factor is the level over 100.</summary>
+    public readonly Dictionary<SkillType, float> m_levels = new();
+
+    public float GetSkillFactor(SkillType skillType) => m_levels.TryGetValue(skillType, out var level) ? level / 100f : 0f;
+}
+
+public class AudioMan : MonoBehaviour
+{
+    public static AudioMan instance;
+    public AudioMixer m_masterMixer;
+
+    public void Awake()
+    {
+        instance = this;
+        m_masterMixer ??= new AudioMixer();
+    }
+}
+
+public class FootStep : MonoBehaviour
+{
+    public List<Transform> m_feet = new();
+    public int m_footsteps;
+
+    private void Update() => UpdateFootstep(Time.deltaTime);
+
+    /// <summary>Each moving frame sets a foot down.</summary>
+    public void UpdateFootstep(float dt)
+    {
+        var character = GetComponent<Character>();
+        if (character && character.GetVelocity().magnitude > 0.1f && m_feet.Count > 0) OnFoot(m_feet[0]);
+    }
+
+    public void OnFoot(Transform foot) => m_footsteps++;
+}
+
+/// <summary>Which item models the character shows; the stand-in keeps their names.</summary>
+public class VisEquipment : MonoBehaviour
+{
+    public string m_rightItem = "", m_leftItem = "", m_rightBackItem = "", m_leftBackItem = "";
+
+    public void SetRightItem(string name) => m_rightItem = name;
+    public void SetLeftItem(string name, int variant) => m_leftItem = name;
+    public void SetRightBackItem(string name) => m_rightBackItem = name;
+    public void SetLeftBackItem(string name, int variant) => m_leftBackItem = name;
+}
+
+/// <summary>Effect prefabs played together; the stand-in instantiates them where asked.</summary>
+[System.Serializable]
+public class EffectList
+{
+    public EffectData[] m_effectPrefabs = System.Array.Empty<EffectData>();
+
+    [System.Serializable]
+    public class EffectData
+    {
+        public GameObject m_prefab;
+        public bool m_enabled = true;
+    }
+
+    public GameObject[] Create(Vector3 basePos, Quaternion baseRot, Transform baseParent = null, float scale = 1f, int variant = -1)
+    {
+        var created = new List<GameObject>();
+        foreach (var effect in m_effectPrefabs)
+            if (effect.m_enabled && effect.m_prefab)
+                created.Add(Object.Instantiate(effect.m_prefab, basePos, baseRot));
+        return created.ToArray();
+    }
+}
+
+public class ZSyncAnimation : MonoBehaviour
+{
+    private Animator m_animator;
+
+    private void Awake() => m_animator = GetComponentInChildren<Animator>();
+
+    public void SetTrigger(string name) => m_animator?.SetTrigger(name);
+    public void SetBool(string name, bool value) => m_animator?.SetBool(name, value);
+    public void SetFloat(string name, float value) => m_animator?.SetFloat(name, value);
+    public bool IsOwner() => GetComponent<ZNetView>()?.IsOwner() ?? true;
+    public void SetBool(int hash, bool value) => m_animator?.SetBool(hash, value);
+}
