@@ -386,7 +386,7 @@ public static class Piece
         WolfStarStatue.SpecialProperties = new PieceManager.SpecialProperties { NoConfig = false };
 
         // Cosmic Wolf Statue
-        WolfCosmicStatue = new PieceManager.BuildPiece(bundleName, "mm_wolf_star_statue", "assets");
+        WolfCosmicStatue = new PieceManager.BuildPiece(bundleName, "mm_wolf_cosmic_statue", "assets");
         WolfCosmicStatue.Name.English("Cosmic Wolf Statue");
         WolfCosmicStatue.Description.English("A Cosmic Wolf Statue!");
         WolfCosmicStatue.RequiredItems.Add("DeerMeat", 5, true);
