@@ -10,6 +10,13 @@ namespace MagicalMounts.Registration
     /// </summary>
     public static class Attack
     {
+        /// <summary>ItemManager's Item under the name this file uses, which Registration.Item would take otherwise.</summary>
+        public class Item : ItemManager.Item
+        {
+            public Item(string bundleName, string prefabName, string folderName) : base(bundleName, prefabName, folderName) { }
+            public Item(UnityEngine.GameObject prefab, bool skipRegistering) : base(prefab, skipRegistering) { }
+        }
+
         //Tame Kick - Wild Kick
         public static Item HorseWhiteWildKick { get; private set; }
         public static Item HorseWhiteWildStomp { get; private set; }
@@ -231,11 +238,12 @@ namespace MagicalMounts.Registration
         /// </summary>
         public static void RegisterAll(string bundleName)
         {
-            // Order matters. Both registration passes must assign the properties before
+            // Order matters. The registration passes must assign the properties before
             // RegisterAllAttacksWithYaml reads them. Any property still null at that point is
             // skipped and gets no YAML entry.
             RegisterWildAttacks(bundleName);
             RegisterMountAttacks(bundleName);
+            RegisterDragonAttacks(bundleName);
             RegisterAllAttacksWithYaml();
         }
 

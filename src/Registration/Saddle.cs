@@ -120,17 +120,17 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_raven_white_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_black_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_gray_wild", "mm_riding");
-        // "black_white" and "black_yellow" each name one two-colour prefab, and each gets exactly
+        // "blackwhite" and "blackyellow" each name one two-colour prefab, and each gets exactly
         // one riding and one combat call.
-        Riding.RegisterCustomRidingAnimation("mm_raven_black_white_wild", "mm_riding");
-        Riding.RegisterCustomRidingAnimation("mm_raven_black_yellow_wild", "mm_riding");
+        Riding.RegisterCustomRidingAnimation("mm_raven_blackwhite_wild", "mm_riding");
+        Riding.RegisterCustomRidingAnimation("mm_raven_blackyellow_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_cosmic_wild", "mm_riding");
 
         Combat.RegisterCustomCombatAnimation("mm_raven_white_wild", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_black_wild", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_gray_wild", "Raven", "Raven_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_raven_black_white_wild", "Raven", "Raven_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_raven_black_yellow_wild", "Raven", "Raven_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_raven_blackwhite_wild", "Raven", "Raven_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_raven_blackyellow_wild", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_cosmic_wild", "Raven", "Raven_Combat");
 
         // Dragon variants
@@ -238,15 +238,15 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_raven_white_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_black_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_gray_mount", "mm_riding");
-        Riding.RegisterCustomRidingAnimation("mm_raven_black_white_mount", "mm_riding");
-        Riding.RegisterCustomRidingAnimation("mm_raven_black_yellow_mount", "mm_riding");
+        Riding.RegisterCustomRidingAnimation("mm_raven_blackwhite_mount", "mm_riding");
+        Riding.RegisterCustomRidingAnimation("mm_raven_blackyellow_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_raven_cosmic_mount", "mm_riding");
         
         Combat.RegisterCustomCombatAnimation("mm_raven_white_mount", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_black_mount", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_gray_mount", "Raven", "Raven_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_raven_black_white_mount", "Raven", "Raven_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_raven_black_yellow_mount", "Raven", "Raven_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_raven_blackwhite_mount", "Raven", "Raven_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_raven_blackyellow_mount", "Raven", "Raven_Combat");
         Combat.RegisterCustomCombatAnimation("mm_raven_cosmic_mount", "Raven", "Raven_Combat");
         
         // Dragon variants

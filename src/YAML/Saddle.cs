@@ -437,14 +437,14 @@ namespace MagicalMounts.YAML
                 "mm_raven_white_wild",
                 "mm_raven_black_wild",
                 "mm_raven_gray_wild",
-                "mm_raven_black_white_wild",
-                "mm_raven_black_yellow_wild",
+                "mm_raven_blackwhite_wild",
+                "mm_raven_blackyellow_wild",
                 "mm_raven_cosmic_wild",
                 "mm_raven_white_mount",
                 "mm_raven_black_mount",
                 "mm_raven_gray_mount",
-                "mm_raven_black_white_mount",
-                "mm_raven_black_yellow_mount",
+                "mm_raven_blackwhite_mount",
+                "mm_raven_blackyellow_mount",
                 "mm_raven_cosmic_mount"
             };
         }

@@ -733,24 +733,24 @@ namespace MagicalMounts.Registration.Mapping
                 }
             },
             {
-                "mm_raven_black_white_mount",
+                "mm_raven_blackwhite_mount",
                 new CreatureAttackConfig()
                 {
                     AirAttacks = new Dictionary<KeyCode, string>
                     {
-                        { KeyCode.Mouse0, "mm_raven_black_white_mount_bite" },
-                        { KeyCode.Mouse1, "mm_raven_black_white_mount_claw" }
+                        { KeyCode.Mouse0, "mm_raven_blackwhite_mount_bite" },
+                        { KeyCode.Mouse1, "mm_raven_blackwhite_mount_claw" }
                     }
                 }
             },
             {
-                "mm_raven_black_yellow_mount",
+                "mm_raven_blackyellow_mount",
                 new CreatureAttackConfig()
                 {
                     AirAttacks = new Dictionary<KeyCode, string>
                     {
-                        { KeyCode.Mouse0, "mm_raven_black_yellow_mount_bite" },
-                        { KeyCode.Mouse1, "mm_raven_black_yellow_mount_claw" }
+                        { KeyCode.Mouse0, "mm_raven_blackyellow_mount_bite" },
+                        { KeyCode.Mouse1, "mm_raven_blackyellow_mount_claw" }
                     }
                 }
             },
