@@ -15,6 +15,8 @@ public class Hud : MonoBehaviour
     public RectTransform m_foodBarRoot;
     public RectTransform m_healthPanel;
     public RectTransform m_staminaBar2Root;
+    public GameObject m_pieceCategoryRoot;
+    public GameObject[] m_pieceCategoryTabs = System.Array.Empty<GameObject>();
     public GameObject m_mountPanel;
     public TMP_Text m_mountNameText;
     private GuiBar m_mountHealthBarFast;
@@ -28,6 +30,7 @@ public class Hud : MonoBehaviour
         m_foodBarRoot = UIObjects.Child<RectTransform>(this, "FoodBar");
         m_healthPanel = UIObjects.Child<RectTransform>(this, "HealthPanel");
         m_staminaBar2Root = UIObjects.Child<RectTransform>(this, "StaminaBar2");
+        m_pieceCategoryRoot = UIObjects.Child<RectTransform>(this, "PieceCategories").gameObject;
         m_mountPanel = UIObjects.Child<RectTransform>(this, "MountPanel").gameObject;
         m_mountNameText = UIObjects.Child<TextMeshProUGUI>(m_mountPanel.transform, "MountName");
         m_mountHealthBarFast = UIObjects.Child<GuiBar>(m_mountPanel.transform, "HealthFast");
