@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using BepInEx.Bootstrap;
 using UnityEngine;
 
@@ -10,6 +12,9 @@ public static class Host
 {
     /// <summary>Prefabs held aside, out of the scene, as the game's assets are.</summary>
     public static readonly GameObject Prefabs = NewPrefabRoot();
+
+    /// <summary>The game's own prefabs that ZNetScene (and ObjectDB, for items) hold; a test adds what it needs.</summary>
+    public static readonly List<GameObject> GamePrefabs = new();
 
     public static void Start()
     {
@@ -42,10 +47,18 @@ public static class Host
         var main = new GameObject("_GameMain");
         main.SetActive(false);
         main.AddComponent<ZNet>();
-        main.AddComponent<ZNetScene>().m_prefabs.Add(player);
-        main.AddComponent<ObjectDB>();
+        var scene = main.AddComponent<ZNetScene>();
+        scene.m_prefabs.Add(player);
+        scene.m_prefabs.AddRange(GamePrefabs);
+        main.AddComponent<ObjectDB>().m_items.AddRange(GamePrefabs.Where(p => p.GetComponent<ItemDrop>()));
+        main.AddComponent<ZoneSystem>();
+        main.AddComponent<EnvMan>();
+        main.AddComponent<SpawnSystem>();
+        main.AddComponent<AudioMan>();
         main.AddComponent<Game>().m_playerPrefab = player;
         main.AddComponent<Hud>();
+        main.AddComponent<MessageHud>();
+        main.AddComponent<EnemyHud>();
         main.AddComponent<Minimap>();
         main.AddComponent<Console>();
         main.AddComponent<Chat>();
@@ -53,6 +66,7 @@ public static class Host
         main.AddComponent<Menu>();
         main.AddComponent<TextInput>();
         main.AddComponent<StoreGui>();
+        new GameObject("Main Camera").AddComponent<GameCamera>();
         main.SetActive(true);
         EngineLoop.Step();
     }

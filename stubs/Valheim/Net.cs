@@ -24,7 +24,12 @@ public class ZNet : MonoBehaviour
     /// <summary>True on the machine that hosts the world; a test may make it a client.</summary>
     public bool m_isServer = true;
 
-    private void Awake() => instance = this;
+    private void Awake()
+    {
+        instance = this;
+        ZRoutedRpc.instance = new ZRoutedRpc();
+    }
+
     public bool IsServer() => m_isServer;
 }
 

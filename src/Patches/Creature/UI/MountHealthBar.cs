@@ -27,7 +27,7 @@ public static class MountHealthBar
         if (saddle == null)
             return;
 
-        var character = saddle.GetComponent<Character>();
+        var character = saddle.m_character;
         if (character == null)
             return;
 
