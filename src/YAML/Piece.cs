@@ -436,7 +436,7 @@ namespace MagicalMounts.YAML
                         }
                         else if (Enum.TryParse<PieceManager.BuildPieceCategory>(config.Category, out var category))
                         {
-                            piece.m_category = category;
+                            piece.m_category = (global::Piece.PieceCategory)category;
                         }
                     }
                     
@@ -733,10 +733,10 @@ namespace MagicalMounts.YAML
                     
                     if (pieceConfig.DamageModifiers != null && pieceConfig.DamageModifiers.Count > 0)
                     {
-                        sb.AppendLine("  # Damage Resistances:");
+                        sb.AppendLine($"{PadToColumn("  damage_modifiers:", 100)}# Damage resistances");
                         foreach (var dmg in pieceConfig.DamageModifiers)
                         {
-                            sb.AppendLine($"{PadToColumn($"  {dmg.Key.ToLower()}_modifier: {dmg.Value}", 100)}# Damage modifier for {dmg.Key}");
+                            sb.AppendLine($"{PadToColumn($"    {dmg.Key}: {dmg.Value}", 100)}# Damage modifier for {dmg.Key}");
                         }
                     }
                     sb.AppendLine();

@@ -482,6 +482,7 @@ namespace MagicalMounts.YAML
 
             if (_saddleConfig.CreatureTypes != null)
             {
+                sb.AppendLine("creature_types:");
                 // Write each creature type in order
                 WriteCreatureType(sb, "horse", "HORSES");
                 WriteCreatureType(sb, "wolf", "WOLVES");
@@ -505,7 +506,7 @@ namespace MagicalMounts.YAML
 
             // Header
             sb.AppendLine($"# ===== {displayName} =====");
-            sb.AppendLine($"{typeName}:");
+            sb.AppendLine($"  {typeName}:");
 
             // Type-level settings
             WriteSaddleOffset(sb, new SaddleOffset
@@ -517,11 +518,12 @@ namespace MagicalMounts.YAML
                 RotationX = typeConfig.RotationX,
                 RotationY = typeConfig.RotationY,
                 RotationZ = typeConfig.RotationZ
-            }, "  ");
+            }, "    ");
             sb.AppendLine();
 
             if (typeConfig.Creatures != null)
             {
+                sb.AppendLine("    creatures:");
                 // Wild variants
                 var wildCreatures = typeConfig.Creatures.Where(c => c.Key.EndsWith("_wild")).OrderBy(c => c.Key);
                 var mountCreatures = typeConfig.Creatures.Where(c => c.Key.EndsWith("_mount")).OrderBy(c => c.Key);
@@ -533,10 +535,10 @@ namespace MagicalMounts.YAML
                     sb.AppendLine("  # ----- WILD Variants -----");
                     foreach (var creature in wildCreatures)
                     {
-                        sb.AppendLine($"  {creature.Key}:");
+                        sb.AppendLine($"      {creature.Key}:");
                         // F prints null as an empty value, so an unset Override is written as
                         // empty rather than false.
-                        sb.AppendLine(PadToColumn($"    override: {F(creature.Value.Override)}", 100) + "# Default: false | Options: true, false | Use creature-specific settings");
+                        sb.AppendLine(PadToColumn($"        override: {F(creature.Value.Override)}", 100) + "# Default: false | Options: true, false | Use creature-specific settings");
                         WriteSaddleOffset(sb, new SaddleOffset
                         {
                             AnimationTrigger = creature.Value.AnimationTrigger,
@@ -546,7 +548,7 @@ namespace MagicalMounts.YAML
                             RotationX = creature.Value.RotationX,
                             RotationY = creature.Value.RotationY,
                             RotationZ = creature.Value.RotationZ
-                        }, "    ");
+                        }, "        ");
                         sb.AppendLine();
                     }
                 }
@@ -556,8 +558,8 @@ namespace MagicalMounts.YAML
                     sb.AppendLine("  # ----- MOUNT Variants -----");
                     foreach (var creature in mountCreatures)
                     {
-                        sb.AppendLine($"  {creature.Key}:");
-                        sb.AppendLine(PadToColumn($"    override: {F(creature.Value.Override)}", 100) + "# Default: false | Options: true, false | Use creature-specific settings");
+                        sb.AppendLine($"      {creature.Key}:");
+                        sb.AppendLine(PadToColumn($"        override: {F(creature.Value.Override)}", 100) + "# Default: false | Options: true, false | Use creature-specific settings");
                         WriteSaddleOffset(sb, new SaddleOffset
                         {
                             AnimationTrigger = creature.Value.AnimationTrigger,
@@ -567,7 +569,7 @@ namespace MagicalMounts.YAML
                             RotationX = creature.Value.RotationX,
                             RotationY = creature.Value.RotationY,
                             RotationZ = creature.Value.RotationZ
-                        }, "    ");
+                        }, "        ");
                         sb.AppendLine();
                     }
                 }
