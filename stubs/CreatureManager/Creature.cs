@@ -110,7 +110,7 @@ namespace CreatureManager
         public float SpawnChance { get; set; } = 100;
         public int Maximum { get; set; } = 1;
         /// <summary>Seconds between spawn checks.</summary>
-        public float CheckSpawnInterval { get; set; }
+        public int CheckSpawnInterval { get; set; }
         public Range GroupSize { get; set; } = new(1, 1);
         /// <summary>Spawns at up to two stars (level 3) rather than always at level 1.</summary>
         public bool CanHaveStars { get; set; }

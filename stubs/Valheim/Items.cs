@@ -285,6 +285,7 @@ public class ObjectDB : MonoBehaviour
 
     public GameObject GetItemPrefab(string name) => m_items.Find(i => i && i.name == name);
     public GameObject GetItemPrefab(int hash) => m_items.Find(i => i && i.name.GetStableHashCode() == hash);
+    public StatusEffect GetStatusEffect(int nameHash) => m_StatusEffects.Find(s => s && s.name.GetStableHashCode() == nameHash);
 }
 
 public class Recipe : ScriptableObject
