@@ -187,10 +187,10 @@ namespace MagicalMounts.Registration
             // creature into it. Items cloned from the prefab's item data copy it.
             CosmicCell.Prefab.GetComponent<ItemDrop>().m_itemData.Data().Add<Patches.Creature.Systems.Collect.CollectorItem>();
 
-            foreach (var item in Named) MagicalMountsPlugin.ItemYaml.Register(item.Prefab.name, Shared(item));
-            foreach (var item in Summons) MagicalMountsPlugin.SummonYaml.Register(item.Prefab.name, Shared(item));
-            foreach (var item in Books) MagicalMountsPlugin.BookYaml.Register(item.Prefab.name, Shared(item));
-            foreach (var item in Transforms) MagicalMountsPlugin.TransformYaml.Register(item.Prefab.name, Shared(item));
+            foreach (var item in Named) MagicalMountsPlugin.ItemYaml.Register(item.Prefab.name, YAML.Items.FromPrefab(item.Prefab)!);
+            foreach (var item in Summons) MagicalMountsPlugin.SummonYaml.Register(item.Prefab.name, YAML.Items.FromPrefab(item.Prefab)!);
+            foreach (var item in Books) MagicalMountsPlugin.BookYaml.Register(item.Prefab.name, YAML.Items.FromPrefab(item.Prefab)!);
+            foreach (var item in Transforms) MagicalMountsPlugin.TransformYaml.Register(item.Prefab.name, YAML.Items.FromPrefab(item.Prefab)!);
             MagicalMountsPlugin.ItemYaml.FinalizeAndSave();
             MagicalMountsPlugin.SummonYaml.FinalizeAndSave();
             MagicalMountsPlugin.BookYaml.FinalizeAndSave();
@@ -211,12 +211,6 @@ namespace MagicalMounts.Registration
             group.Add(item);
             return item;
         }
-
-        /// <summary>
-        /// Assumes the prefab carries an ItemDrop, as Attack.ExtractAttackStats does. The shared data
-        /// holds the built-in defaults, not any value a player has set.
-        /// </summary>
-        private static ItemDrop.ItemData.SharedData Shared(ItemManager.Item item) => item.Prefab.GetComponent<ItemDrop>().m_itemData.m_shared;
 
         /// <summary>
         /// Each string is both the prefab name looked up in the bundle and the key of the item's YAML

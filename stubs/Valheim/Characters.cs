@@ -82,6 +82,7 @@ public class Character : MonoBehaviour, Hoverable
         m_animator = GetComponentInChildren<Animator>();
         m_zanim = GetComponent<ZSyncAnimation>();
         s_characters.Add(this);
+        if (m_nview && m_nview.IsValid()) m_nview.Register<HitData>("RPC_Damage", RPC_Damage);
         if (m_nview && m_nview.IsValid() && m_nview.GetZDO().GetFloat("max_health") <= 0f)
         {
             SetMaxHealth(m_health);
