@@ -1756,7 +1756,7 @@ public static class Creature
         var prefabName = creature.Prefab?.name ?? "";
         // Only creatures that have a flight config get the flight fields. For all other creatures
         // those keys stay null.
-        var flightConfig = Patches.MountController.Controls.Flight.GetConfig(prefabName);
+        var flightConfig = Flight.GetConfig(prefabName);
         if (flightConfig != null)
         {
             config.FlightMinAltitude = flightConfig.MinAltitude;

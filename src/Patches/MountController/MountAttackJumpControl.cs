@@ -7,6 +7,7 @@ using MagicalMounts.Utils;
 using UnityEngine;
 
 namespace MagicalMounts.Patches.MountController;
+using Input = MagicalMounts.Core.MountController.Input;
 
 /// <summary>
 /// Handles attack and jump control for mounted players.
@@ -125,7 +126,7 @@ public static class MountAttackJumpControl
             string creatureName = controller.m_character.m_nview?.GetPrefabName() ?? "";
             
             // Get attack configuration for this creature
-            CreatureAttackConfig? attackConfig = Attack.GetAttackConfig(creatureName);
+            CreatureAttackConfig? attackConfig = Registration.Mapping.Attack.GetAttackConfig(creatureName);
             
             if (attackConfig != null)
             {

@@ -50,7 +50,7 @@ namespace MagicalMounts.Patches.MountController.Controls
                     if (character.GetInstanceID() == kvp.Key)
                     {
                         var prefabName = character.m_nview?.GetPrefabName() ?? "";
-                        var creatureConfig = Creature.GetConfig(prefabName);
+                        var creatureConfig = YAML.Creature.GetConfig(prefabName);
                         
                         // The creature config takes precedence. Otherwise the mount config is
                         // passed as it is, even when it is null.
@@ -60,7 +60,7 @@ namespace MagicalMounts.Patches.MountController.Controls
                         }
                         else
                         {
-                            var mountConfig = Mount.GetConfig(prefabName);
+                            var mountConfig = YAML.Mount.GetConfig(prefabName);
                             controller.UpdateConfig(mountConfig);
                         }
                         break;
@@ -168,8 +168,8 @@ namespace MagicalMounts.Patches.MountController.Controls
                     if (!s_flightControllers.TryGetValue(instanceId, out flightController))
                     {
                         // Create new flight controller for this instance
-                        var creatureConfig = Creature.GetConfig(prefabName);
-                        var mountConfig = Mount.GetMountConfig(prefabName);
+                        var creatureConfig = YAML.Creature.GetConfig(prefabName);
+                        var mountConfig = YAML.Mount.GetMountConfig(prefabName);
                         flightController = new MagicalMounts.Core.MountController.Flight(__instance.m_character, __instance, creatureConfig, mountConfig);
                         s_flightControllers[instanceId] = flightController;
                     }

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace MagicalMounts.Patches.Creature.Animation;
+
+/// <summary>
+/// Combat animation sets of the mod's own creatures, registered per prefab by Registration.Saddle.
+/// </summary>
+public static class Combat
+{
+    /// <summary>
+    /// Prefab name to its creature kind and combat animator controller. The kind is kept lowercased,
+    /// the form of Saddle.yml's kind keys, and Riding reads it to find the rider's seat. Nothing in
+    /// the mod swaps a creature's animator controller, so the controller name is only kept here.
+    /// </summary>
+    public static readonly Dictionary<string, (string Kind, string Controller)> Animations = new();
+
+    /// <summary>
+    /// Registering a prefab again replaces its earlier entry.
+    /// </summary>
+    public static void RegisterCustomCombatAnimation(string prefab, string kind, string controller) =>
+        Animations[prefab] = (kind.ToLowerInvariant(), controller);
+}
