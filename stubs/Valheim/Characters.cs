@@ -382,6 +382,14 @@ public class Player : Humanoid
         if (item != null) UseItem(null, item, false);
     }
 
+    /// <summary>While attached, the player sits at the attach point.</summary>
+    private void LateUpdate()
+    {
+        if (!m_attached || !m_attachPoint) return;
+        transform.position = m_attachPoint.position;
+        transform.rotation = m_attachPoint.rotation;
+    }
+
     public bool IsRiding() => m_doodadController is Sadle && m_attached;
     public bool IsAttached() => m_attached;
     public IDoodadController GetDoodadController() => m_doodadController;

@@ -32,6 +32,12 @@ namespace MagicalMounts.Patches.MountController.Controls
             s_flightControllers.Remove(instanceId);
         }
 
+        [HarmonyPatch(typeof(Character), nameof(Character.OnDestroy))]
+        private static class CleanupOnDestroy
+        {
+            private static void Postfix(Character __instance) => CleanupFlightController(__instance.GetInstanceID());
+        }
+
         /// <summary>
         /// Update all existing flight controllers' configurations.
         /// </summary>
@@ -44,7 +50,7 @@ namespace MagicalMounts.Patches.MountController.Controls
                 var controller = kvp.Value;
                 
                 // Find the creature with this instance ID
-                var allCharacters = Object.FindObjectsByType<Character>(FindObjectsSortMode.None);
+                var allCharacters = UnityEngine.Object.FindObjectsByType<Character>(FindObjectsSortMode.None);
                 foreach (var character in allCharacters)
                 {
                     if (character.GetInstanceID() == kvp.Key)
