@@ -370,7 +370,7 @@ namespace MagicalMounts.Registration
             RegisterVanillaMount(MountManager.MountType.Land, "FallenValkyrie", Item.FallenValkyrieTransform.Prefab, Item.FallenValkyrieTransform.Prefab, Effect.TransformVanillaSFX, Effect.TransformVanillaFX, "attachpoint", "Fallen Valkyrie", "Become a Fallen Valkyrie!", 1f, "Ashlands");
 
             // ashlands water creatures (attachpoint)
-            RegisterVanillaMount(MountManager.MountType.Water, "BoneMawSerpent", Item.BonemawTransform.Prefab, Item.BonemawTransform.Prefab, Effect.TransformVanillaSFX, Effect.TransformVanillaFX, "attachpoint", "Bonemaw", "Become a Bonemaw!", 1f, "Ashlands");
+            RegisterVanillaMount(MountManager.MountType.Water, "BonemawSerpent", Item.BonemawTransform.Prefab, Item.BonemawTransform.Prefab, Effect.TransformVanillaSFX, Effect.TransformVanillaFX, "attachpoint", "Bonemaw", "Become a Bonemaw!", 1f, "Ashlands");
 
             // ashlands flying/other creatures (attachpoint)
             RegisterVanillaMount(MountManager.MountType.Land, "Volture", Item.VoltureTransform.Prefab, Item.VoltureTransform.Prefab, Effect.TransformVanillaSFX, Effect.TransformVanillaFX, "attachpoint", "Volture", "Become a Volture!", 1f, "Ashlands");

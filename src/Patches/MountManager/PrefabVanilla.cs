@@ -7,7 +7,6 @@ using MagicalMounts.Patches.Creature.UI;
 
 namespace MagicalMounts.Patches.MountManager
 {
-    [HarmonyPatch(typeof(UnityEngine.Object), nameof(UnityEngine.Object.Instantiate), new[] { typeof(UnityEngine.GameObject), typeof(UnityEngine.Vector3), typeof(Quaternion) })]
     public static class PrefabVanilla
     {
         // Creature prefab names treated as vanilla mounts. Lookup is an exact, case-sensitive
@@ -21,7 +20,7 @@ namespace MagicalMounts.Patches.MountManager
             "Deathsquito", "Goblin", "GoblinBrute", "GoblinShaman", "BlobTar", "Lox", "Seeker",
             "SeekerBrood", "SeekerBrute", "Tick", "Gjall", "Dverger", "DvergerMage", "DvergerMageFire",
             "DvergerMageIce", "DvergerMageSupport", "Charred_Archer", "Charred_Twitcher", "Charred_Mage",
-            "Charred_Melee", "FallenValkyrie", "BoneMawSerpent", "Volture", "Morgen", "BlobLava",
+            "Charred_Melee", "FallenValkyrie", "BonemawSerpent", "Volture", "Morgen", "BlobLava",
             "Asksvin", "Serpent", "Skeleton_Hildir", "Fenring_Cultist_Hildir", "GoblinBruteBros",
             "GoblinShaman_Hildir", "GoblinBrute_Hildir", "Charred_Melee_Dyrnwyn",
             "Eikthyr", "gd_king", "Bonemass", "Dragon", "GoblinKing",
@@ -46,7 +45,7 @@ namespace MagicalMounts.Patches.MountManager
                 {
                     // The sender is ignored. The saddle is only set when a Tameable exists and has
                     // none yet, so repeated calls change nothing.
-                    nview.Register<long>("AddSaddle", (sender) =>
+                    nview.Register("AddSaddle", (sender) =>
                     {
                         Tameable ts = creature.GetComponent<Tameable>();
                         if (ts != null && !ts.HaveSaddle()) ts.SetSaddle(true);
@@ -380,7 +379,7 @@ namespace MagicalMounts.Patches.MountManager
             { "potion_vanilla_Charred_Mage", "Charred_Mage" },
             { "potion_vanilla_Charred_Melee", "Charred_Melee" },
             { "potion_vanilla_FallenValkyrie", "FallenValkyrie" },
-            { "potion_vanilla_Bonemaw", "BonemawSerpent" },
+            { "potion_vanilla_BonemawSerpent", "BonemawSerpent" },
             { "potion_vanilla_Volture", "Volture" },
             { "potion_vanilla_Morgen", "Morgen" },
             { "potion_vanilla_BlobLava", "BlobLava" },
@@ -413,8 +412,7 @@ namespace MagicalMounts.Patches.MountManager
             // Strip the Unity "(Clone)" suffix so we can match by plain name
             string cleanName = __instance.name.Replace("(Clone)", "").Trim();
             string creatureName;
-            // Only items named in the map get a model. The value is the creature prefab name,
-            // which for the Bonemaw potion is not the potion's suffix.
+            // Only items named in the map get a model. The value is the creature prefab name.
             if (!PotionToCreatureMap.TryGetValue(cleanName, out creatureName)) return;
 
             // Skip if visual already injected
