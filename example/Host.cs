@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BepInEx.Bootstrap;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Does what BepInEx and the game do before the player can type: the chain loader creates the
@@ -18,8 +19,48 @@ public static class Host
 
     public static void Start()
     {
+        SupplyMountsWindow();
         Chainloader.Start(typeof(MagicalMountsPlugin).Assembly);
         BootWorld();
+    }
+
+    /// <summary>
+    /// The plug-in's art is missing and its bundle hands out empty objects, but the mounts window
+    /// is looked up by path when the plug-in starts. So the host puts that layout where the bundle
+    /// hands it out, as a test puts a creature's components on its prefab: input, not plug-in code.
+    /// </summary>
+    private static void SupplyMountsWindow()
+    {
+        var bundle = ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
+        var ui = bundle.LoadAsset<GameObject>("CookieMountsUI").transform;
+        Child(ui, "Canvas/MainTab/ItemList/ListPanel/Scroll View/Viewport/Content");
+        Child(ui, "Canvas/MainTab/PieceInfo/InfoPanel/Description").gameObject.AddComponent<Text>();
+        var categories = Child(ui, "Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content");
+        foreach (var name in MagicalMounts.YAML.Utils.Category.CategoryOrderWithVanilla)
+        {
+            Child(categories, name + "/CookieButton").gameObject.AddComponent<Button>();
+            Child(categories, name + "/Subs/" + name).gameObject.AddComponent<Button>();
+        }
+        var slot = bundle.LoadAsset<GameObject>("CookieMountElement").transform;
+        slot.gameObject.AddComponent<UIInputHandler>();
+        Child(slot, "icon").gameObject.AddComponent<Image>();
+        Child(slot, "selection").gameObject.AddComponent<Image>();
+    }
+
+    /// <summary>The child at the path, made where it is missing.</summary>
+    public static Transform Child(Transform root, string path)
+    {
+        foreach (var part in path.Split('/'))
+        {
+            var next = root.Find(part);
+            if (next == null)
+            {
+                next = new GameObject(part).transform;
+                next.SetParent(root, false);
+            }
+            root = next;
+        }
+        return root;
     }
 
     private static GameObject NewPrefabRoot()

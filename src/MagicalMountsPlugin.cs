@@ -1,13 +1,17 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
+using MagicalMounts.YAML;
 using ServerSync;
 using UnityEngine;
 
 /// <summary>
-/// The class BepInEx creates. Awake joins every part: settings first, then the registrations,
-/// then the Harmony patches.
+/// The class BepInEx creates. Awake joins every part: the settings first, then the registrations,
+/// the console commands and the other parts nothing else starts, then the Harmony patches.
 /// </summary>
 [BepInPlugin(ModGUID, ModName, ModVersion)]
 public class MagicalMountsPlugin : BaseUnityPlugin
@@ -23,17 +27,61 @@ public class MagicalMountsPlugin : BaseUnityPlugin
     public static readonly ConfigSync ConfigSync = new(ModGUID)
         { DisplayName = ModName, CurrentVersion = ModVersion, MinimumRequiredVersion = ModVersion };
 
+    public static Drops DropsYaml = null!;
+    public static Items ItemYaml = null!;
+    public static Items SummonYaml = null!;
+    public static Items BookYaml = null!;
+    public static Items TransformYaml = null!;
+
+    /// <summary>Settings files changed on disk, handed from the watcher's thread to Update.</summary>
+    private static readonly ConcurrentQueue<string> ChangedFiles = new();
+    private static readonly Dictionary<string, string> LastRead = new();
+    private FileSystemWatcher? _watcher;
+
     private void Awake()
     {
         context = this;
         MagicalMountsLogger = Logger;
 
         MagicalMounts.Registration.Config.RegisterAll(Config, ModGUID);
+        foreach (var key in new[] { MagicalMounts.Registration.Config.AutoRunKey, MagicalMounts.Registration.Config.AscendKey,
+                     MagicalMounts.Registration.Config.DescendKey, MagicalMounts.Registration.Config.TakeoffKey, MagicalMounts.Registration.Config.LandKey })
+            key.SettingChanged += (_, _) => MagicalMounts.Core.MountController.Input.RefreshConfigKeys();
+
+        // Every YAML handler loads its file before any registration (YAML/Creature.cs:57-61).
+        DropsYaml = new Drops();
+        ItemYaml = new Items("Items.yml");
+        SummonYaml = new Items("Summons.yml");
+        BookYaml = new Items("Books.yml");
+        TransformYaml = new Items("Transforms.yml");
+        MagicalMounts.YAML.Creature.Initialize(ConfigSync);
+        MagicalMounts.YAML.Mount.Initialize(ConfigSync);
+        MagicalMounts.YAML.Piece.Initialize(ConfigSync);
+        MagicalMounts.YAML.Saddle.Initialize(ConfigSync);
+        MagicalMounts.YAML.Attack.Initialize(ConfigSync);
+        MagicalMounts.YAML.Inventory.Initialize(ConfigSync);
+        foreach (var handler in new SettingsFile<ItemConfig>[] { ItemYaml, SummonYaml, BookYaml, TransformYaml }) handler.Initialize(ConfigSync);
+        DropsYaml.Initialize(ConfigSync);
 
         MagicalMounts.Registration.Effect.RegisterAll("mm_bundle");
         MagicalMounts.Registration.Object.RegisterAll("mm_bundle");
+        // The flight table first: every flight lookup misses until it is filled (Flight.cs:42).
+        MagicalMounts.Registration.Flight.RegisterAll();
+        MagicalMounts.Registration.Creature.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Attack.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Item.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Mount.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Piece.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Saddle.RegisterAll("mm_bundle");
+        MagicalMounts.Registration.Inventory.RegisterAll();
+        MagicalMounts.Registration.Drop.RegisterAll();
+
+        MagicalMounts.Registration.Commands.RegisterCommands();
+        MagicalMounts.Patches.Creature.AI.Sleep.Init();
+        MagicalMounts.Patches.Creature.UI.Camera.RegisterMountPrefix("mm_");
 
         new Harmony(ModGUID).PatchAll(typeof(MagicalMountsPlugin).Assembly);
+        WatchSettings();
         MagicalMountsLogger.LogInfo($"{ModName} v{ModVersion} loaded");
     }
 
@@ -46,5 +94,63 @@ public class MagicalMountsPlugin : BaseUnityPlugin
         var entry = Config.Bind(group, name, value, description);
         if (synced) ConfigSync.AddConfigEntry(entry).SynchronizedConfig = true;
         return entry;
+    }
+
+    /// <summary>
+    /// Each settings file's reload. The handlers promise that a saved change takes effect at once,
+    /// so a file written on disk is reloaded by its own handler.
+    /// </summary>
+    private static readonly Dictionary<string, System.Action> Reloads = new()
+    {
+        ["Creatures.yml"] = MagicalMounts.YAML.Creature.ReloadAndApply,
+        ["Mounts.yml"] = MagicalMounts.YAML.Mount.ReloadAndApply,
+        ["Pieces.yml"] = MagicalMounts.YAML.Piece.ReloadAndApply,
+        ["Saddle.yml"] = MagicalMounts.YAML.Saddle.ReloadAndApply,
+        ["Attacks.yml"] = MagicalMounts.YAML.Attack.ReloadAndApply,
+        ["Inventories.yml"] = MagicalMounts.YAML.Inventory.ReloadAndApply,
+        ["Drops.yml"] = () => DropsYaml.ReloadAndApply(),
+        ["Items.yml"] = () => ItemYaml.ReloadAndApply(),
+        ["Summons.yml"] = () => SummonYaml.ReloadAndApply(),
+        ["Books.yml"] = () => BookYaml.ReloadAndApply(),
+        ["Transforms.yml"] = () => TransformYaml.ReloadAndApply()
+    };
+
+    private void WatchSettings()
+    {
+        var folder = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
+        Directory.CreateDirectory(folder);
+        foreach (var name in Reloads.Keys) LastRead[name] = ReadOrEmpty(Path.Combine(folder, name));
+        _watcher = new FileSystemWatcher(folder, "*.yml") { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName | NotifyFilters.Size };
+        _watcher.Changed += (_, e) => ChangedFiles.Enqueue(e.Name!);
+        _watcher.Created += (_, e) => ChangedFiles.Enqueue(e.Name!);
+        _watcher.Renamed += (_, e) => ChangedFiles.Enqueue(e.Name!);
+        _watcher.EnableRaisingEvents = true;
+    }
+
+    /// <summary>On the game's main thread: reloads each changed file whose text differs from what was last read.</summary>
+    private void Update()
+    {
+        var folder = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
+        while (ChangedFiles.TryDequeue(out var name))
+        {
+            if (!Reloads.TryGetValue(name, out var reload)) continue;
+            var path = Path.Combine(folder, name);
+            var text = ReadOrEmpty(path);
+            if (text == LastRead[name]) continue;
+            reload();
+            LastRead[name] = ReadOrEmpty(path);
+        }
+    }
+
+    private static string ReadOrEmpty(string path)
+    {
+        try
+        {
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+        catch (IOException)
+        {
+            return "";
+        }
     }
 }

@@ -267,6 +267,7 @@ namespace MagicalMounts.Patches {
         private static void Postfix() {
             // Runs on every ZNetScene.Awake, not only the first.
             VanillaShaders.AutoRegisterAllEffects();
+            Registration.Mount.RegisterVanillaCreatures();
         }
     }
 }

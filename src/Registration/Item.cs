@@ -375,7 +375,7 @@ namespace MagicalMounts.Registration
             CharredWarlockTransform = Create(Transforms, bundleName, "potion_vanilla_Charred_Mage");
             CharredWarriorTransform = Create(Transforms, bundleName, "potion_vanilla_Charred_Melee");
             FallenValkyrieTransform = Create(Transforms, bundleName, "potion_vanilla_FallenValkyrie");
-            BonemawTransform = Create(Transforms, bundleName, "potion_vanilla_Bonemaw");
+            BonemawTransform = Create(Transforms, bundleName, "potion_vanilla_BonemawSerpent");
             VoltureTransform = Create(Transforms, bundleName, "potion_vanilla_Volture");
             MorgenTransform = Create(Transforms, bundleName, "potion_vanilla_Morgen");
             LavaBlobTransform = Create(Transforms, bundleName, "potion_vanilla_BlobLava");

@@ -1,5 +1,7 @@
 // Stand-in for the engine's built-in components and assets that the plug-in reads or writes.
 // They hold their values; nothing is rendered or simulated.
+using System.Linq;
+
 namespace UnityEngine
 {
     public class Light : Behaviour
@@ -32,6 +34,8 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public float mass { get; set; } = 1f;
+        public float linearDamping { get; set; }
+        public float angularDamping { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -68,16 +72,55 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
     }
-    public class CapsuleCollider : Collider { }
-    public class Renderer : Component { }
+    public class CapsuleCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material[] sharedMaterials { get; set; } = System.Array.Empty<Material>();
+    }
     public class SkinnedMeshRenderer : Renderer { }
-    public class Material : Object { }
+    public class Material : Object
+    {
+        public Shader shader { get; set; }
+    }
+
+    /// <summary>Shaders by name; the engine holds one of every name asked for.</summary>
+    public class Shader : Object
+    {
+        private static readonly System.Collections.Generic.Dictionary<string, Shader> s_shaders = new();
+
+        public static Shader Find(string name)
+        {
+            if (!s_shaders.TryGetValue(name, out var shader)) s_shaders[name] = shader = new Shader { name = name };
+            return shader;
+        }
+    }
     public class AudioClip : Object { }
     public class AudioSource : Behaviour
     {
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float spatialBlend { get; set; }
+        public float reverbZoneMix { get; set; } = 1f;
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        /// <summary>How often it has been played; nothing is heard.</summary>
+        public int playCount { get; private set; }
+        public void Play() => playCount++;
     }
-    public class Canvas : Behaviour { }
+    public class Canvas : Behaviour
+    {
+        public static void ForceUpdateCanvases() { }
+    }
     public class Camera : Behaviour { }
     public class Gradient { }
     public class AnimatorControllerParameter
@@ -85,7 +128,7 @@ namespace UnityEngine
         public string name { get; set; } = "";
     }
     public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
-    public enum RigidbodyConstraints { None = 0 }
+    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
@@ -149,9 +192,25 @@ namespace UnityEngine
     public static class GUI { }
 }
 
+namespace UnityEngine.Events
+{
+    /// <summary>Listeners called in the order they were added.</summary>
+    public class UnityEvent
+    {
+        private readonly System.Collections.Generic.List<UnityAction> m_listeners = new();
+        public void AddListener(UnityAction call) => m_listeners.Add(call);
+        public void Invoke() => m_listeners.ToArray().ToList().ForEach(l => l());
+    }
+
+    public delegate void UnityAction();
+}
+
 namespace UnityEngine.UI
 {
-    public class Button : Behaviour { }
+    public class Button : Behaviour
+    {
+        public Events.UnityEvent onClick { get; } = new();
+    }
     public class Toggle : Behaviour { }
     public class ContentSizeFitter : Behaviour { }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
 
         internal static void Write(string message, string stackTrace, LogType type)
         {
-            System.Console.WriteLine(type == LogType.Log ? message : $"{type}: {message}");
+            System.Console.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"{type}: {message}\n{stackTrace}" : $"{type}: {message}");
             logMessageReceived?.Invoke(message, stackTrace, type);
         }
     }

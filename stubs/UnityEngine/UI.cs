@@ -38,6 +38,7 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         private readonly System.Collections.Generic.Dictionary<string, AudioMixerGroup> m_groups = new();
 
         public AudioMixerGroup[] FindMatchingGroups(string subPath)

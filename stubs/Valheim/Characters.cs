@@ -328,6 +328,8 @@ public class Player : Humanoid
     public Skills m_skills;
     public readonly List<Player.Food> m_foods = new();
     public long m_playerID = 1L;
+    /// <summary>Values other code keeps on the player; saved with the character.</summary>
+    public Dictionary<string, string> m_customData = new();
 
     public class Food
     {

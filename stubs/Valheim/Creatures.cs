@@ -133,7 +133,9 @@ public class BaseAI : MonoBehaviour
 public class MonsterAI : BaseAI
 {
     public float m_alertRange = 9999f;
-    public bool m_fleeIfHurtWhenTargetCantBeReached = true, m_fleeIfNotAlerted, m_fleeIfLowHealth;
+    public bool m_fleeIfHurtWhenTargetCantBeReached = true, m_fleeIfNotAlerted;
+    public float m_fleeIfLowHealth;
+    public bool m_tamable, m_huntPlayer;
     public float m_fleeTimeSinceHurt = 20f;
     public bool m_circulateWhileCharging, m_circulateWhileChargingFlying, m_enableHuntPlayer, m_attackPlayerObjects = true;
     public float m_interceptTimeMax, m_interceptTimeMin, m_maxChaseDistance, m_minAttackInterval;
@@ -252,6 +254,12 @@ public class Tameable : MonoBehaviour, Interactable, Hoverable
     public void RPC_SetName(long sender, string name, string authorId)
     {
         m_nview.GetZDO().Set(ZDOVars.s_tamedName, name);
+    }
+
+    public void SetSaddle(bool enabled)
+    {
+        m_nview.GetZDO().Set("HaveSaddle", enabled);
+        if (m_saddle) m_saddle.gameObject.SetActive(enabled);
     }
 
     public bool HaveSaddle() => m_saddle && m_nview.GetZDO().GetBool("HaveSaddle", m_saddle.gameObject.activeSelf);

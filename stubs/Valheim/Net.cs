@@ -31,6 +31,9 @@ public class ZNet : MonoBehaviour
     }
 
     public bool IsServer() => m_isServer;
+    /// <summary>True on the host, or for an admin (a test may set m_isAdmin).</summary>
+    public bool m_isAdmin;
+    public bool LocalPlayerIsAdminOrHost() => m_isServer || m_isAdmin;
 }
 
 public class ZNetScene : MonoBehaviour
@@ -104,6 +107,10 @@ public class ZNetView : MonoBehaviour
     public void Register<T>(string name, System.Action<long, T> f) => m_functions[name.GetStableHashCode()] = f;
     public void Register<T, U>(string name, System.Action<long, T, U> f) => m_functions[name.GetStableHashCode()] = f;
     public void Register<T, U, V>(string name, System.Action<long, T, U, V> f) => m_functions[name.GetStableHashCode()] = f;
+
+    public const long Everybody = 0L;
+
+    public void InvokeRPC(long targetID, string method, params object[] parameters) => InvokeRPC(method, parameters);
 
     /// <summary>One machine: the RPC is delivered to this object at once.</summary>
     public void InvokeRPC(string method, params object[] parameters)

@@ -367,6 +367,12 @@ public class InventoryGrid : MonoBehaviour
     public void CreateItemTooltip(ItemDrop.ItemData item, UITooltip tooltip) => tooltip.Set(item.m_shared.m_name, item.GetTooltip());
 }
 
+/// <summary>Pointer events on a UI element; a test or the host raises them.</summary>
+public class UIInputHandler : MonoBehaviour
+{
+    public System.Action<UIInputHandler> m_onLeftClick, m_onPointerEnter, m_onPointerExit;
+}
+
 public class UITooltip : MonoBehaviour
 {
     public string m_topic = "";

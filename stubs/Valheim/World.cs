@@ -85,14 +85,21 @@ public class FootStep : MonoBehaviour
 {
     public List<Transform> m_feet = new();
     public int m_footsteps;
+    public Character m_character;
+    public ZNetView m_nview;
+
+    private void Start()
+    {
+        m_character = GetComponent<Character>();
+        m_nview = GetComponent<ZNetView>();
+    }
 
     private void Update() => UpdateFootstep(Time.deltaTime);
 
     /// <summary>Each moving frame sets a foot down.</summary>
     public void UpdateFootstep(float dt)
     {
-        var character = GetComponent<Character>();
-        if (character && character.GetVelocity().magnitude > 0.1f && m_feet.Count > 0) OnFoot(m_feet[0]);
+        if (m_character && m_character.GetVelocity().magnitude > 0.1f && m_feet.Count > 0) OnFoot(m_feet[0]);
     }
 
     public void OnFoot(Transform foot) => m_footsteps++;
@@ -131,6 +138,12 @@ public class EffectList
         return created.ToArray();
     }
 }
+
+/// <summary>Plays a creature's level effects; nothing here needs them to act.</summary>
+public class LevelEffects : MonoBehaviour { }
+
+/// <summary>Forwards animation events to the character; the stand-in has none.</summary>
+public class CharacterAnimEvent : MonoBehaviour { }
 
 public class ZSyncAnimation : MonoBehaviour
 {

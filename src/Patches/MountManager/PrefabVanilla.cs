@@ -7,6 +7,7 @@ using MagicalMounts.Patches.Creature.UI;
 
 namespace MagicalMounts.Patches.MountManager
 {
+    [HarmonyPatch(typeof(UnityEngine.Object), nameof(UnityEngine.Object.Instantiate), new[] { typeof(UnityEngine.GameObject), typeof(UnityEngine.Vector3), typeof(Quaternion) })]
     public static class PrefabVanilla
     {
         // Creature prefab names treated as vanilla mounts. Lookup is an exact, case-sensitive

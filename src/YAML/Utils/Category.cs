@@ -140,7 +140,7 @@ namespace MagicalMounts.YAML.Utils
             
             // ===== BIOME 10: ASHLANDS =====
             if (prefabName.Contains("Charred") || prefabName == "FallenValkyrie" || 
-                prefabName == "BoneMawSerpent" || prefabName == "Volture" || prefabName == "Morgen" || 
+                prefabName == "BonemawSerpent" || prefabName == "Volture" || prefabName == "Morgen" || 
                 prefabName == "BlobLava" || prefabName == "Asksvin")
                 return "Vanilla - Ashlands";
             

@@ -1,7 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 
-namespace MagicalMounts.Core.MountManager;
+namespace MagicalMounts.Utils;
 
 public static class VanillaShaders
 {
@@ -18,7 +18,7 @@ public static class VanillaShaders
             foreach (Renderer renderer in effect.GetComponentsInChildren<Renderer>(true))
             foreach (Material material in renderer.sharedMaterials)
             {
-                Shader shader = material ? Shader.Find(material.shader.name) : null;
+                Shader shader = material && material.shader ? Shader.Find(material.shader.name) : null;
                 if (shader) material.shader = shader;
             }
         }
