@@ -20,6 +20,8 @@ public static class Host
     public static void Start()
     {
         SupplyMountsWindow();
+        var bundle = ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
+        foreach (var name in MagicalMounts.Registration.Footstep.GetAllPrefabs()) MakeCreature(bundle.LoadAsset<GameObject>(name));
         Chainloader.Start(typeof(MagicalMountsPlugin).Assembly);
         BootWorld();
     }
@@ -45,6 +47,24 @@ public static class Host
         slot.gameObject.AddComponent<UIInputHandler>();
         Child(slot, "icon").gameObject.AddComponent<Image>();
         Child(slot, "selection").gameObject.AddComponent<Image>();
+    }
+
+    /// <summary>
+    /// Gives a creature prefab the parts the game's creatures carry: network view, body, AI,
+    /// taming and a saddle child with its attach point. The bundle's creatures are missing art,
+    /// so the host supplies these as input.
+    /// </summary>
+    public static GameObject MakeCreature(GameObject prefab)
+    {
+        prefab.AddComponent<ZNetView>();
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<Humanoid>().m_name = prefab.name;
+        prefab.AddComponent<MonsterAI>();
+        var tameable = prefab.AddComponent<Tameable>();
+        Child(prefab.transform, "Visual").gameObject.AddComponent<Animator>();
+        tameable.m_saddle = Child(prefab.transform, "Saddle").gameObject.AddComponent<Sadle>();
+        tameable.m_saddle.m_attachPoint = Child(tameable.m_saddle.transform, "AttachPoint");
+        return prefab;
     }
 
     /// <summary>The child at the path, made where it is missing.</summary>

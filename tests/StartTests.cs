@@ -18,6 +18,7 @@ public class StartTests
         Assert.NotNull(MagicalMountsPlugin.context);
         // Awake logs this line only after PatchAll returned: a patch without target throws before it.
         Assert.Contains("MagicalMounts v1.0.0 loaded", TestHost.Output.ToString());
+        Assert.Equal("", TestHost.StartErrors);
         var info = Harmony.GetPatchInfo(AccessTools.Method(typeof(Player), nameof(Player.SetControls)));
         Assert.Contains(MagicalMountsPlugin.ModGUID, info.Owners);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using BepInEx;
 using Xunit;
@@ -20,8 +21,13 @@ public static class TestHost
     {
         Paths.ConfigPath = Path.Combine(Path.GetTempPath(), "mm-tests-" + Guid.NewGuid().ToString("N"), "config");
         System.Console.SetOut(new Tee(System.Console.Out, Output));
+        TestWorld.AddGamePrefabs();
         Host.Start();
+        StartErrors = string.Join("\n", Output.ToString().Split('\n').Where(l => l.StartsWith("Exception") || l.StartsWith("Error") || l.Contains("[Error")));
     }
+
+    /// <summary>The errors and exceptions logged while the plug-in and the world started.</summary>
+    public static readonly string StartErrors;
 
     public static void Ensure() { }
 

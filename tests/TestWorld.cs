@@ -1,0 +1,61 @@
+using UnityEngine;
+
+namespace MagicalMounts.Tests;
+
+/// <summary>
+/// Input the tests hand the host: the game's own prefabs that the plug-in looks up by name (items,
+/// tools, stations, creatures), built as the game would hold them. Created before the plug-in starts.
+/// </summary>
+public static partial class TestWorld
+{
+    public static void AddGamePrefabs()
+    {
+        Item("Wood");
+        Item("DeerMeat", ItemDrop.ItemData.ItemType.Consumable).m_food = 20f;
+        Item("Raspberry", ItemDrop.ItemData.ItemType.Consumable).m_food = 10f;
+        Item("Blueberries", ItemDrop.ItemData.ItemType.Consumable).m_food = 10f;
+        Item("Hammer", ItemDrop.ItemData.ItemType.Tool).m_buildPieces = ScriptableObject.CreateInstance<PieceTable>();
+        var bench = Host.NewPrefab("piece_workbench");
+        bench.AddComponent<CraftingStation>().m_name = "$piece_workbench";
+        Host.GamePrefabs.Add(bench);
+        foreach (var name in new[] { "Boar", "Hen", "Wolf", "Eikthyr" }) Host.GamePrefabs.Add(Host.MakeCreature(Host.NewPrefab(name)));
+        Host.GamePrefabs[^1].GetComponent<Character>().m_boss = true;
+        AddSettingsInput();
+        AddMountInput();
+        AddItemInput();
+        AddCreatureInput();
+        AddRidingInput();
+    }
+
+    // Each test file that needs more of the game's prefabs as input adds them in its own part.
+    static partial void AddSettingsInput();
+    static partial void AddMountInput();
+    static partial void AddItemInput();
+    static partial void AddCreatureInput();
+    static partial void AddRidingInput();
+
+    /// <summary>An item prefab with its shared data; stacks of 50.</summary>
+    public static ItemDrop.ItemData.SharedData Item(string name, ItemDrop.ItemData.ItemType type = ItemDrop.ItemData.ItemType.Material)
+    {
+        var prefab = Host.NewPrefab(name);
+        var shared = prefab.AddComponent<ItemDrop>().m_itemData.m_shared;
+        shared.m_name = name;
+        shared.m_itemType = type;
+        shared.m_maxStackSize = 50;
+        Host.GamePrefabs.Add(prefab);
+        return shared;
+    }
+
+    /// <summary>An instance of a prefab the scene holds, woken at the position.</summary>
+    public static GameObject Spawn(string prefab, Vector3 position) =>
+        Object.Instantiate(ZNetScene.instance.GetPrefab(prefab), position, Quaternion.identity);
+
+    /// <summary>Holds the key down for one frame, then lets it go.</summary>
+    public static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        EngineLoop.Step();
+        Input.Release(key);
+        EngineLoop.Step();
+    }
+}
