@@ -32,6 +32,24 @@ public class GameplayTests
     }
 
     [Fact]
+    public void CtrlF4HidesAndShowsTheHud()
+    {
+        var hud = Hud.instance;
+        var parts = new[] { hud.m_foodBarRoot.gameObject, hud.m_healthPanel.gameObject, hud.m_staminaBar2Root.gameObject,
+            hud.m_hoverName.gameObject, Minimap.instance.m_smallRoot };
+        TestWorld.Press(KeyCode.F4);
+        Assert.All(parts, p => Assert.True(p.activeSelf));
+
+        Input.Press(KeyCode.LeftControl);
+        TestWorld.Press(KeyCode.F4);
+        Assert.All(parts, p => Assert.False(p.activeSelf));
+        TestWorld.Press(KeyCode.F4);
+        Input.Release(KeyCode.LeftControl);
+        EngineLoop.Step();
+        Assert.All(parts, p => Assert.True(p.activeSelf));
+    }
+
+    [Fact]
     public void BackwardIsBlockedOnlyWhileTheMountFlies()
     {
         var creature = new GameObject("mm_raven_white_mount");
