@@ -17,11 +17,20 @@ public static class Host
     /// <summary>The game's own prefabs that ZNetScene (and ObjectDB, for items) hold; a test adds what it needs.</summary>
     public static readonly List<GameObject> GamePrefabs = new();
 
+    /// <summary>The plug-in's bundle as the plug-in gets it; BepInEx has loaded the assembly that holds it.</summary>
+    public static AssetBundle Bundle
+    {
+        get
+        {
+            _ = typeof(MagicalMountsPlugin).Assembly;
+            return ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
+        }
+    }
+
     public static void Start()
     {
         SupplyMountsWindow();
-        var bundle = ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
-        foreach (var name in MagicalMounts.Registration.Footstep.GetAllPrefabs()) MakeCreature(bundle.LoadAsset<GameObject>(name));
+        foreach (var name in MagicalMounts.Registration.Footstep.GetAllPrefabs()) MakeCreature(Bundle.LoadAsset<GameObject>(name));
         Chainloader.Start(typeof(MagicalMountsPlugin).Assembly);
         BootWorld();
     }
@@ -33,8 +42,7 @@ public static class Host
     /// </summary>
     private static void SupplyMountsWindow()
     {
-        var bundle = ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
-        var ui = bundle.LoadAsset<GameObject>("CookieMountsUI").transform;
+        var ui = Bundle.LoadAsset<GameObject>("CookieMountsUI").transform;
         Child(ui, "Canvas/MainTab/ItemList/ListPanel/Scroll View/Viewport/Content");
         Child(ui, "Canvas/MainTab/PieceInfo/InfoPanel/Description").gameObject.AddComponent<Text>();
         var categories = Child(ui, "Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content");
@@ -43,7 +51,7 @@ public static class Host
             Child(categories, name + "/CookieButton").gameObject.AddComponent<Button>();
             Child(categories, name + "/Subs/" + name).gameObject.AddComponent<Button>();
         }
-        var slot = bundle.LoadAsset<GameObject>("CookieMountElement").transform;
+        var slot = Bundle.LoadAsset<GameObject>("CookieMountElement").transform;
         slot.gameObject.AddComponent<UIInputHandler>();
         Child(slot, "icon").gameObject.AddComponent<Image>();
         Child(slot, "selection").gameObject.AddComponent<Image>();
@@ -51,10 +59,10 @@ public static class Host
 
     /// <summary>
     /// Gives a creature prefab the parts the game's creatures carry: network view, body, AI,
-    /// taming and a saddle child with its attach point. The bundle's creatures are missing art,
+    /// taming and, unless told otherwise, a saddle child with its attach point. The bundle's creatures are missing art,
     /// so the host supplies these as input.
     /// </summary>
-    public static GameObject MakeCreature(GameObject prefab)
+    public static GameObject MakeCreature(GameObject prefab, bool saddle = true)
     {
         prefab.AddComponent<ZNetView>();
         prefab.AddComponent<Rigidbody>();
@@ -62,6 +70,7 @@ public static class Host
         prefab.AddComponent<MonsterAI>();
         var tameable = prefab.AddComponent<Tameable>();
         Child(prefab.transform, "Visual").gameObject.AddComponent<Animator>();
+        if (!saddle) return prefab;
         tameable.m_saddle = Child(prefab.transform, "Saddle").gameObject.AddComponent<Sadle>();
         tameable.m_saddle.m_attachPoint = Child(tameable.m_saddle.transform, "AttachPoint");
         return prefab;
@@ -101,9 +110,15 @@ public static class Host
     private static void BootWorld()
     {
         var player = NewPrefab("Player");
+        var visual = Child(player.transform, "Visual").gameObject;
+        visual.AddComponent<Animator>();
+        visual.AddComponent<SkinnedMeshRenderer>();
         player.AddComponent<ZNetView>();
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<VisEquipment>();
         player.AddComponent<Player>();
         player.AddComponent<PlayerController>();
+        player.AddComponent<FootStep>().m_feet.Add(visual.transform);
 
         var main = new GameObject("_GameMain");
         main.SetActive(false);

@@ -18,7 +18,7 @@ public static partial class TestWorld
         var bench = Host.NewPrefab("piece_workbench");
         bench.AddComponent<CraftingStation>().m_name = "$piece_workbench";
         Host.GamePrefabs.Add(bench);
-        foreach (var name in new[] { "Boar", "Hen", "Wolf", "Eikthyr" }) Host.GamePrefabs.Add(Host.MakeCreature(Host.NewPrefab(name)));
+        foreach (var name in new[] { "Boar", "Hen", "Wolf", "Eikthyr" }) Host.GamePrefabs.Add(Host.MakeCreature(Host.NewPrefab(name), false));
         Host.GamePrefabs[^1].GetComponent<Character>().m_boss = true;
         AddSettingsInput();
         AddMountInput();

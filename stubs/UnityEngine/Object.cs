@@ -37,11 +37,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 
+        /// <summary>As in the engine, the object goes at the end of the frame (the next one when
+        /// called between frames), or t seconds later.</summary>
         public static void Destroy(Object obj, float t)
         {
-            if (!obj) return;
-            if (t > 0f || EngineLoop.InFrame) EngineLoop.ScheduleDestroy(obj, t);
-            else DestroyImmediate(obj);
+            if (obj) EngineLoop.ScheduleDestroy(obj, t);
         }
 
         public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);

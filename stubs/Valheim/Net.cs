@@ -66,17 +66,13 @@ public class ZNetScene : MonoBehaviour
         Object.Destroy(go);
     }
 
-    /// <summary>Removes the instances whose objects are gone, as the game does each frame.</summary>
-    public void CreateDestroyObjects()
-    {
-        var near = m_instances.Keys.ToList();
-        RemoveObjects(near, new List<ZDO>());
-    }
+    /// <summary>Each frame the game sorts the instances into near and distant ones.</summary>
+    public void CreateDestroyObjects() => RemoveObjects(m_instances.Keys.ToList(), new List<ZDO>());
 
+    /// <summary>Reads every listed object; those near the player stay.</summary>
     public void RemoveObjects(List<ZDO> currentNearObjects, List<ZDO> currentDistantObjects)
     {
-        foreach (var zdo in m_instances.Keys.ToList())
-            if (!m_instances[zdo]) m_instances.Remove(zdo);
+        foreach (var zdo in currentNearObjects.Concat(currentDistantObjects)) _ = zdo.m_uid;
     }
 }
 
