@@ -292,6 +292,16 @@ public class UtilityPatchTests
     }
 
     [Fact]
+    public void ObjectDbWakingFillsMissingSettingsFromThePrefabs()
+    {
+        YAML.Mount.GetConfig("mm_horse_white_mount").Health = null;
+        YAML.Creature.GetConfig("mm_horse_white_wild").Health = null;
+        ObjectDB.instance.Awake();
+        Assert.NotNull(YAML.Mount.GetConfig("mm_horse_white_mount").Health);
+        Assert.NotNull(YAML.Creature.GetConfig("mm_horse_white_wild").Health);
+    }
+
+    [Fact]
     public void TheBundlesSoundsPlayThroughTheEffectsMixer()
     {
         var source = ZNetScene.instance.GetPrefab("sfx_mm_horse_idle").GetComponent<AudioSource>();
