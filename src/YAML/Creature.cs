@@ -30,8 +30,8 @@ public static class Creature
 
     private static CustomSyncedValue<string>? _syncedYamlData;
     /// <summary>
-    /// While true, LoadConfig and SaveConfig never write into the synced value. ReloadAndApply and
-    /// OnYamlDataChanged hold it true for the whole load and listener call.
+    /// While true, LoadConfig and SaveConfig never write into the synced value. ReloadAndApply holds
+    /// it true for the listener call, OnYamlDataChanged for the whole load and listener call.
     /// </summary>
     private static bool _isUpdatingFromSync = false;
     private static ConfigSync? _configSync;
@@ -161,11 +161,11 @@ public static class Creature
         if (ZNet.instance != null && !ZNet.instance.IsServer())
             return;
 
-        // Because the flag is set, the push inside LoadConfig is skipped for this load.
-        _isUpdatingFromSync = true;
+        // On the server, LoadConfig pushes the reloaded file to the clients.
         LoadConfig();
 
-        // Listeners run while the flag is still set.
+        // Listeners run while the flag is set.
+        _isUpdatingFromSync = true;
         OnConfigReloaded?.Invoke();
 
         _isUpdatingFromSync = false;
@@ -411,7 +411,7 @@ public static class Creature
                 _creatureConfigs = configs;
 
                 // Pushes the raw file text, comments included, and does so only on the server,
-                // outside a sync or reload, and only when it differs, so an unchanged file raises
+                // outside a sync, and only when it differs, so an unchanged file raises
                 // no ValueChanged. SaveConfig pushes the plain serializer output instead, so the
                 // synced value may hold either form of the same data.
                 if (!_isUpdatingFromSync && _syncedYamlData != null && (ZNet.instance?.IsServer() ?? false) && _syncedYamlData.Value != content)
@@ -834,8 +834,9 @@ public static class Creature
     /// </summary>
     private static void OnYamlDataChanged()
     {
-        // A null or empty synced value is ignored, so the current configs stay in place.
-        if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value))
+        // A null or empty synced value is ignored, so the current configs stay in place. The
+        // server ignores the value it pushed itself.
+        if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value) || ZNet.instance?.IsServer() == true)
             return;
 
         try

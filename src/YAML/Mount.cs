@@ -179,10 +179,11 @@ namespace MagicalMounts.YAML
             if (ZNet.instance != null && !ZNet.instance.IsServer())
                 return;
                 
-            _isUpdatingFromSync = true;
             // Load comes before apply so the prefabs get the new file values. The event fires last
-            // so subscribers see prefabs already updated.
+            // so subscribers see prefabs already updated. On the server, LoadConfig pushes the
+            // reloaded file to the clients.
             LoadConfig();
+            _isUpdatingFromSync = true;
             ApplyMountSettings();
             MagicalMounts.Patches.MountController.Controls.Flight.UpdateAllFlightConfigs();
             OnConfigReloaded?.Invoke();
@@ -679,8 +680,8 @@ namespace MagicalMounts.YAML
         private static void OnYamlDataChanged()
         {
             // Ignores the empty initial value, so an empty shared string never wipes the local
-            // set.
-            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value)) return;
+            // set. The server ignores the value it pushed itself.
+            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value) || ZNet.instance?.IsServer() == true) return;
             
             try
             {

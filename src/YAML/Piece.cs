@@ -100,7 +100,9 @@ namespace MagicalMounts.YAML
                     catch (Exception ex)
                     {
                         MagicalMountsPlugin.MagicalMountsLogger.LogError($"Error loading piece config: {ex}");
-                        _pieceConfigs = new Dictionary<string, PieceConfig>();
+                        // The file is left as the user wrote it instead of being rewritten from
+                        // the defaults.
+                        return;
                     }
                 }
 
@@ -124,10 +126,11 @@ namespace MagicalMounts.YAML
             // OnYamlDataChanged. With no ZNet yet, the reload goes ahead.
             if (ZNet.instance != null && !ZNet.instance.IsServer()) return;
             
-            // While this flag is set, LoadConfig and SaveConfig leave the synced value alone. It
-            // is cleared at the end of this method, after OnConfigReloaded has run.
-            _isUpdatingFromSync = true;
+            // On the server, LoadConfig pushes the reloaded file to the clients. While this flag
+            // is set, SaveConfig leaves the synced value alone. It is cleared at the end of this
+            // method, after OnConfigReloaded has run.
             LoadConfig();
+            _isUpdatingFromSync = true;
             
             // Refresh categories before applying settings
             if (Hud.instance != null)
@@ -796,11 +799,11 @@ namespace MagicalMounts.YAML
 
         /// <summary>
         /// Fires on clients when the server's YAML arrives. The empty initial value from Initialize
-        /// is ignored, so it cannot wipe the loaded configs.
+        /// is ignored, so it cannot wipe the loaded configs, and so is the server's own push.
         /// </summary>
         private static void OnYamlDataChanged()
         {
-            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value)) return;
+            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value) || ZNet.instance?.IsServer() == true) return;
 
             try
             {

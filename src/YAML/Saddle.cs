@@ -94,8 +94,8 @@ namespace MagicalMounts.YAML
 
         private static CustomSyncedValue<string> _syncedYamlData;
         /// <summary>
-        /// While true, SaveConfig does not publish to clients, so applying a reload or an incoming
-        /// sync never sends it back out.
+        /// While true, LoadConfig and SaveConfig do not publish to clients, so applying a reload or
+        /// an incoming sync never sends it back out.
         /// </summary>
         private static bool _isUpdatingFromSync = false;
 
@@ -180,10 +180,10 @@ namespace MagicalMounts.YAML
             if (ZNet.instance != null && !ZNet.instance.IsServer())
                 return;
 
-            // The flag covers both LoadConfig, which may save a missing file, and the
-            // OnConfigReloaded handlers.
-            _isUpdatingFromSync = true;
+            // On the server, LoadConfig pushes the reloaded config to the clients. The flag covers
+            // the OnConfigReloaded handlers.
             LoadConfig();
+            _isUpdatingFromSync = true;
             OnConfigReloaded?.Invoke();
             _isUpdatingFromSync = false;
             if (Utils.Reload.PlayerHasSpawned && !Utils.Reload.IsInitialLoad)
@@ -255,6 +255,9 @@ namespace MagicalMounts.YAML
                 {
                     string yamlContent = File.ReadAllText(ConfigFilePath);
                     _saddleConfig = _deserializer.Deserialize<SaddleYamlConfig>(yamlContent) ?? new SaddleYamlConfig();
+                    // The server pushes what it loaded to the clients.
+                    if (!_isUpdatingFromSync && _syncedYamlData != null && ZNet.instance?.IsServer() == true)
+                        _syncedYamlData.Value = _serializer.Serialize(_saddleConfig);
                 }
                 else
                 {
@@ -620,8 +623,9 @@ namespace MagicalMounts.YAML
 
         private static void OnYamlDataChanged()
         {
-            // An empty value is skipped, so it never clears the loaded config.
-            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value))
+            // An empty value is skipped, so it never clears the loaded config, and so is the
+            // server's own push.
+            if (_syncedYamlData == null || string.IsNullOrEmpty(_syncedYamlData.Value) || ZNet.instance?.IsServer() == true)
                 return;
 
             try
