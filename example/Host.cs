@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BepInEx.Bootstrap;
 using UnityEngine;
@@ -11,8 +12,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class Host
 {
-    /// <summary>Prefabs held aside, out of the scene, as the game's assets are.</summary>
-    public static readonly GameObject Prefabs = NewPrefabRoot();
+    /// <summary>The game's own prefabs are assets of its own bundle: out of the scene, they neither wake nor update.</summary>
+    public static readonly GameObject Prefabs = AssetBundle.LoadFromStream(Stream.Null).LoadAsset<GameObject>("_Prefabs");
 
     /// <summary>The game's own prefabs that ZNetScene (and ObjectDB, for items) hold; a test adds what it needs.</summary>
     public static readonly List<GameObject> GamePrefabs = new();
@@ -92,14 +93,7 @@ public static class Host
         return root;
     }
 
-    private static GameObject NewPrefabRoot()
-    {
-        var root = new GameObject("_Prefabs");
-        root.SetActive(false);
-        return root;
-    }
-
-    /// <summary>A prefab held aside under the prefab root, so it neither wakes nor updates.</summary>
+    /// <summary>A prefab among the game's assets.</summary>
     public static GameObject NewPrefab(string name)
     {
         var prefab = new GameObject(name);

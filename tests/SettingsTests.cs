@@ -41,8 +41,8 @@ public class SettingsTests : IDisposable
     {
         new("Creatures.yml", () => typeof(YAML.Creature), "CreatureConfigYaml", "mm_horse_white_wild", "health", 777,
             () => [Prefab("mm_horse_white_wild").GetComponent<Humanoid>().m_health, Live("mm_horse_white_wild").GetComponent<Humanoid>().m_health]),
-        new("Mounts.yml", () => typeof(YAML.Mount), "MountConfigYaml", "mm_horse_white_mount", "run_speed", 12.5f,
-            () => [Prefab("mm_horse_white_mount").GetComponent<Character>().m_runSpeed]),
+        new("Mounts.yml", () => typeof(YAML.Mount), "MountConfigYaml", "mm_horse_white_mount", "stamina", 125f,
+            () => [Prefab("mm_horse_white_mount").GetComponentInChildren<Sadle>().m_maxStamina]),
         new("Pieces.yml", () => typeof(YAML.Piece), "PieceConfigYaml", "mm_horse_white_statue", "DeerMeat", 7,
             () => [Cost(Prefab("mm_horse_white_statue")), Cost(Live("mm_horse_white_statue"))]),
         new("Saddle.yml", () => typeof(YAML.Saddle), "SaddleConfigYaml", "horse", "offset_y", 0.5f,

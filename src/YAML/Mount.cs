@@ -218,7 +218,7 @@ namespace MagicalMounts.YAML
                 if (prefab == null) continue;
                 
                 Character character = prefab.GetComponent<Character>();
-                Sadle sadle = prefab.GetComponent<Sadle>();
+                Sadle sadle = prefab.GetComponentInChildren<Sadle>(true);
                 BaseAI baseAI = prefab.GetComponent<BaseAI>();
                 
                 // A null field means "not set" and leaves the prefab's current value untouched.

@@ -54,7 +54,7 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            if (isKinematic || !gameObject.activeInHierarchy) return;
+            if (isKinematic || !gameObject.Running) return;
             var v = linearVelocity;
             var p = transform.position;
             if (useGravity && p.y > Physics.GroundHeight) v.y += Physics.gravity.y * dt;

@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static void Unregister(GameObject go) => s_objects.Remove(go);
         internal static void Register(Behaviour b) { if (!s_behaviours.Contains(b)) s_behaviours.Add(b); }
         internal static void Unregister(Behaviour b) => s_behaviours.Remove(b);
-        internal static IEnumerable<GameObject> SceneObjects() => s_objects.Where(go => !go.m_destroyed && !go.m_isAsset).ToList();
+        internal static IEnumerable<GameObject> SceneObjects() => s_objects.Where(go => !go.m_destroyed && !go.transform.root.gameObject.m_isAsset).ToList();
         internal static void ScheduleDestroy(Object target, float delay) => s_destroyQueue.Add((target, Time.time + delay));
 
         /// <summary>Advances the given number of frames of Time.deltaTime each.</summary>

@@ -74,7 +74,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
             EngineLoop.SceneObjects().SelectMany(go => go.m_components).OfType<T>()
-                .Where(c => c is not Component comp || comp.gameObject.activeInHierarchy).ToArray();
+                .Where(c => c is not Component comp || comp.gameObject.Running).ToArray();
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 
@@ -134,25 +134,20 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => m_activeSelf;
 
-        public bool activeInHierarchy
-        {
-            get
-            {
-                if (m_destroyed || !m_activeSelf) return false;
-                var parent = m_transform.parent;
-                return parent == null ? !m_isAsset : parent.gameObject.activeInHierarchy;
-            }
-        }
+        public bool activeInHierarchy => !m_destroyed && m_activeSelf && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
+
+        /// <summary>Active and in the scene, not part of an asset: only such objects wake and update.</summary>
+        internal bool Running => activeInHierarchy && !m_transform.root.gameObject.m_isAsset;
 
         public bool CompareTag(string value) => tag == value;
 
         public void SetActive(bool value)
         {
             if (m_activeSelf == value) return;
-            var was = activeInHierarchy;
+            var was = Running;
             m_activeSelf = value;
-            if (!was && activeInHierarchy) Activate();
-            else if (was && !activeInHierarchy) Deactivate();
+            if (!was && Running) Activate();
+            else if (was && !Running) Deactivate();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -163,7 +158,7 @@ namespace UnityEngine
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.m_gameObject = this;
             m_components.Add(component);
-            if (component is Behaviour b && activeInHierarchy) b.Wake();
+            if (component is Behaviour b && Running) b.Wake();
             return component;
         }
 
@@ -187,7 +182,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (var t = m_transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy || m_isAsset)
+                if (includeInactive || t.gameObject.activeInHierarchy)
                 {
                     var found = t.gameObject.GetComponent<T>();
                     if (found != null) return found;
@@ -200,7 +195,7 @@ namespace UnityEngine
 
         private static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
         {
-            if (!includeInactive && !go.activeInHierarchy && !go.m_isAsset) return;
+            if (!includeInactive && !go.activeInHierarchy) return;
             result.AddRange(go.GetComponents<T>());
             foreach (var child in go.m_transform.m_children.ToList()) Collect(child.gameObject, includeInactive, result);
         }
@@ -224,7 +219,7 @@ namespace UnityEngine
         internal void RemoveComponent(Component c)
         {
             if (c.m_destroyed) return;
-            if (c is Behaviour b) b.Teardown(activeInHierarchy);
+            if (c is Behaviour b) b.Teardown(Running);
             c.m_destroyed = true;
             m_components.Remove(c);
         }
@@ -233,7 +228,7 @@ namespace UnityEngine
         {
             if (m_destroyed) return;
             foreach (var child in m_transform.m_children.ToList()) child.gameObject.DestroyTree();
-            var active = activeInHierarchy;
+            var active = Running;
             foreach (var c in m_components.ToList())
             {
                 if (c is Behaviour b) b.Teardown(active);
@@ -247,7 +242,7 @@ namespace UnityEngine
         /// <summary>Runs Awake and OnEnable on every behaviour that has just become active.</summary>
         internal void Activate()
         {
-            if (!activeInHierarchy) return;
+            if (!Running) return;
             foreach (var c in m_components.ToList())
                 if (c is Behaviour b && !c.m_destroyed) b.Wake();
             foreach (var child in m_transform.m_children.ToList())
@@ -329,12 +324,12 @@ namespace UnityEngine
             {
                 if (m_enabled == value) return;
                 m_enabled = value;
-                if (!m_awoken || m_gameObject == null || !m_gameObject.activeInHierarchy) return;
+                if (!m_awoken || m_gameObject == null || !m_gameObject.Running) return;
                 if (value) EnableNow(); else DisableNow();
             }
         }
 
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.Running;
 
         internal void Wake()
         {
@@ -344,7 +339,7 @@ namespace UnityEngine
                 EngineLoop.Register(this);
                 EngineLoop.Call(this, "Awake");
             }
-            if (m_enabled && !m_destroyed && m_gameObject.activeInHierarchy) EnableNow();
+            if (m_enabled && !m_destroyed && m_gameObject.Running) EnableNow();
         }
 
         internal void Sleep() { if (m_awoken && m_enabled) DisableNow(); }
@@ -468,7 +463,7 @@ namespace UnityEngine
             if (p == m_parent) return;
             var pos = position;
             var rot = rotation;
-            var wasActive = gameObject != null && gameObject.activeInHierarchy;
+            var wasActive = gameObject != null && gameObject.Running;
             m_parent?.m_children.Remove(this);
             m_parent = p;
             p?.m_children.Add(this);
@@ -478,8 +473,8 @@ namespace UnityEngine
                 rotation = rot;
             }
             if (gameObject == null) return;
-            if (!wasActive && gameObject.activeInHierarchy) gameObject.Activate();
-            else if (wasActive && !gameObject.activeInHierarchy) gameObject.Deactivate();
+            if (!wasActive && gameObject.Running) gameObject.Activate();
+            else if (wasActive && !gameObject.Running) gameObject.Deactivate();
         }
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r)
