@@ -528,6 +528,9 @@ namespace MagicalMounts.Registration
       UnicornRainbowSledgeIronHitSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_unicorn_rainbow_sledge_iron_hit", "assets");
       UnicornRainbowMetalBlockedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_unicorn_rainbow_metal_blocked", "assets");
       PlayerWhistleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_player_whistle", "assets");
+      // The shouts Follow plays by name when a creature is told to follow.
+      foreach (var kind in new[] { "horse", "deer", "wolf", "raven" })
+        ItemManager.PrefabManager.RegisterPrefab(bundleName, $"sfx_mm_{kind}_shout", "assets");
       // The transform sound is registered here under the "vanilla_summon" name, and its visual is
       // registered a few lines below.
       TransformVanillaSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_vanilla_summon", "assets");

@@ -67,6 +67,8 @@ public class Character : MonoBehaviour, Hoverable
     public float m_slippage;
     public float m_speedModifier;
     public float m_lastGroundTouch;
+    /// <summary>Seconds since the character was last damaged.</summary>
+    public float m_timeSinceHurt = 99999f;
     public bool m_groundContact = true;
     public Action<float, Character> m_onDamaged;
     public Action m_onDeath;
@@ -156,6 +158,7 @@ public class Character : MonoBehaviour, Hoverable
     {
         if (IsDead()) return;
         var damage = hit.GetTotalDamage();
+        m_timeSinceHurt = 0f;
         SetHealth(GetHealth() - damage);
         m_onDamaged?.Invoke(damage, hit.GetAttacker());
         if (m_baseAI) m_baseAI.OnDamaged(damage, hit.GetAttacker());
@@ -174,6 +177,7 @@ public class Character : MonoBehaviour, Hoverable
     public virtual void CustomFixedUpdate(float fixedDeltaTime)
     {
         if (!m_nview || !m_nview.IsValid()) return;
+        m_timeSinceHurt += fixedDeltaTime;
         UpdateGroundContact(fixedDeltaTime);
         if (!m_body) return;
         var speed = m_flying ? (m_run ? m_flyFastSpeed : m_flySlowSpeed) : m_run ? m_runSpeed : m_walk ? m_walkSpeed : m_speed;

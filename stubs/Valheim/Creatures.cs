@@ -1,5 +1,5 @@
-// Stand-in for the game's creature parts: the AI (BaseAI, MonsterAI) that follows, flees and
-// picks targets in the plainest way, taming (Tameable), the saddle (Sadle) that a player rides,
+// Stand-in for the game's creature parts: the AI (BaseAI, MonsterAI) that follows, flees, eats
+// and picks targets in the plainest way, taming (Tameable), the saddle (Sadle) that a player rides,
 // and CharacterDrop that drops items on death.
 using System;
 using System.Collections.Generic;
@@ -148,6 +148,7 @@ public class MonsterAI : BaseAI
     public GameObject m_follow;
     public Humanoid m_humanoid;
     public Action<ItemDrop> m_onConsumedItem;
+    public ItemDrop m_consumeTarget;
 
     public override void Awake()
     {
@@ -173,6 +174,7 @@ public class MonsterAI : BaseAI
             else DoAttack(m_targetCreature, false);
             return true;
         }
+        if (UpdateConsumeItem(m_humanoid, dt)) return true;
         if (m_follow) Follow(m_follow, dt);
         else StopMoving();
         return true;
@@ -189,6 +191,31 @@ public class MonsterAI : BaseAI
     public bool DoAttack(Character target, bool isFriend) => m_humanoid && m_humanoid.StartAttack(target, false);
 
     public void OnConsumedItem(ItemDrop item) => m_onConsumedItem?.Invoke(item);
+
+    /// <summary>While its Tameable is hungry, walks to the nearest item it eats and eats it there.</summary>
+    public bool UpdateConsumeItem(Humanoid humanoid, float dt)
+    {
+        if (m_consumeItems.Count == 0) return false;
+        if (!m_consumeTarget)
+        {
+            var tameable = GetComponent<Tameable>();
+            if (tameable && !tameable.IsHungry()) return false;
+            m_consumeTarget = FindClosestConsumableItem(m_consumeSearchRange);
+            if (!m_consumeTarget) return false;
+        }
+        if (!MoveTo(dt, m_consumeTarget.transform.position, m_consumeRange, false)) return true;
+        OnConsumedItem(m_consumeTarget);
+        if (humanoid) humanoid.m_consumeItemEffects.Create(transform.position, Quaternion.identity);
+        if (m_character.m_animator) m_character.m_animator.SetTrigger("consume");
+        ZNetScene.instance.Destroy(m_consumeTarget.gameObject);
+        m_consumeTarget = null;
+        return true;
+    }
+
+    public ItemDrop FindClosestConsumableItem(float maxRange) => FindObjectsByType<ItemDrop>(FindObjectsSortMode.None)
+        .Where(i => m_consumeItems.Any(c => c && c.name == Utils.GetPrefabName(i.gameObject)))
+        .Where(i => Vector3.Distance(i.transform.position, transform.position) < maxRange)
+        .OrderBy(i => Vector3.Distance(i.transform.position, transform.position)).FirstOrDefault();
 }
 
 public class StaticTarget : MonoBehaviour { }
@@ -266,11 +293,9 @@ public class Tameable : MonoBehaviour, Interactable, Hoverable
 
     public bool Interact(Humanoid user, bool hold, bool alt)
     {
-        if (!m_nview.IsValid() || hold || !m_character.IsTamed()) return false;
-        if (alt && HaveSaddle()) return false;
-        if (HaveSaddle() && !alt) return m_saddle.Interact(user, hold, alt);
+        if (!m_nview.IsValid() || hold || alt || !m_character.IsTamed()) return false;
+        m_petEffect.Create(transform.position, transform.rotation);
         if (m_commandable) Command(user);
-        else m_petEffect.Create(transform.position, transform.rotation);
         return true;
     }
 
@@ -357,7 +382,12 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     public void FixedUpdate()
     {
         if (!m_nview || !m_nview.IsValid()) return;
-        if (!HaveValidUser()) m_speed = Speed.Stop;
+        // Without a rider the creature's own AI moves it.
+        if (!HaveValidUser())
+        {
+            m_speed = Speed.Stop;
+            return;
+        }
         UpdateDrive(Time.fixedDeltaTime);
     }
 

@@ -245,11 +245,55 @@ public class Container : MonoBehaviour, Interactable, Hoverable
     public ZNetView m_rootObjectOverride;
     public ZNetView m_nview;
     private Inventory m_inventory;
+    private string m_loaded = "";
 
     private void Awake()
     {
         m_nview = m_rootObjectOverride ? m_rootObjectOverride : GetComponent<ZNetView>();
         m_inventory = new Inventory(m_name, m_width, m_height);
+        m_inventory.m_onChanged += Save;
+        Load();
+    }
+
+    /// <summary>Items written to the ZDO by others are loaded, as the game does when its data changes.</summary>
+    private void Update()
+    {
+        if (m_nview && m_nview.IsValid() && m_nview.GetZDO().GetString(ZDOVars.s_items) != m_loaded) Load();
+    }
+
+    /// <summary>The items are kept in the ZDO: prefab name, stack and slot of each.</summary>
+    private void Save()
+    {
+        if (!m_nview || !m_nview.IsValid()) return;
+        var pkg = new ZPackage();
+        pkg.Write(m_inventory.m_inventory.Count);
+        foreach (var item in m_inventory.m_inventory)
+        {
+            pkg.Write(item.m_dropPrefab ? item.m_dropPrefab.name : "");
+            pkg.Write(item.m_stack);
+            pkg.Write(item.m_gridPos.x);
+            pkg.Write(item.m_gridPos.y);
+        }
+        m_loaded = pkg.GetBase64();
+        m_nview.GetZDO().Set(ZDOVars.s_items, m_loaded);
+    }
+
+    private void Load()
+    {
+        if (!m_nview || !m_nview.IsValid()) return;
+        m_loaded = m_nview.GetZDO().GetString(ZDOVars.s_items);
+        m_inventory.m_inventory.Clear();
+        if (m_loaded == "") return;
+        var pkg = new ZPackage(m_loaded);
+        for (var count = pkg.ReadInt(); count > 0; count--)
+        {
+            var prefab = ObjectDB.instance.GetItemPrefab(pkg.ReadString());
+            var (stack, x, y) = (pkg.ReadInt(), pkg.ReadInt(), pkg.ReadInt());
+            if (!prefab) continue;
+            var item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
+            (item.m_dropPrefab, item.m_stack, item.m_gridPos) = (prefab, stack, new Vector2i(x, y));
+            m_inventory.m_inventory.Add(item);
+        }
     }
 
     public Inventory GetInventory() => m_inventory ??= new Inventory(m_name, m_width, m_height);

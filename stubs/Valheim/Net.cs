@@ -236,11 +236,12 @@ public class ZPackage
     public void Write(int v) => m_values.Add(v.ToString(System.Globalization.CultureInfo.InvariantCulture));
     public void Write(float v) => m_values.Add(v.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
     public void Write(bool v) => m_values.Add(v ? "1" : "0");
-    public void Write(string v) => m_values.Add(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v ?? "")));
+    /// <summary>Marked, so an empty text is still a value when the package is read back.</summary>
+    public void Write(string v) => m_values.Add("s" + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v ?? "")));
     public int ReadInt() => int.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
     public float ReadSingle() => float.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
     public bool ReadBool() => (string)m_values[m_read++] == "1";
-    public string ReadString() => System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String((string)m_values[m_read++]));
+    public string ReadString() => System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(((string)m_values[m_read++]).Substring(1)));
     public string GetBase64() => string.Join("|", m_values);
 }
 

@@ -467,6 +467,10 @@ namespace MagicalMounts.Patches.Creature.AI
                 if (character != null && character.GetHealth() < character.GetMaxHealth())
                     character.Heal(healthRegen * Time.deltaTime, false);
 
+                // Stamina is kept in the creature's ZDO, as the saddle's Stamina writes it.
+                if (tameable != null && tameable.m_saddle != null)
+                    nview.GetZDO().Set(ZDOVars.s_stamina, Mathf.Min(tameable.m_saddle.GetStamina() + staminaRegen * Time.deltaTime, tameable.m_saddle.m_maxStamina));
+
                 if (armorBuffer != null)
                     armorBuffer.RestoreArmor(armorRegen * Time.deltaTime);
             }

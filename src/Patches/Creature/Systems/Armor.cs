@@ -73,9 +73,9 @@ public class Armor : MonoBehaviour
 
     /// <summary>
     /// Creatures whose settings give them a buffer get the component when they wake, as
-    /// ComponentInit adds Rest.
+    /// ComponentInit adds Rest; first, as Rest takes the buffer when it is added.
     /// </summary>
-    [HarmonyPatch(typeof(Tameable), "Awake")]
+    [HarmonyPatch(typeof(Tameable), "Awake"), HarmonyPriority(Priority.First)]
     private static class Tameable_Awake_Patch
     {
         private static void Postfix(Tameable __instance)
