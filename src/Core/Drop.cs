@@ -163,7 +163,7 @@ public static class Drop
     /// <param name="rewardColor">Badge background color (hex, e.g., "#FFFF00")</param>
     /// <param name="itemColor">Item name text color (hex, e.g., "#00FF88")</param>
     /// <param name="bossName">Boss prefab name for icon lookup</param>
-    /// <returns>Display name of the added item if added to inventory, null otherwise</returns>
+    /// <returns>Display name of the item handed out or dropped, null when its prefab is missing</returns>
     private static string SpawnItem(string prefabName, Vector3 position, bool addToInventory, string rewardMessage = "", string rewardColor = "", string itemColor = "", string bossName = "")
     {
         GameObject prefab = ZNetScene.instance?.GetPrefab(prefabName);
@@ -189,11 +189,9 @@ public static class Drop
                 // Check if this is the local player
                 if (player == Player.m_localPlayer)
                 {
-                    // Local player: give directly
-                    if (TryAddItemLocally(player, prefab, prefabName))
-                    {
-                        ShowRewardMessage(rewardMessage, rewardColor, itemName, itemColor, bossName);
-                    }
+                    // Local player: give directly; a full inventory drops it and says so, as the RPC path does
+                    bool added = TryAddItemLocally(player, prefab, prefabName);
+                    ShowRewardMessage(rewardMessage, rewardColor, added ? itemName : itemName + " (dropped)", itemColor, bossName);
                 }
                 else
                 {
@@ -210,9 +208,9 @@ public static class Drop
         }
         else
         {
-            // Drop in the world - no RPC needed, creates ZNetView
+            // Drop in the world - no RPC needed, creates ZNetView; the caller announces it
             Object.Instantiate(prefab, position + Vector3.up * 0.5f, Quaternion.identity);
-            return null;
+            return itemName;
         }
     }
     
