@@ -59,7 +59,7 @@ public static class Host
     }
 
     /// <summary>
-    /// Gives a creature prefab the parts the game's creatures carry: network view, body, AI,
+    /// Gives a creature prefab the parts the game's creatures carry: network view, body, animation, AI,
     /// taming and, unless told otherwise, a saddle child with its attach point. The bundle's creatures are missing art,
     /// so the host supplies these as input.
     /// </summary>
@@ -67,6 +67,7 @@ public static class Host
     {
         prefab.AddComponent<ZNetView>();
         prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<ZSyncAnimation>();
         prefab.AddComponent<Humanoid>().m_name = prefab.name;
         prefab.AddComponent<MonsterAI>();
         var tameable = prefab.AddComponent<Tameable>();
@@ -109,6 +110,8 @@ public static class Host
         visual.AddComponent<SkinnedMeshRenderer>();
         player.AddComponent<ZNetView>();
         player.AddComponent<Rigidbody>();
+        player.AddComponent<CapsuleCollider>();
+        player.AddComponent<ZSyncAnimation>();
         player.AddComponent<VisEquipment>();
         player.AddComponent<Player>();
         player.AddComponent<PlayerController>();

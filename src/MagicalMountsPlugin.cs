@@ -47,6 +47,9 @@ public class MagicalMountsPlugin : BaseUnityPlugin
         foreach (var key in new[] { MagicalMounts.Registration.Config.AutoRunKey, MagicalMounts.Registration.Config.AscendKey,
                      MagicalMounts.Registration.Config.DescendKey, MagicalMounts.Registration.Config.TakeoffKey, MagicalMounts.Registration.Config.LandKey })
             key.SettingChanged += (_, _) => MagicalMounts.Core.MountController.Input.RefreshConfigKeys();
+        foreach (var layout in new[] { MagicalMounts.Registration.Config.MessageScale, MagicalMounts.Registration.Config.MessagePositionX,
+                     MagicalMounts.Registration.Config.MessagePositionY })
+            layout.SettingChanged += (_, _) => MagicalMounts.Core.Message.RefreshUILayout();
 
         // Every YAML handler loads its file before any registration (YAML/Creature.cs:57-61).
         DropsYaml = new Drops();

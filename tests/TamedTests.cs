@@ -18,8 +18,6 @@ public static partial class TestWorld
     /// </summary>
     static partial void AddCreatureInput()
     {
-        var bundle = ItemManager.PrefabManager.RegisterAssetBundle("mm_bundle", "assets");
-        foreach (var name in Registration.Footstep.GetAllPrefabs()) bundle.LoadAsset<GameObject>(name).AddComponent<ZSyncAnimation>();
         Localization.instance.AddWord("hud_tame", "Tame");
         foreach (var name in new[] { "bed", "guard_stone" })
         {
@@ -45,9 +43,6 @@ public class TamedTests : IDisposable
     public TamedTests()
     {
         TestHost.Ensure();
-        // Input: the game's player carries its body's capsule and its animation sync; the host's lacks them.
-        if (!Player.m_collider) Player.m_collider = Player.gameObject.AddComponent<CapsuleCollider>();
-        if (!Player.m_zanim) Player.m_zanim = Player.gameObject.AddComponent<ZSyncAnimation>();
     }
 
     public void Dispose()

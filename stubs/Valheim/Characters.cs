@@ -347,6 +347,7 @@ public class Player : Humanoid
         base.Awake();
         s_players.Add(this);
         m_visual ??= transform.Find("Visual")?.gameObject;
+        m_collider = GetComponent<Collider>();
         if (m_nview && m_nview.IsValid()) m_nview.GetZDO().Set("playerName", "Player");
     }
 

@@ -20,11 +20,12 @@ public static class Ownership
     public static string GetPlayerSteamId(Player player) => player ? player.GetPlayerID().ToString() : "";
 
     /// <summary>
-    /// The game has no notion of who tamed a creature, so the nearest player counts as the tamer.
-    /// An owner already recorded is kept.
+    /// The game has no notion of who tamed a creature, so the nearest player counts as the tamer,
+    /// however it became tamed (fed, summoned, released from a cell). An owner already recorded is
+    /// kept.
     /// </summary>
-    [HarmonyPatch(typeof(Tameable), nameof(Tameable.Tame)), HarmonyPostfix]
-    private static void Tameable_Tame(Tameable __instance)
+    [HarmonyPatch(typeof(Character), nameof(Character.SetTamed)), HarmonyPostfix]
+    private static void Character_SetTamed(Character __instance)
     {
         if (!__instance.IsTamed() || __instance.m_nview.GetZDO().GetString(OwnerKey) != "") return;
         var tamer = Player.GetAllPlayers()
