@@ -93,8 +93,8 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_undead_rotten_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_undead_cosmic_wild", "mm_riding");
 
-        // Undead steeds have no combat pair of their own. They reuse the horse pair "Horse" /
-        // "Horse_Combat", so a change to that pair reaches both horses and undead steeds.
+        // Undead steeds have no combat controller of their own. They reuse "Horse_Combat" under
+        // their own kind "Undead", Saddle.yml's undead group.
         Combat.RegisterCustomCombatAnimation("mm_undead_fire_wild", "Undead", "Horse_Combat");
         Combat.RegisterCustomCombatAnimation("mm_undead_ice_wild", "Undead", "Horse_Combat");
         Combat.RegisterCustomCombatAnimation("mm_undead_toxic_wild", "Undead", "Horse_Combat");
@@ -211,8 +211,8 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_undead_rotten_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_undead_cosmic_mount", "mm_riding");
         
-        // As in the wild pass, mounted undead steeds register with the horse combat pair, not an
-        // undead-specific one.
+        // As in the wild pass, mounted undead steeds register with the horse combat controller,
+        // not an undead-specific one.
         Combat.RegisterCustomCombatAnimation("mm_undead_fire_mount", "Undead", "Horse_Combat");
         Combat.RegisterCustomCombatAnimation("mm_undead_ice_mount", "Undead", "Horse_Combat");
         Combat.RegisterCustomCombatAnimation("mm_undead_toxic_mount", "Undead", "Horse_Combat");

@@ -167,9 +167,13 @@ namespace UnityEngine
             if (dir.y >= -1e-6f || origin.y < GroundHeight) return false;
             var distance = (origin.y - GroundHeight) / -dir.y;
             if (distance > maxDistance) return false;
-            hitInfo = new RaycastHit { point = origin + dir * distance, normal = Vector3.up, distance = distance };
+            hitInfo = new RaycastHit { point = origin + dir * distance, normal = Vector3.up, distance = distance, collider = Ground };
             return true;
         }
+
+        /// <summary>The ground plane's collider, on an object of its own.</summary>
+        private static Collider Ground => s_ground ??= new GameObject("Ground").AddComponent<Collider>();
+        private static Collider s_ground;
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
             Raycast(origin - Vector3.up * radius, direction, out hitInfo, maxDistance, layerMask);

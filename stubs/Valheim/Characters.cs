@@ -176,6 +176,7 @@ public class Character : MonoBehaviour, Hoverable
         if (!m_nview || !m_nview.IsValid()) return;
         UpdateGroundContact(fixedDeltaTime);
         if (!m_body) return;
+        m_body.useGravity = !m_flying;
         var speed = m_flying ? (m_run ? m_flyFastSpeed : m_flySlowSpeed) : m_run ? m_runSpeed : m_walk ? m_walkSpeed : m_speed;
         var target = m_moveDir * speed;
         var velocity = m_body.linearVelocity;

@@ -1,4 +1,4 @@
-// Stand-in for the game's world services: localization (text is kept as it is), biomes, the
+// Stand-in for the game's world services: localization (words added to its table), biomes, the
 // ground (flat at height 0), time of day, sound, footsteps and equipment visuals.
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,8 +8,14 @@ public class Localization
 {
     public static readonly Localization instance = new();
 
-    /// <summary>The stand-in has no translations: tokens stay as they are.</summary>
-    public string Localize(string text) => text;
+    private readonly Dictionary<string, string> m_translations = new();
+
+    /// <summary>Each $token with a word in the table becomes that word; the others stay as they are.</summary>
+    public string Localize(string text) =>
+        System.Text.RegularExpressions.Regex.Replace(text, @"\$(\w+)", m => m_translations.TryGetValue(m.Groups[1].Value, out var word) ? word : m.Value);
+
+    /// <summary>Adds a word to the table, as the game's language files do.</summary>
+    public void AddWord(string key, string value) => m_translations[key] = value;
 }
 
 public class Heightmap : MonoBehaviour

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MagicalMounts.Patches.Creature.Animation;
+using MountManager = MagicalMounts.Core.MountManager;
 
 namespace MagicalMounts.Registration.Mapping;
 
@@ -17,25 +18,17 @@ public static class Creature
     /// </summary>
     public static ICollection<string> ManagedCreatures => Riding.Animations.Keys;
 
-    private static HashSet<string> s_flying = new();
-    private static int s_flyingFrom;
-
     /// <summary>
-    /// The managed prefabs that have an entry in the flight table (Registration.Flight): the
-    /// pegasus, wild and mount, and the raven and dragon mounts. The flight table is filled before
-    /// the saddles register. The set is rebuilt whenever the riding registry has grown since the
-    /// last read, so a read made before Saddle.RegisterAll has finished never keeps a partial set.
+    /// The managed prefabs that fly: those with an entry in the flight table (Registration.Flight),
+    /// the pegasus, wild and mount, and the raven and dragon mounts, and the mounts whose MountType
+    /// is Flying, which Mounts.yml may change. Built on each read, so an edited type counts at once.
     /// </summary>
     public static HashSet<string> FlyingCreatures
     {
         get
         {
-            if (s_flyingFrom != Riding.Animations.Count)
-            {
-                s_flying = ManagedCreatures.Where(Flight.HasConfig).ToHashSet();
-                s_flyingFrom = Riding.Animations.Count;
-            }
-            return s_flying;
+            var mounts = MountManager.Mount.RegisteredMounts.Where(m => m.Prefab && m.Type == MountManager.MountType.Flying).Select(m => m.Prefab.name).ToHashSet();
+            return ManagedCreatures.Where(p => Flight.HasConfig(p) || mounts.Contains(p)).ToHashSet();
         }
     }
 }
