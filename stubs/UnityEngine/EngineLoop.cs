@@ -33,12 +33,8 @@ namespace UnityEngine
             for (var i = 0; i < frames; i++) StepOnce();
         }
 
-        /// <summary>Advances frames until the given number of seconds has passed.</summary>
-        public static void RunFor(float seconds)
-        {
-            var end = Time.time + seconds;
-            while (Time.time < end - 1e-5f) StepOnce();
-        }
+        /// <summary>Advances as many frames as the given number of seconds holds.</summary>
+        public static void RunFor(float seconds) => Step(Mathf.RoundToInt(seconds / Time.deltaTime));
 
         private static void StepOnce()
         {
@@ -212,7 +208,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; private set; }
+        private static double s_time;
+        public static float time => (float)s_time;
         public static float deltaTime { get; set; } = 0.02f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
@@ -221,12 +218,12 @@ namespace UnityEngine
         public static float unscaledTime => time;
         public static float fixedTime => time;
         public static float realtimeSinceStartup => time;
-        public static double timeAsDouble => time;
+        public static double timeAsDouble => s_time;
 
         internal static void Advance()
         {
             frameCount++;
-            time += deltaTime;
+            s_time += deltaTime;
         }
     }
 }

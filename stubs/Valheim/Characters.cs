@@ -180,6 +180,7 @@ public class Character : MonoBehaviour, Hoverable
         m_timeSinceHurt += fixedDeltaTime;
         UpdateGroundContact(fixedDeltaTime);
         if (!m_body) return;
+        m_body.useGravity = !m_flying;
         var speed = m_flying ? (m_run ? m_flyFastSpeed : m_flySlowSpeed) : m_run ? m_runSpeed : m_walk ? m_walkSpeed : m_speed;
         var target = m_moveDir * speed;
         var velocity = m_body.linearVelocity;
@@ -387,6 +388,15 @@ public class Player : Humanoid
     {
         var item = m_inventory.GetItemAt(index - 1, 0);
         if (item != null) UseItem(null, item, false);
+    }
+
+    /// <summary>An attached player does not move on its own: its body rests at the attach point.</summary>
+    public override void CustomFixedUpdate(float fixedDeltaTime)
+    {
+        base.CustomFixedUpdate(fixedDeltaTime);
+        if (!m_attached || !m_attachPoint) return;
+        if (m_body) m_body.linearVelocity = Vector3.zero;
+        LateUpdate();
     }
 
     /// <summary>While attached, the player sits at the attach point.</summary>

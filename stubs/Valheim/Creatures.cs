@@ -394,9 +394,9 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     /// <summary>Steers the creature by the last controls received.</summary>
     private void UpdateDrive(float dt)
     {
-        if (m_speed == Speed.Stop || m_speed == Speed.NoChange)
+        if (m_speed == Speed.Stop)
         {
-            if (m_speed == Speed.Stop) m_character.SetMoveDir(Vector3.zero);
+            m_character.SetMoveDir(Vector3.zero);
             return;
         }
         m_character.SetMoveDir(m_speed == Speed.Turn ? Vector3.zero : m_controlDir);
@@ -407,17 +407,19 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     public void ApplyControlls(Vector3 moveDir, Vector3 lookDir, bool run, bool autoRun, bool block)
     {
         if (Player.m_localPlayer == null) return;
-        var speed = moveDir.magnitude > 0.1f ? run ? Speed.Run : Speed.Walk : block ? Speed.Stop : Speed.NoChange;
+        // Forward rides, backward stops, sideways turns; no input keeps the speed.
+        var speed = moveDir.z > 0.5f ? run ? Speed.Run : Speed.Walk : moveDir.z < -0.5f || block ? Speed.Stop :
+            Mathf.Abs(moveDir.x) > 0.5f ? Speed.Turn : Speed.NoChange;
         var look = lookDir;
         look.y = 0f;
-        m_nview.InvokeRPC("Controls", moveDir.magnitude > 0.1f ? Quaternion.LookRotation(look) * moveDir : look.normalized, (int)speed,
+        m_nview.InvokeRPC("Controls", Mathf.Abs(moveDir.x) > 0.5f ? Quaternion.LookRotation(look) * new Vector3(moveDir.x, 0f, 0f) : look.normalized, (int)speed,
             Player.m_localPlayer.GetSkills().GetSkillFactor(Skills.SkillType.Ride));
     }
 
     public void RPC_Controls(long sender, Vector3 rideDir, int rideSpeed, float skill)
     {
         m_controlDir = rideDir;
-        m_speed = (Speed)rideSpeed;
+        if ((Speed)rideSpeed != Speed.NoChange) m_speed = (Speed)rideSpeed;
     }
 
     public bool Interact(Humanoid character, bool repeat, bool alt)

@@ -1,4 +1,4 @@
-// Stand-in for the game's world services: localization (the words a language file gave; other text is
+// Stand-in for the game's world services: localization (words added to its table; other text is
 // kept as it is), biomes, the ground (flat at height 0), time of day, sound, footsteps and equipment visuals.
 using System.Collections.Generic;
 using UnityEngine;
