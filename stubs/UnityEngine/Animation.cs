@@ -20,7 +20,6 @@ namespace UnityEngine
         public AnimatorControllerParameter[] parameters =>
             m_names.Select(n => new AnimatorControllerParameter { name = n }).ToArray();
         private readonly HashSet<string> m_names = new();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -100,11 +99,9 @@ namespace UnityEngine
         }
 
         public float normalizedTime { get; }
-        public int shortNameHash => Animator.StringToHash(m_name ?? "");
         public bool IsName(string name) => m_name == name;
     }
 
-    public class RuntimeAnimatorController : Object { }
 
     public class ScriptableObject : Object
     {
@@ -115,6 +112,5 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

@@ -32,6 +32,5 @@ namespace UnityEngine
         /// <summary>The placeholders handed out so far.</summary>
         public T[] LoadAllAssets<T>() where T : Object => m_assets.Values.OfType<T>().ToArray();
 
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 }

@@ -49,9 +49,6 @@ namespace UnityEngine
                 _ => force * Time.fixedDeltaTime / mass
             };
 
-        public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion r) => rotation = r;
-
         internal void Step(float dt)
         {
             if (isKinematic || !gameObject.Running) return;

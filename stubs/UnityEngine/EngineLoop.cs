@@ -212,13 +212,7 @@ namespace UnityEngine
         public static float time => (float)s_time;
         public static float deltaTime { get; set; } = 0.02f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
-        public static float fixedTime => time;
-        public static float realtimeSinceStartup => time;
-        public static double timeAsDouble => s_time;
 
         internal static void Advance()
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
         private string m_objectName = "";
 
         public virtual string name { get => m_objectName; set => m_objectName = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => m_instanceId;
         public override string ToString() => name;
@@ -105,7 +104,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
     public enum FindObjectsSortMode { None, InstanceID }
 
     public sealed class GameObject : Object
@@ -372,8 +370,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> m_coroutines = new();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var co = new Coroutine(this, routine);
@@ -399,8 +395,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) =>
             StartCoroutine(InvokeLater(methodName, time));
-
-        public void CancelInvoke() => StopAllCoroutines();
 
         private IEnumerator InvokeLater(string methodName, float time)
         {
@@ -454,8 +448,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
 
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
         public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -477,12 +469,6 @@ namespace UnityEngine
             else if (wasActive && !gameObject.Running) gameObject.Deactivate();
         }
 
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
         public void LookAt(Transform target) => LookAt(target.position);
@@ -499,21 +485,6 @@ namespace UnityEngine
             return current;
         }
 
-        public void SetAsLastSibling()
-        {
-            if (m_parent == null) return;
-            m_parent.m_children.Remove(this);
-            m_parent.m_children.Add(this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (m_parent == null) return;
-            m_parent.m_children.Remove(this);
-            m_parent.m_children.Insert(0, this);
-        }
-
-        public int GetSiblingIndex() => m_parent?.m_children.IndexOf(this) ?? 0;
         public bool IsChildOf(Transform p) => this == p || (m_parent != null && m_parent.IsChildOf(p));
     }
 

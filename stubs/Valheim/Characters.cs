@@ -49,7 +49,6 @@ public class Character : MonoBehaviour, Hoverable
     public bool m_tolerateWater = true, m_tolerateFire, m_tolerateSmoke = true, m_tolerateTar;
     public float m_staggerMultiplier = 1f;
     public HitData.DamageModifiers m_damageModifiers;
-    public Transform m_head;
     public EffectList m_deathEffects = new();
 
     public ZNetView m_nview;
@@ -65,7 +64,6 @@ public class Character : MonoBehaviour, Hoverable
     public bool m_sliding;
     public bool m_wallRunning;
     public float m_slippage;
-    public float m_speedModifier;
     public float m_lastGroundTouch;
     /// <summary>Seconds since the character was last damaged.</summary>
     public float m_timeSinceHurt = 99999f;
@@ -112,13 +110,11 @@ public class Character : MonoBehaviour, Hoverable
     }
 
     public bool IsFlying() => m_flying;
-    public bool IsSwimming() => false;
     public bool InWater() => false;
     public BaseAI GetBaseAI() => m_baseAI;
     public Vector3 GetCenterPoint() => transform.position + Vector3.up;
     public bool IsOnGround() => m_groundContact && !m_flying;
     public bool InAttack() => false;
-    public bool IsStaggering() => false;
     public bool IsRiding() => false;
 
     public float GetHealth() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetFloat("health", GetMaxHealth()) : m_health;
@@ -143,8 +139,6 @@ public class Character : MonoBehaviour, Hoverable
     public void SetMoveDir(Vector3 dir) => m_moveDir = dir;
     public void SetRun(bool run) => m_run = run;
     public void SetLookDir(Vector3 dir, float transitionTime = 0f) => m_lookDir = dir;
-    public Vector3 GetLookDir() => m_lookDir;
-    public Vector3 GetMoveDir() => m_moveDir;
     public Vector3 GetVelocity() => m_body ? m_body.linearVelocity : Vector3.zero;
 
     /// <summary>Damage arrives as an RPC on the owner, as in the game.</summary>
@@ -218,15 +212,12 @@ public class Character : MonoBehaviour, Hoverable
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null) { }
 
     public void Land() => m_flying = false;
-    public void TakeOff() => m_flying = true;
-    public void Stagger(Vector3 forceDirection) { }
     public void UseStamina(float stamina) { }
 }
 
 public class Humanoid : Character
 {
     public Attack m_currentAttack;
-    public GameObject[] m_defaultItems = Array.Empty<GameObject>();
     public Inventory m_inventory = new("Inventory", 8, 4);
     public ItemDrop.ItemData m_rightItem;
     public ItemDrop.ItemData m_leftItem;
@@ -331,7 +322,6 @@ public class Player : Humanoid
     public Collider m_collider;
     public PieceTable m_buildPieces;
     public Skills m_skills;
-    public readonly List<Player.Food> m_foods = new();
     public long m_playerID = 1L;
     /// <summary>Values other code keeps on the player; saved with the character.</summary>
     public Dictionary<string, string> m_customData = new();
@@ -382,7 +372,6 @@ public class Player : Humanoid
     public ZDOID GetZDOID() => m_nview.GetZDO().m_uid;
     public Skills GetSkills() => m_skills ??= GetComponent<Skills>() ?? gameObject.AddComponent<Skills>();
     public void SetPlaceMode(PieceTable buildPieces) => m_buildPieces = buildPieces;
-    public Character GetHoverCreature() => m_hoveringCreature;
 
     public void UseHotbarItem(int index)
     {
@@ -473,7 +462,6 @@ public class Player : Humanoid
 
     public float GetStamina() => m_maxStamina;
     public float GetMaxStamina() => m_maxStamina;
-    public void RaiseSkill(Skills.SkillType skill, float value = 1f) { }
     public float GetSkillFactor(Skills.SkillType skill) => 0f;
 }
 

@@ -63,12 +63,6 @@ public class BaseAI : MonoBehaviour
 
     public void ResetPatrolPoint() => m_patrol = false;
 
-    public bool GetPatrolPoint(out Vector3 point)
-    {
-        point = m_patrolPoint;
-        return m_patrol;
-    }
-
     /// <summary>Walks toward the object, running when it is far.</summary>
     public void Follow(GameObject go, float dt)
     {
@@ -227,7 +221,6 @@ public class Tameable : MonoBehaviour, Interactable, Hoverable
     public bool m_startsTamed;
     public bool m_commandable;
     public Sadle m_saddle;
-    public ItemDrop m_saddleItem;
     public EffectList m_tamedEffect = new();
     public EffectList m_sootheEffect = new();
     public EffectList m_petEffect = new();
@@ -348,7 +341,6 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     public Vector3 m_detachOffset = new(0f, 0.5f, 0f);
     public string m_attachAnimation = "attach_chair";
     public float m_maxStamina = 100f, m_runStaminaDrain = 10f, m_swimStaminaDrain = 10f, m_staminaRegen = 10f, m_staminaRegenHungry = 10f;
-    public Sprite m_mountIcon;
 
     public Character m_character;
     public ZNetView m_nview;
@@ -376,7 +368,6 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
         m_controlDir = Vector3.zero;
         m_speed = Speed.Stop;
     }
-    public Vector3 GetPosition() => transform.position;
     public bool IsValid() => this;
 
     public void FixedUpdate()
@@ -478,7 +469,6 @@ public class CharacterDrop : MonoBehaviour
         public float m_chance = 1f;
         public bool m_onePerPlayer;
         public bool m_levelMultiplier = true;
-        public bool m_dontScale;
     }
 
     public List<Drop> m_drops = new();

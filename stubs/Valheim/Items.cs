@@ -16,7 +16,6 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
         public enum ItemType { None, Material, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Ammo, Customization, Legs, Hands, Trophy, TwoHandedWeapon, Torch, Misc, Shoulder, Utility, Tool, AttachAtgeir, Fish, TwoHandedWeaponLeft, AmmoNonEquipable }
 
         public int m_stack = 1;
-        public float m_durability = 100f;
         public int m_quality = 1;
         public int m_variant;
         public bool m_equipped;
@@ -34,9 +33,8 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
             public Sprite[] m_icons = Array.Empty<Sprite>();
             public int m_maxStackSize = 1;
             public float m_weight = 1f;
-            public int m_maxQuality = 1;
             public bool m_teleportable = true;
-            public float m_food, m_foodStamina, m_foodRegen;
+            public float m_food;
             public HitData.DamageTypes m_damages;
             public HitData.DamageModifiers m_damageModifiers;
             public Attack m_attack = new();
@@ -322,7 +320,6 @@ public class ObjectDB : MonoBehaviour
 {
     public static ObjectDB instance;
     public List<GameObject> m_items = new();
-    public List<Recipe> m_recipes = new();
     public List<StatusEffect> m_StatusEffects = new();
 
     public void Awake() => instance = this;
@@ -330,11 +327,6 @@ public class ObjectDB : MonoBehaviour
     public GameObject GetItemPrefab(string name) => m_items.Find(i => i && i.name == name);
     public GameObject GetItemPrefab(int hash) => m_items.Find(i => i && i.name.GetStableHashCode() == hash);
     public StatusEffect GetStatusEffect(int nameHash) => m_StatusEffects.Find(s => s && s.name.GetStableHashCode() == nameHash);
-}
-
-public class Recipe : ScriptableObject
-{
-    public ItemDrop m_item;
 }
 
 public class StatusEffect : ScriptableObject
@@ -353,11 +345,6 @@ public class HitData
 
         public float GetTotalDamage() => m_damage + m_blunt + m_slash + m_pierce + m_chop + m_pickaxe + m_fire + m_frost + m_lightning + m_poison + m_spirit;
 
-        public void Modify(float multiplier)
-        {
-            m_damage *= multiplier; m_blunt *= multiplier; m_slash *= multiplier; m_pierce *= multiplier; m_chop *= multiplier;
-            m_pickaxe *= multiplier; m_fire *= multiplier; m_frost *= multiplier; m_lightning *= multiplier; m_poison *= multiplier; m_spirit *= multiplier;
-        }
     }
 
     [Serializable]
@@ -367,9 +354,6 @@ public class HitData
     }
 
     public DamageTypes m_damage;
-    public Vector3 m_point;
-    public Vector3 m_dir;
-    public float m_pushForce;
     public ZDOID m_attacker;
 
     public float GetTotalDamage() => m_damage.GetTotalDamage();

@@ -138,7 +138,6 @@ public struct ZDOID : System.IEquatable<ZDOID>
 
     public long UserID { get; }
     public uint ID { get; }
-    public bool IsNone() => UserID == 0L && ID == 0U;
     public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
     public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
     public override int GetHashCode() => System.HashCode.Combine(UserID, ID);
@@ -235,7 +234,6 @@ public class ZPackage
     /// <summary>Marked, so an empty text is still a value when the package is read back.</summary>
     public void Write(string v) => m_values.Add("s" + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v ?? "")));
     public int ReadInt() => int.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
-    public float ReadSingle() => float.Parse((string)m_values[m_read++], System.Globalization.CultureInfo.InvariantCulture);
     public bool ReadBool() => (string)m_values[m_read++] == "1";
     public string ReadString() => System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(((string)m_values[m_read++]).Substring(1)));
     public string GetBase64() => string.Join("|", m_values);

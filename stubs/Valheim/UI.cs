@@ -64,13 +64,11 @@ public class Hud : MonoBehaviour
 
 public class GuiBar : MonoBehaviour
 {
-    public RectTransform m_bar;
     public float m_value = 1f;
     public float m_maxValue = 1f;
     public Color m_color = Color.white;
 
     public void SetValue(float value) => m_value = Mathf.Clamp(value, 0f, m_maxValue);
-    public void SetMaxValue(float value) => m_maxValue = value;
     public void SetColor(Color color) => m_color = color;
     public float GetValue() => m_value;
 }

@@ -35,7 +35,6 @@ public class ZoneSystem : MonoBehaviour
     public static ZoneSystem instance;
     /// <summary>The biome the whole stand-in world lies in.</summary>
     public Heightmap.Biome m_biome = Heightmap.Biome.Meadows;
-    public readonly HashSet<string> m_globalKeys = new();
 
     private void Awake() => instance = this;
 
@@ -50,7 +49,6 @@ public class ZoneSystem : MonoBehaviour
     }
 
     public Heightmap.Biome GetBiome(Vector3 point) => m_biome;
-    public bool GetGlobalKey(string name) => m_globalKeys.Contains(name);
 }
 
 public class EnvMan : MonoBehaviour
@@ -58,11 +56,9 @@ public class EnvMan : MonoBehaviour
     public static EnvMan instance;
     /// <summary>The time of day as a fraction, 0.5 at noon; it stays as set.</summary>
     public float m_dayFraction = 0.5f;
-    public string m_currentEnv = "Clear";
 
     private void Awake() => instance = this;
     public float GetDayFraction() => m_dayFraction;
-    public bool IsDay() => m_dayFraction > 0.25f && m_dayFraction < 0.75f;
 }
 
 public class Skills : MonoBehaviour
