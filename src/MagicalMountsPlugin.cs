@@ -36,6 +36,7 @@ public class MagicalMountsPlugin : BaseUnityPlugin
     /// <summary>Settings files changed on disk, handed from the watcher's thread to Update.</summary>
     private static readonly ConcurrentQueue<string> ChangedFiles = new();
     private static readonly Dictionary<string, string> LastRead = new();
+    private static string SettingsFolder => Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
     private FileSystemWatcher? _watcher;
 
     private void Awake()
@@ -120,10 +121,9 @@ public class MagicalMountsPlugin : BaseUnityPlugin
 
     private void WatchSettings()
     {
-        var folder = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
-        Directory.CreateDirectory(folder);
-        foreach (var name in Reloads.Keys) LastRead[name] = ReadOrEmpty(Path.Combine(folder, name));
-        _watcher = new FileSystemWatcher(folder, "*.yml") { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName | NotifyFilters.Size };
+        Directory.CreateDirectory(SettingsFolder);
+        foreach (var name in Reloads.Keys) LastRead[name] = ReadOrEmpty(Path.Combine(SettingsFolder, name));
+        _watcher = new FileSystemWatcher(SettingsFolder, "*.yml") { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName | NotifyFilters.Size };
         _watcher.Changed += (_, e) => ChangedFiles.Enqueue(e.Name!);
         _watcher.Created += (_, e) => ChangedFiles.Enqueue(e.Name!);
         _watcher.Renamed += (_, e) => ChangedFiles.Enqueue(e.Name!);
@@ -133,11 +133,10 @@ public class MagicalMountsPlugin : BaseUnityPlugin
     /// <summary>On the game's main thread: reloads each changed file whose text differs from what was last read.</summary>
     private void Update()
     {
-        var folder = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
         while (ChangedFiles.TryDequeue(out var name))
         {
             if (!Reloads.TryGetValue(name, out var reload)) continue;
-            var path = Path.Combine(folder, name);
+            var path = Path.Combine(SettingsFolder, name);
             var text = ReadOrEmpty(path);
             if (text == LastRead[name]) continue;
             reload();
