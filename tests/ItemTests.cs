@@ -19,25 +19,9 @@ public static partial class TestWorld
         "wolf_white wolf_black wolf_gray wolf_timber wolf_star wolf_cosmic raven_white raven_black raven_gray raven_blackwhite " +
         "raven_blackyellow raven_cosmic dragon_red dragon_black dragon_green dragon_brown dragon_cosmic").Split(' ');
 
-    /// <summary>
-    /// What the missing art would hold: each statue is a build piece with structural health, each
-    /// summon has its item name, the message panel holds its text. The bosses drop through the
-    /// game's CharacterDrop, and the reward effect is the game's own.
-    /// </summary>
+    /// <summary>The bosses drop through the game's CharacterDrop, and the reward effect is the game's own.</summary>
     static partial void AddItemInput()
     {
-        // The bundle the plug-in gets (it ships inside the plug-in's assembly).
-        var bundle = MagicalMountsPlugin.GetAssetBundle("mm_bundle");
-        foreach (var stem in MountStems)
-        {
-            var statue = bundle.LoadAsset<GameObject>($"mm_{stem}_statue");
-            statue.AddComponent<Piece>();
-            statue.AddComponent<WearNTear>();
-            bundle.LoadAsset<GameObject>($"mm_{stem}_summon").AddComponent<ItemDrop>().m_itemData.m_shared.m_name = $"$mm_{stem}_summon";
-        }
-        var panel = Host.Child(bundle.LoadAsset<GameObject>("mm_message").transform, "Canvas/Panel").gameObject.AddComponent<RectTransform>();
-        panel.localScale = new Vector3(0.5f, 0.5f, 1f);
-        Host.Child(panel, "Text").gameObject.AddComponent<TextMeshProUGUI>();
         foreach (var boss in Host.GamePrefabs.Where(p => p.name is "Eikthyr" or "Boar" && !p.GetComponent<CharacterDrop>()).ToList())
             boss.AddComponent<CharacterDrop>();
         Host.GamePrefabs.Add(Host.NewPrefab("vfx_MeadTamer"));

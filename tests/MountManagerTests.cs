@@ -78,8 +78,6 @@ public class MountManagerTests
     {
         MountsUI.Player_AddCollection("mm_horse_white_mount");
         MountsUI.Player_AddCollection("mm_wolf_white_mount");
-        var book = ObjectDB.instance.GetItemPrefab(Mount.MountItems["mm_horse_white_mount"]);
-        book.GetComponent<ItemDrop>().m_itemData.m_shared.m_icons = new[] { new Sprite() };
 
         TestWorld.Press(KeyCode.F9);
         Assert.True(MountsUI.IsVisible);
@@ -88,7 +86,7 @@ public class MountManagerTests
 
         var ui = GameObject.Find("CookieMountsUI(Clone)").transform;
         var content = ui.Find("Canvas/MainTab/ItemList/ListPanel/Scroll View/Viewport/Content");
-        ui.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content/Horses/Subs/Horses").GetComponent<Button>().onClick.Invoke();
+        ui.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content/MagicalMounts/Subs/Horses").GetComponent<Button>().onClick.Invoke();
         Assert.Equal(1, content.childCount);
         content.GetChild(0).GetComponent<UIInputHandler>().m_onLeftClick(null);
         Assert.Equal("mm_horse_white_mount", MountsUI.GetCurrentMount());
@@ -211,7 +209,7 @@ public class UtilityPatchTests
     public void FootstepsOfTheModsCreaturesAreMutedWhileTheSettingIsOff()
     {
         var horse = TestWorld.Spawn("mm_horse_white_wild", new Vector3(50f, 0f, 0f));
-        var feet = horse.AddComponent<FootStep>();
+        var feet = horse.GetComponent<FootStep>();
         Registration.Config.Footstep.Value = false;
         feet.OnFoot(horse.transform);
         Registration.Config.Footstep.Value = true;
@@ -313,10 +311,6 @@ public static partial class TestWorld
 {
     static partial void AddMountInput()
     {
-        Host.Bundle.LoadAsset<GameObject>("sfx_mm_horse_idle").AddComponent<AudioSource>();
-        var berry = Host.Bundle.LoadAsset<GameObject>("mm_cosmic_berry").AddComponent<ItemDrop>().m_itemData.m_shared;
-        berry.m_name = "$item_mm_cosmic_berry";
-        berry.m_maxStackSize = 20;
         Host.GamePrefabs.Add(Host.NewPrefab("fx_GP_Activation"));
     }
 }

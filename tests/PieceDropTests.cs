@@ -62,13 +62,16 @@ public class PieceDropTests
         }
         finally
         {
+            // Settings left out of the file keep the piece's values, so these are put back through it first.
+            File.WriteAllText(ItemTests.SettingsPath("Pieces.yml"), text.Replace("\nmm_horse_white_statue:\n",
+                "\nmm_horse_white_statue:\n  comfort: 0\n  damage_modifiers:\n    Fire: Normal\n"));
+            YAML.Piece.ReloadAndApply();
             File.WriteAllText(ItemTests.SettingsPath("Pieces.yml"), text);
             YAML.Piece.ReloadAndApply();
             player.m_buildPieces = held;
-            // Settings left out of the file keep the piece's values, so these are put back by hand.
-            prefab.GetComponent<Piece>().m_comfort = 0;
-            prefab.GetComponent<WearNTear>().m_damages.m_fire = HitData.DamageModifier.Normal;
         }
+        Assert.Equal(0, prefab.GetComponent<Piece>().m_comfort);
+        Assert.Equal(HitData.DamageModifier.Normal, prefab.GetComponent<WearNTear>().m_damages.m_fire);
         Assert.Equal(category, prefab.GetComponent<Piece>().m_category);
         Assert.Equal("DeerMeat", prefab.GetComponent<Piece>().m_resources[0].m_resItem.name);
         Assert.False(horse.SpecialProperties.AdminOnly);

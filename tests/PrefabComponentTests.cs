@@ -3,33 +3,27 @@ using Xunit;
 
 namespace MagicalMounts.Tests;
 
+/// <summary>The plug-in's own components where its bundle puts them.</summary>
 public class PrefabComponentTests
 {
     public PrefabComponentTests() => TestHost.Ensure();
 
     [Fact]
-    public void MagicLightFadeDimsTheLightAndDestroysItsObject()
+    public void TheSummonFlashsLightDimsAndItsObjectGoes()
     {
-        var go = new GameObject("fx_light");
-        var light = go.AddComponent<Light>();
-        light.intensity = 2f;
-        var fade = go.AddComponent<MagicArsenal.MagicLightFade>();
-        fade.life = 0.2f;
+        var flash = Object.Instantiate(ZNetScene.instance.GetPrefab("fx_mm_horse_summon"));
+        var light = flash.GetComponent<Light>();
         EngineLoop.Step(5);
-        Assert.InRange(light.intensity, 0.9f, 1.3f);
+        Assert.InRange(light.intensity, 0.4f, 0.65f);
         EngineLoop.Step(10);
-        Assert.False(go);
+        Assert.False(flash);
     }
 
     [Fact]
-    public void RandomIdleExtendedPicksASpecialIdleAtALoopBoundary()
+    public void ACreaturesIdlePicksASpecialIdleAtALoopBoundary()
     {
-        var go = new GameObject("mm_horse_idle");
-        var animator = go.AddComponent<Animator>();
-        var idle = ScriptableObject.CreateInstance<RandomIdleExtended.RandomIdleExtended>();
-        idle.m_attackCooldown = 0f;
-        idle.m_movementCooldown = 0f;
-        animator.AddStateBehaviour("idle", idle);
+        var horse = TestWorld.Spawn("mm_horse_white_wild", new Vector3(90f, 0f, 0f));
+        var animator = horse.GetComponent<Character>().m_animator;
         animator.Play("idle");
         animator.SetFloat("idle", 5f);
         EngineLoop.Step();
@@ -40,16 +34,15 @@ public class PrefabComponentTests
         animator.SetBool("moving", true);
         EngineLoop.Step();
         Assert.Equal(0f, animator.GetFloat("idle"));
-        Object.Destroy(go);
+        ZNetScene.instance.Destroy(horse);
     }
 
     [Fact]
-    public void AnimationControllerSyncCopiesToTheWings()
+    public void APegasusWingsFollowItsBody()
     {
-        var go = new GameObject("mm_pegasus_white_mount");
-        var sync = go.AddComponent<AnimationControllerSync.AnimationControllerSync>();
-        sync.HorseAnimator = go.AddComponent<Animator>();
-        sync.WingAnimator = new GameObject("wings").AddComponent<Animator>();
+        var pegasus = TestWorld.Spawn("mm_pegasus_white_mount", new Vector3(90f, 0f, 10f));
+        var sync = pegasus.GetComponent<AnimationControllerSync.AnimationControllerSync>();
+        Assert.Same(pegasus.GetComponent<Character>().m_animator, sync.HorseAnimator);
         sync.HorseAnimator.SetFloat("forward_speed", 3f);
         sync.HorseAnimator.SetFloat("turn_speed", -1f);
         sync.HorseAnimator.SetBool("flying", true);
@@ -60,30 +53,24 @@ public class PrefabComponentTests
         Assert.True(sync.WingAnimator.GetBool("flying"));
         Assert.True(sync.WingAnimator.GetBool("fly_takeoff"));
         Assert.False(sync.WingAnimator.GetBool("jump"));
-        Object.Destroy(go);
+        ZNetScene.instance.Destroy(pegasus);
     }
 
     [Fact]
-    public void CreatureIconKeepsAPinWhilePinsAreOn()
+    public void ATamedCreatureKeepsAPinWhilePinsAreOn()
     {
         Registration.Config.Pins.Value = true;
-        var go = new GameObject("mm_wolf_white_mount");
-        go.SetActive(false);
-        go.AddComponent<ZNetView>();
-        var character = go.AddComponent<Character>();
-        go.AddComponent<Tameable>();
-        go.AddComponent<CreatureIcon.CreatureIcon>();
-        go.SetActive(true);
-        character.SetTamed(true);
+        var wolf = TestWorld.Spawn("mm_wolf_white_mount", new Vector3(10f, 0f, 5f));
+        EngineLoop.Step();
         var before = Minimap.instance.m_pins.Count;
-        go.transform.position = new Vector3(10f, 0f, 5f);
+        wolf.GetComponent<Character>().SetTamed(true);
         EngineLoop.Step();
         Assert.Equal(before + 1, Minimap.instance.m_pins.Count);
-        Assert.Equal(go.transform.position, Minimap.instance.m_pins[^1].m_pos);
+        Assert.Equal(wolf.transform.position, Minimap.instance.m_pins[^1].m_pos);
 
         Registration.Config.Pins.Value = false;
         EngineLoop.Step();
         Assert.Equal(before, Minimap.instance.m_pins.Count);
-        Object.Destroy(go);
+        ZNetScene.instance.Destroy(wolf);
     }
 }

@@ -51,16 +51,6 @@ internal static class Rider
         foreach (var key in keys) Input.Release(key);
     }
 
-    /// <summary>The creature's attack items, made weapons as their prefabs are, in its inventory.</summary>
-    public static void GiveAttacks(Humanoid creature, params string[] attacks)
-    {
-        foreach (var attack in attacks)
-        {
-            ObjectDB.instance.GetItemPrefab(attack).GetComponent<ItemDrop>().m_itemData.m_shared.m_itemType = ItemDrop.ItemData.ItemType.OneHandedWeapon;
-            creature.GetInventory().AddItem(attack, 1, 1, 0, 0L, "");
-        }
-    }
-
     /// <summary>Saves the edited settings file and runs frames until the plug-in has reloaded it;
     /// returns the text it had.</summary>
     public static string Edit(string file, Func<string, string> edit)
@@ -98,7 +88,9 @@ public class RidingTests
     public void ManagedSaddleGetsTheModsControlsAndStamina()
     {
         var horse = TestWorld.Spawn("mm_horse_white_mount", new Vector3(20f, 0f, 0f)).GetComponentInChildren<Sadle>();
-        var boar = Host.Child(TestWorld.Spawn("Boar", new Vector3(-20f, 0f, 0f)).transform, "Saddle").gameObject.AddComponent<Sadle>();
+        var boarSaddle = new GameObject("Saddle");
+        boarSaddle.transform.SetParent(TestWorld.Spawn("Boar", new Vector3(-20f, 0f, 0f)).transform, false);
+        var boar = boarSaddle.AddComponent<Sadle>();
         var rpc = "MagicalMounts_Controls".GetStableHashCode();
         Assert.True(horse.m_nview.m_functions.ContainsKey(rpc));
         Assert.NotNull(horse.GetComponent<Stamina>());
@@ -251,32 +243,32 @@ public class RidingTests
     {
         Config.JumpStaminaDrain.Value = true;
         Config.AttackStaminaDrain.Value = true;
-        var saddle = Rider.Mount("mm_horse_white_mount");
-        var horse = (Humanoid)saddle.m_character;
-        Rider.GiveAttacks(horse, "mm_horse_white_mount_kick");
+        var saddle = Rider.Mount("mm_pegasus_white_mount");
+        var pegasus = (Humanoid)saddle.m_character;
         string? attacks = null;
         try
         {
             TestWorld.Press(KeyCode.Space);
             Assert.Equal(100f - Config.JumpStaminaCost.Value, saddle.GetStamina());
-            Assert.True(horse.transform.position.y > 0f);
+            Assert.True(pegasus.transform.position.y > 0f);
             EngineLoop.RunFor(3f);
             saddle.SetStamina(Config.JumpStaminaCost.Value - 1f);
             TestWorld.Press(KeyCode.Space);
-            Assert.Equal(0f, horse.transform.position.y);
+            Assert.Equal(0f, pegasus.transform.position.y);
             Assert.Equal(Config.JumpStaminaCost.Value - 1f, saddle.GetStamina());
 
             saddle.SetStamina(100f);
             EngineLoop.RunFor(Config.AttackCooldown.Value);
             TestWorld.Press(KeyCode.Mouse0);
+            Assert.Equal("mm_pegasus_white_mount_kick", pegasus.m_currentAttack.m_weapon.m_dropPrefab.name);
             Assert.Equal(100f - Config.AttackStaminaCost.Value, saddle.GetStamina());
-            horse.m_currentAttack = null;
+            pegasus.m_currentAttack = null;
             TestWorld.Press(KeyCode.Mouse0);
-            Assert.Null(horse.m_currentAttack);
+            Assert.Null(pegasus.m_currentAttack);
             Assert.Equal(100f - Config.AttackStaminaCost.Value, saddle.GetStamina());
 
             Config.UsePerAttackValues.Value = true;
-            attacks = Rider.Edit("Attacks.yml", t => Rider.Set(t, "mm_horse_white_mount_kick", "stamina", "35"));
+            attacks = Rider.Edit("Attacks.yml", t => Rider.Set(t, "mm_pegasus_white_mount_kick", "stamina", "35"));
             EngineLoop.RunFor(Config.AttackCooldown.Value);
             TestWorld.Press(KeyCode.Mouse0);
             Assert.Equal(100f - Config.AttackStaminaCost.Value - 35f, saddle.GetStamina());
@@ -297,7 +289,6 @@ public class RidingTests
         var saddle = Rider.Mount("mm_raven_gray_mount");
         var raven = (Humanoid)saddle.m_character;
         var player = Player.m_localPlayer;
-        Rider.GiveAttacks(raven, "mm_raven_gray_mount_bite", "mm_raven_gray_mount_claw");
         var hammer = player.GetInventory().AddItem("Hammer", 1, 1, 0, 0L, "");
         try
         {

@@ -275,10 +275,3 @@ public class SettingsTests : IDisposable
         }
     }
 }
-
-public static partial class TestWorld
-{
-    // The bundle's statues are blank; one gets the Piece the game's build pieces carry.
-    static partial void AddSettingsInput() =>
-        MagicalMountsPlugin.GetAssetBundle("mm_bundle").LoadAsset<GameObject>("mm_horse_white_statue").AddComponent<global::Piece>();
-}

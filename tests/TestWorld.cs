@@ -18,9 +18,8 @@ public static partial class TestWorld
         var bench = Host.NewPrefab("piece_workbench");
         bench.AddComponent<CraftingStation>().m_name = "$piece_workbench";
         Host.GamePrefabs.Add(bench);
-        foreach (var name in new[] { "Boar", "Hen", "Wolf", "Eikthyr" }) Host.GamePrefabs.Add(Host.MakeCreature(Host.NewPrefab(name), false));
+        foreach (var name in new[] { "Boar", "Hen", "Wolf", "Eikthyr" }) Host.GamePrefabs.Add(Creature(name));
         Host.GamePrefabs[^1].GetComponent<Character>().m_boss = true;
-        AddSettingsInput();
         AddMountInput();
         AddItemInput();
         AddCreatureInput();
@@ -28,7 +27,6 @@ public static partial class TestWorld
     }
 
     // Each test file that needs more of the game's prefabs as input adds them in its own part.
-    static partial void AddSettingsInput();
     static partial void AddMountInput();
     static partial void AddItemInput();
     static partial void AddCreatureInput();
@@ -44,6 +42,22 @@ public static partial class TestWorld
         shared.m_maxStackSize = 50;
         Host.GamePrefabs.Add(prefab);
         return shared;
+    }
+
+    /// <summary>One of the game's creatures: network view, body, animation, AI and taming.</summary>
+    public static GameObject Creature(string name)
+    {
+        var prefab = Host.NewPrefab(name);
+        prefab.AddComponent<ZNetView>();
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<ZSyncAnimation>();
+        prefab.AddComponent<Humanoid>().m_name = name;
+        prefab.AddComponent<MonsterAI>();
+        prefab.AddComponent<Tameable>();
+        var visual = new GameObject("Visual");
+        visual.transform.SetParent(prefab.transform, false);
+        visual.AddComponent<Animator>();
+        return prefab;
     }
 
     /// <summary>An instance of a prefab the scene holds, woken at the position.</summary>

@@ -16,9 +16,6 @@ namespace ItemManager
         public Item(string assetBundleFileName, string prefabName, string folderName = "assets")
             : this(PrefabManager.RegisterPrefab(assetBundleFileName, prefabName, folderName), false)
         {
-            // The bundle's art is missing: a blank placeholder gets a blank ItemDrop, so that it is
-            // an item like the prefab it stands for.
-            if (!Prefab.GetComponent<ItemDrop>()) Prefab.AddComponent<ItemDrop>();
         }
 
         /// <summary>Wraps a loaded prefab; skipRegistering leaves ZNetScene and ObjectDB as they are.</summary>

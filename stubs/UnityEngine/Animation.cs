@@ -10,7 +10,8 @@ namespace UnityEngine
         private readonly Dictionary<int, float> m_floats = new();
         private readonly Dictionary<int, bool> m_bools = new();
         private readonly Dictionary<int, int> m_ints = new();
-        private readonly Dictionary<string, List<StateMachineBehaviour>> m_stateBehaviours = new();
+        /// <summary>The controller's state behaviours; an animator in the scene plays its own copies of them.</summary>
+        private Dictionary<string, List<StateMachineBehaviour>> m_stateBehaviours = new();
         private readonly Dictionary<int, (string name, float time)> m_layers = new();
         private readonly HashSet<string> m_enteredStates = new();
 
@@ -69,6 +70,8 @@ namespace UnityEngine
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour => m_stateBehaviours.Values.SelectMany(l => l).OfType<T>().FirstOrDefault();
+
+        private void Awake() => m_stateBehaviours = m_stateBehaviours.ToDictionary(p => p.Key, p => p.Value.Select(b => Instantiate(b)).ToList());
 
         private void Update()
         {

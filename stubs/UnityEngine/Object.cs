@@ -86,7 +86,12 @@ namespace UnityEngine
                 Component c => c.gameObject,
                 _ => null
             };
-            if (sourceGo == null) return (Object)Serializer.Copy(original, new Dictionary<object, object>());
+            if (sourceGo == null)
+            {
+                var asset = (Object)Activator.CreateInstance(original.GetType(), true);
+                Serializer.CopyFields(original, asset, new Dictionary<object, object>());
+                return asset;
+            }
 
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = sourceGo.CloneTree(map);
@@ -493,7 +498,7 @@ namespace UnityEngine
     {
         public static void CopyFields(object source, object target, Dictionary<object, object> map)
         {
-            for (var type = source.GetType(); type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
+            for (var type = source.GetType(); type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type != typeof(ScriptableObject); type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (IsSerialized(f) || (type.Assembly == typeof(Object).Assembly && !f.IsInitOnly))
                         f.SetValue(target, Copy(f.GetValue(source), map));

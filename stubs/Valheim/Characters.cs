@@ -223,6 +223,8 @@ public class Humanoid : Character
     public ItemDrop.ItemData m_leftItem;
     public VisEquipment m_visEquipment;
     public EffectList m_consumeItemEffects = new();
+    /// <summary>The items a creature carries from its spawn: its attacks.</summary>
+    public GameObject[] m_defaultItems = Array.Empty<GameObject>();
 
     public Vector3 GetHeadPoint() => transform.position + Vector3.up * 1.8f;
 
@@ -233,6 +235,13 @@ public class Humanoid : Character
     {
         base.Awake();
         m_visEquipment = GetComponent<VisEquipment>();
+    }
+
+    /// <summary>As in the game, a creature that spawns gets its default items.</summary>
+    private void Start()
+    {
+        if (IsPlayer()) return;
+        foreach (var item in m_defaultItems) m_inventory.AddItem(item, 1);
     }
 
     public override void CustomFixedUpdate(float fixedDeltaTime) => base.CustomFixedUpdate(fixedDeltaTime);
