@@ -76,8 +76,7 @@ public class MountManagerTests
     [Fact]
     public void TheWindowListsOwnedMountsOfACategoryAndPicksOne()
     {
-        MountsUI.Player_AddCollection("mm_horse_white_mount");
-        MountsUI.Player_AddCollection("mm_wolf_white_mount");
+        foreach (var mount in new[] { "mm_horse_white_mount", "mm_wolf_white_mount", "mm_deer_white_mount", "Boar" }) MountsUI.Player_AddCollection(mount);
 
         TestWorld.Press(KeyCode.F9);
         Assert.True(MountsUI.IsVisible);
@@ -86,8 +85,22 @@ public class MountManagerTests
 
         var ui = GameObject.Find("CookieMountsUI(Clone)").transform;
         var content = ui.Find("Canvas/MainTab/ItemList/ListPanel/Scroll View/Viewport/Content");
-        ui.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content/MagicalMounts/Subs/Horses").GetComponent<Button>().onClick.Invoke();
-        Assert.Equal(1, content.childCount);
+        int Listed(string tab)
+        {
+            ui.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content/" + tab).GetComponent<Button>().onClick.Invoke();
+            EngineLoop.Step();
+            return content.childCount;
+        }
+        Assert.Equal(1, Listed("MagicalMounts/Subs/Deer"));
+        Assert.Equal(1, Listed("Vanilla/Subs/Vanilla - Meadows"));
+        // A category set in Mounts.yml moves the mount to that tab.
+        var mounts = ItemTests.Edit("Mounts.yml", @"^mm_deer_white_mount:\n", "mm_deer_white_mount:\n  category: Wolves\n");
+        YAML.Mount.ReloadAndApply();
+        Assert.Equal(0, Listed("MagicalMounts/Subs/Deer"));
+        Assert.Equal(2, Listed("MagicalMounts/Subs/Wolves"));
+        File.WriteAllText(ItemTests.SettingsPath("Mounts.yml"), mounts);
+        YAML.Mount.ReloadAndApply();
+        Assert.Equal(1, Listed("MagicalMounts/Subs/Horses"));
         content.GetChild(0).GetComponent<UIInputHandler>().m_onLeftClick(null);
         Assert.Equal("mm_horse_white_mount", MountsUI.GetCurrentMount());
         Assert.False(MountsUI.IsVisible);
@@ -158,6 +171,8 @@ public class MountManagerTests
     {
         Reset();
         UsePotion("potion_vanilla_Boar");
+        Assert.Equal("Boar", Player.m_customData["CookieMounts_List"]);
+        Assert.Contains("Successfully added Boar to your collection!", MessageHud.instance.m_messages);
         Assert.True(Component.IsRidingBool());
         var boar = ((Sadle)Player.GetDoodadController()).m_character;
         Assert.Equal("Boar(Clone)", boar.name);
@@ -175,6 +190,10 @@ public class MountManagerTests
 
         Player.UseHotbarItem(1);
         Assert.Single(Character.GetAllCharacters(), c => c.name == "Boar(Clone)");
+        var said = MessageHud.instance.m_messages.Count;
+        UsePotion("potion_vanilla_Boar");
+        Assert.DoesNotContain(MessageHud.instance.m_messages.Skip(said), m => m.Contains("already have"));
+        Assert.Equal("Boar", Player.m_customData["CookieMounts_List"]);
         Reset();
         Assert.False(Player.m_nview.GetZDO().GetBool("MM_HideCharacter"));
         Assert.True(Player.m_visual.GetComponent<Renderer>().enabled);

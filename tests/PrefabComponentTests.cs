@@ -59,11 +59,13 @@ public class PrefabComponentTests
     [Fact]
     public void ATamedCreatureKeepsAPinWhilePinsAreOn()
     {
-        Registration.Config.Pins.Value = true;
+        // Spawned while pins are off, it gets one once they are on; turned off and on, it comes back.
+        Registration.Config.Pins.Value = false;
         var wolf = TestWorld.Spawn("mm_wolf_white_mount", new Vector3(10f, 0f, 5f));
         EngineLoop.Step();
         var before = Minimap.instance.m_pins.Count;
         wolf.GetComponent<Character>().SetTamed(true);
+        Registration.Config.Pins.Value = true;
         EngineLoop.Step();
         Assert.Equal(before + 1, Minimap.instance.m_pins.Count);
         Assert.Equal(wolf.transform.position, Minimap.instance.m_pins[^1].m_pos);
@@ -71,6 +73,11 @@ public class PrefabComponentTests
         Registration.Config.Pins.Value = false;
         EngineLoop.Step();
         Assert.Equal(before, Minimap.instance.m_pins.Count);
+        Registration.Config.Pins.Value = true;
+        EngineLoop.Step();
+        Assert.Equal(before + 1, Minimap.instance.m_pins.Count);
+        Registration.Config.Pins.Value = false;
         ZNetScene.instance.Destroy(wolf);
+        EngineLoop.Step();
     }
 }

@@ -174,9 +174,16 @@ public class RidingTests
 
             Rider.Hold(20, KeyCode.W, KeyCode.Space);
             Assert.True(Vector3.Angle(raven.transform.up, Vector3.up) > 1f);
+            TestWorld.Press(KeyCode.R);
+            Assert.True(Core.MountController.Flight.IsAutoRunEnabled);
             TestWorld.Press(KeyCode.G);
             Assert.False(raven.m_flying);
             Assert.True(Vector3.Angle(raven.transform.up, Vector3.up) < 0.01f);
+
+            // Landing ends air auto-run: taken off again, the mount is not auto-running.
+            TestWorld.Press(KeyCode.F);
+            Assert.True(raven.m_flying);
+            Assert.False(Core.MountController.Flight.IsAutoRunEnabled);
         }
         finally
         {

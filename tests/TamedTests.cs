@@ -102,6 +102,11 @@ public class TamedTests : IDisposable
         var whistle = GameObject.Find("sfx_mm_player_whistle(Clone)");
         Assert.True(whistle);
         Object.Destroy(whistle);
+        // Each creature told to follow shouts, and a flying one comes down to the player.
+        Assert.True(GameObject.Find("sfx_mm_wolf_shout(Clone)"));
+        Assert.True(GameObject.Find("sfx_mm_horse_shout(Clone)"));
+        EngineLoop.Step();
+        Assert.Equal(Player.transform.position.y + 3f, pegasus.m_maxAirAltitude);
 
         EngineLoop.RunFor(1f);
         TestWorld.Press(KeyCode.V);
@@ -269,12 +274,15 @@ public class TamedTests : IDisposable
         var wolf = Tamed("mm_wolf_cosmic_wild", Vector3.right * 3f);
         var ai = wolf.GetComponent<MonsterAI>();
         string Status() => wolf.GetComponent<Tameable>().GetHoverText();
+        // The crosshair shows the creature's lines.
+        Player.m_hovering = wolf.gameObject;
+        EngineLoop.Step();
+        Assert.Contains("Content", Hud.instance.m_hoverName.text);
         Assert.Contains("Content", Status());
         ai.m_targetCreature = Player;
         Assert.Contains("Suspicious", Status());
         ai.SetAlerted(true);
         Assert.Contains("Angry", Status());
-        Player.m_hovering = wolf.gameObject;
         TestWorld.Press(KeyCode.E);
         Assert.Contains("Happy", Status());
         TestWorld.Press(KeyCode.E);
@@ -379,6 +387,13 @@ public class TamedTests : IDisposable
             var dropped = ItemDrop.DropItem(cell, 1, Player.transform.position, Quaternion.identity);
             Assert.EndsWith($"({wolf.m_name})", dropped.GetHoverText());
             Object.Destroy(dropped.gameObject);
+
+            // Used again within its lockout on another tamed creature, the full cell keeps its own.
+            var other = Tamed("mm_horse_gray_wild", Vector3.left * 3f);
+            Player.m_hovering = other.gameObject;
+            TestWorld.Press(key);
+            Assert.True(other);
+            Assert.Contains("Creature Name: <color=yellow>Fenrir</color>", cell.GetTooltip());
 
             Player.m_hovering = null;
             EngineLoop.Step(30);

@@ -25,11 +25,6 @@ namespace CreatureIcon
 
     private void Start()
     {
-      if (!Config.Pins.Value)
-      {
-        return;
-      }
-
       tameable = GetComponent<Tameable>() ?? GetComponentInChildren<Tameable>();
       if (tameable == null)
       {
@@ -49,6 +44,11 @@ namespace CreatureIcon
       if (character != null)
         isTamedMethod = character.GetType().GetMethod("IsTamed", BindingFlags.Public | BindingFlags.Instance);
 
+      if (!Config.Pins.Value)
+      {
+        return;
+      }
+
       if (IsCreatureTamed()) RegisterMapIcon();
     }
 
@@ -61,6 +61,8 @@ namespace CreatureIcon
           RemoveMapIcon();
         }
 
+        // Pins come back for a tamed creature once they are turned on again.
+        wasTamed = false;
         return;
       }
 

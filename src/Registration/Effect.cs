@@ -14,6 +14,7 @@ namespace MagicalMounts.Registration
     /// holds whatever ItemManager.PrefabManager.RegisterPrefab returned for its prefab name.
     /// </summary>
     public static GameObject HorseIdleSFX { get; private set; }
+    public static GameObject HorseShoutSFX { get; private set; }
     public static GameObject HorseAlertedSFX { get; private set; }
     public static GameObject HorsePetSFX { get; private set; }
     public static GameObject HorseTamedSFX { get; private set; }
@@ -56,6 +57,7 @@ namespace MagicalMounts.Registration
 
     // ==================== DEER EFFECTS ====================
     public static GameObject DeerIdleSFX { get; private set; }
+    public static GameObject DeerShoutSFX { get; private set; }
     public static GameObject DeerAlertedSFX { get; private set; }
     public static GameObject DeerPetSFX { get; private set; }
     public static GameObject DeerTamedSFX { get; private set; }
@@ -93,6 +95,7 @@ namespace MagicalMounts.Registration
 
     // ==================== WOLF EFFECTS ====================
     public static GameObject WolfIdleSFX { get; private set; }
+    public static GameObject WolfShoutSFX { get; private set; }
     public static GameObject WolfAlertedSFX { get; private set; }
     public static GameObject WolfPetSFX { get; private set; }
     public static GameObject WolfTamedSFX { get; private set; }
@@ -130,6 +133,7 @@ namespace MagicalMounts.Registration
 
     // ==================== RAVEN EFFECTS ====================
     public static GameObject RavenIdleSFX { get; private set; }
+    public static GameObject RavenShoutSFX { get; private set; }
     public static GameObject RavenAlertedSFX { get; private set; }
     public static GameObject RavenCritSFX { get; private set; }
     public static GameObject RavenBackstabSFX { get; private set; }
@@ -332,6 +336,7 @@ namespace MagicalMounts.Registration
       // The result is stored without a check. If the call hands back null, the problem surfaces
       // only where the property is later read.
       HorseIdleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_idle", "assets");
+      HorseShoutSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_shout", "assets");
       HorseAlertedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_alerted", "assets");
       HorsePetSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_pet", "assets");
       HorseTamedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_tamed", "assets");
@@ -377,6 +382,7 @@ namespace MagicalMounts.Registration
     private static void RegisterDeerEffects(string bundleName)
     {
       DeerIdleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_idle", "assets");
+      DeerShoutSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_shout", "assets");
       DeerAlertedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_alerted", "assets");
       DeerPetSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_pet", "assets");
       DeerTamedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_tamed", "assets");
@@ -412,6 +418,7 @@ namespace MagicalMounts.Registration
     private static void RegisterWolfEffects(string bundleName)
     {
       WolfIdleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_idle", "assets");
+      WolfShoutSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_shout", "assets");
       WolfAlertedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_alerted", "assets");
       WolfPetSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_pet", "assets");
       WolfTamedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_tamed", "assets");
@@ -452,6 +459,7 @@ namespace MagicalMounts.Registration
     private static void RegisterRavenEffects(string bundleName)
     {
       RavenIdleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_raven_idle", "assets");
+      RavenShoutSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_raven_shout", "assets");
       RavenAlertedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_raven_alerted", "assets");
       RavenCritSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_raven_crit", "assets");
       RavenBackstabSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_raven_backstab", "assets");
@@ -528,9 +536,6 @@ namespace MagicalMounts.Registration
       UnicornRainbowSledgeIronHitSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_unicorn_rainbow_sledge_iron_hit", "assets");
       UnicornRainbowMetalBlockedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_unicorn_rainbow_metal_blocked", "assets");
       PlayerWhistleSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_player_whistle", "assets");
-      // The shouts Follow plays by name when a creature is told to follow.
-      foreach (var kind in new[] { "horse", "deer", "wolf", "raven" })
-        ItemManager.PrefabManager.RegisterPrefab(bundleName, $"sfx_mm_{kind}_shout", "assets");
       // The transform sound is registered here under the "vanilla_summon" name, and its visual is
       // registered a few lines below.
       TransformVanillaSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_vanilla_summon", "assets");

@@ -666,7 +666,7 @@ namespace MagicalMounts.YAML
         /// An explicit category in the entry wins. Otherwise a name starting with "mm_" (any case)
         /// goes to GetCategory, and everything else to GetVanillaCategory.
         /// </summary>
-        private static string GetMountCategory(string prefabName)
+        internal static string GetMountCategory(string prefabName)
         {
             if (_mountConfigs.TryGetValue(prefabName, out var config) && !string.IsNullOrEmpty(config.Category))
                 return config.Category;

@@ -98,7 +98,8 @@ public class Character : MonoBehaviour, Hoverable
     public bool IsBoss() => m_boss;
     public Faction GetFaction() => m_faction;
     public virtual string GetHoverName() => Localization.instance.Localize(m_name);
-    public virtual string GetHoverText() => GetHoverName();
+    /// <summary>As in the game, a creature with a Tameable answers with its hover text.</summary>
+    public virtual string GetHoverText() => GetComponent<Tameable>() is { } tameable ? tameable.GetHoverText() : GetHoverName();
 
     public bool IsTamed() => m_nview && m_nview.IsValid() && m_nview.GetZDO().GetBool("tamed");
 

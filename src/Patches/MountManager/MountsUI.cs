@@ -127,9 +127,10 @@ public static class MountsUI
     private static bool GetMountType(string prefab, out string Category)
     {
         Category = null;
-        if (Mount.MountCategories.TryGetValue(prefab, out string cat))
+        if (Mount.MountCategories.ContainsKey(prefab))
         {
-            Category = cat;
+            // The category as Mounts.yml holds it, which is how the tabs are named.
+            Category = MagicalMounts.YAML.Mount.GetMountCategory(prefab);
             return true;
         }
 
@@ -284,7 +285,7 @@ public static class MountsUI
     /// Owned mounts are kept as one comma-separated string in player custom data; empty entries are
     /// dropped, and there is an empty list without a local player.
     /// </summary>
-    private static List<string> GetMounts()
+    internal static List<string> GetMounts()
     {
         List<string> mounts = new();
         if (!Player.m_localPlayer) return mounts;

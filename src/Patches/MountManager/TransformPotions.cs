@@ -94,6 +94,8 @@ namespace MagicalMounts.Patches.MountManager
                     // potion_vanilla_Wolf gives Wolf. The result is passed on as the creature name
                     // without a map lookup.
                     string creatureName = item.m_dropPrefab.name.Replace("potion_vanilla_", "");
+                    // The potion is also the creature's book: it joins the collection, quietly once there.
+                    if (!MountsUI.GetMounts().Contains(creatureName)) MountsUI.Player_AddCollection(creatureName);
                     Mount.UseMount(creatureName, true);
                     LastActivation = DateTime.Now;
                     return false;
@@ -116,6 +118,7 @@ namespace MagicalMounts.Patches.MountManager
                     if (activationDifference < TimeSpan.FromSeconds(1)) return true;
 
                     string creatureName = inventoryItem.m_dropPrefab.name.Replace("potion_vanilla_", "");
+                    if (!MountsUI.GetMounts().Contains(creatureName)) MountsUI.Player_AddCollection(creatureName);
                     Mount.UseMount(creatureName, true);
                     LastActivation = DateTime.Now;
                     return false;

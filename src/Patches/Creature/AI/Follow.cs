@@ -668,6 +668,7 @@ public static class Follow
                             {
                                 // Use the game's command system without its own message
                                 tameable.Command(Player.m_localPlayer, false);
+                                HandleForceFollow(monsterAI, __instance.GetZDOID(), _isFollowing);
                             }
                         }
                     }

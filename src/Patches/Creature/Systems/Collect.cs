@@ -417,10 +417,11 @@ public static class Collect
             ItemDrop.ItemData item = __instance.m_inventory.GetItemAt(index - 1, 0);
             if (item != null && item.Data().Get<CollectorItem>() is { } monster)
             {
-                if (monster.CanSummon(true))
-                    monster.Summon();
-                else
+                // A cell that holds a creature never captures; the lockout only holds back its summon.
+                if (!monster.CanSummon(false))
                     monster.TryCatch();
+                else if (monster.CanSummon(true))
+                    monster.Summon();
                 // The original hotbar use is always skipped for collector items.
                 return false;
             }

@@ -125,13 +125,13 @@ namespace MagicalMounts.Patches.MountController.Controls
                     {
                         sadle.m_monsterAI.m_character.m_flying = false;
 
-                        // Reset flight controller when grounding
+                        // Stop the flight controller when grounding: its state resets and air auto-run ends
                         int instanceId = sadle.m_character.GetInstanceID();
                         // A controller exists only after at least one flying ApplyControlls call.
-                        // Reset keeps the entry, so the next flight reuses it.
+                        // Stop keeps the entry, so the next flight reuses it.
                         if (s_flightControllers.ContainsKey(instanceId))
                         {
-                            s_flightControllers[instanceId].Reset();
+                            s_flightControllers[instanceId].Stop();
                         }
                     }
                 }
