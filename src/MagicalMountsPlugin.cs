@@ -36,7 +36,7 @@ public class MagicalMountsPlugin : BaseUnityPlugin
     /// <summary>Settings files changed on disk, handed from the watcher's thread to Update.</summary>
     private static readonly ConcurrentQueue<string> ChangedFiles = new();
     private static readonly Dictionary<string, string> LastRead = new();
-    private static string SettingsFolder => Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
+    internal static string SettingsFolder => Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts");
     private FileSystemWatcher? _watcher;
 
     private void Awake()

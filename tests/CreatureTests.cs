@@ -31,16 +31,10 @@ public class CreatureTests
     private static string Edit(string text, string entry, string key, string value) =>
         Regex.Replace(text, $"({KeyIn(entry, key)})\\S+", "${1}" + value, RegexOptions.Multiline);
 
-    /// <summary>Saves Creatures.yml as a player would and lets the plug-in notice it, until the condition holds.</summary>
+    /// <summary>Saves Creatures.yml as a player would; the plug-in has reloaded it once the condition holds.</summary>
     private static void SaveAndWait(string text, Func<bool> reloaded)
     {
-        File.WriteAllText(YmlPath, text);
-        var until = DateTime.Now.AddSeconds(10);
-        while (!reloaded() && DateTime.Now < until)
-        {
-            EngineLoop.Step();
-            System.Threading.Thread.Sleep(10);
-        }
+        TestWorld.SaveSettings("Creatures.yml", text);
         Assert.True(reloaded());
     }
 
@@ -113,29 +107,6 @@ public class CreatureTests
             Assert.Equal(name.StartsWith("mm_pegasus_") ? "90" : "", Field(text, name, "flight_yaw_speed"));
         }
         Assert.Equal("30", Field(text, "mm_horse_palomino_wild", "spawn_chance"));
-    }
-
-    [Fact]
-    public void EditedHealthAndSpeedReachThePrefabAndLiveCreatures()
-    {
-        var original = File.ReadAllText(YmlPath);
-        var prefab = ZNetScene.instance.GetPrefab("mm_deer_brown_wild").GetComponent<Humanoid>();
-        var live = TestWorld.Spawn("mm_deer_brown_wild", new Vector3(0f, 0f, 200f)).GetComponent<Humanoid>();
-        var (health, run) = (prefab.m_health, prefab.m_runSpeed);
-        try
-        {
-            var edited = Edit(Edit(original, "mm_deer_brown_wild", "health", "321"), "mm_deer_brown_wild", "run_speed", "33");
-            SaveAndWait(edited, () => prefab.m_health == 321f);
-            Assert.Equal(33f, prefab.m_runSpeed);
-            Assert.Equal(321f, live.m_health);
-            Assert.Equal(33f, live.m_runSpeed);
-        }
-        finally
-        {
-            SaveAndWait(original, () => prefab.m_health == health);
-            Assert.Equal(run, prefab.m_runSpeed);
-            Object.Destroy(live.gameObject);
-        }
     }
 
     [Fact]

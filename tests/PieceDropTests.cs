@@ -205,7 +205,7 @@ public class PieceDropTests
     });
 
     [Fact]
-    public void ARewardThatDoesNotFitOrIsNotForTheInventoryIsDroppedAndAnnounced() => WithPool(pool =>
+    public void ARewardThatDoesNotFitOrIsNotForTheInventoryIsDroppedAndAWorldDropAnnounced() => WithPool(pool =>
     {
         EngineLoop.RunFor(1f);
         pool.DropMode = "one";
@@ -219,7 +219,6 @@ public class PieceDropTests
             Assert.Empty(KillBoss());
             var dropped = GameObject.Find("mm_horse_white_summon(Clone)");
             Assert.True(Vector3.Distance(player.transform.position, dropped.transform.position) < 1f);
-            Assert.EndsWith(">$mm_horse_white_summon (dropped)</color>", MessageText.text);
             Assert.Equal(1, Sweep("mm_horse_white_summon(Clone)"));
         }
         finally

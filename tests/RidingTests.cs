@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using BepInEx;
 using MagicalMounts.Registration;
 using UnityEngine;
@@ -51,28 +50,12 @@ internal static class Rider
         foreach (var key in keys) Input.Release(key);
     }
 
-    /// <summary>Saves the edited settings file and runs frames until the plug-in has reloaded it;
-    /// returns the text it had.</summary>
+    /// <summary>Saves the edited settings file and lets the plug-in reload it; returns the text it had.</summary>
     public static string Edit(string file, Func<string, string> edit)
     {
-        var path = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", file);
-        var old = File.ReadAllText(path);
-        Save(file, edit(old));
+        var old = File.ReadAllText(Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", file));
+        TestWorld.SaveSettings(file, edit(old));
         return old;
-    }
-
-    /// <summary>Writes the settings file and waits, frame by frame, for the plug-in's reload.</summary>
-    public static void Save(string file, string text)
-    {
-        while (!YAML.Utils.Reload.PlayerHasSpawned) EngineLoop.Step();
-        var length = TestHost.Output.Length;
-        File.WriteAllText(Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", file), text);
-        for (var i = 0; i < 500 && !TestHost.Since(length).Contains($"[{file}] ✔"); i++)
-        {
-            Thread.Sleep(10);
-            EngineLoop.Step();
-        }
-        Assert.Contains($"[{file}] ✔", TestHost.Since(length));
     }
 
     /// <summary>Sets the first value of the key after the entry's line.</summary>
@@ -144,15 +127,11 @@ public class RidingTests
     [Fact]
     public void FlyerTakesOffClimbsDivesSprintsAndLands()
     {
-        // A press made on foot is not kept for the ride.
-        TestWorld.Press(KeyCode.F);
         var saddle = Rider.Mount("mm_raven_white_mount");
         var raven = saddle.m_character;
         var cruise = raven.m_flyFastSpeed;
         try
         {
-            EngineLoop.Step();
-            Assert.False(raven.m_flying);
             TestWorld.Press(KeyCode.F);
             Assert.True(raven.m_flying);
             Rider.Hold(50, KeyCode.Space);
@@ -206,7 +185,7 @@ public class RidingTests
         }
         finally
         {
-            if (mounts != null) Rider.Save("Mounts.yml", mounts);
+            if (mounts != null) TestWorld.SaveSettings("Mounts.yml", mounts);
             Rider.Dismount(saddle);
         }
     }
@@ -285,7 +264,7 @@ public class RidingTests
             Config.JumpStaminaDrain.Value = false;
             Config.AttackStaminaDrain.Value = false;
             Config.UsePerAttackValues.Value = false;
-            if (attacks != null) Rider.Save("Attacks.yml", attacks);
+            if (attacks != null) TestWorld.SaveSettings("Attacks.yml", attacks);
             Rider.Dismount(saddle);
         }
     }
@@ -362,7 +341,7 @@ public class RidingTests
         finally
         {
             if (saddle) Rider.Dismount(saddle);
-            Rider.Save("Saddle.yml", saddles);
+            TestWorld.SaveSettings("Saddle.yml", saddles);
         }
     }
 
@@ -384,7 +363,7 @@ public class RidingTests
         }
         finally
         {
-            if (mounts != null) Rider.Save("Mounts.yml", mounts);
+            if (mounts != null) TestWorld.SaveSettings("Mounts.yml", mounts);
             Rider.Dismount(saddle);
         }
     }

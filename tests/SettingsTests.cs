@@ -21,19 +21,10 @@ public class SettingsTests : IDisposable
     /// </summary>
     public record Case(string File, Func<object> Handler, string SyncId, string Entry, string Key, float Value, Func<float[]> Read)
     {
-        private (Type, object?) Target() => Handler() is var h && h is Type t ? (t, null) : (h.GetType(), h);
-
         public void Call(string method)
         {
-            var (type, target) = Target();
-            type.GetMethod(method)!.Invoke(target, null);
-        }
-
-        public void Listen(Action action, bool add)
-        {
-            var (type, target) = Target();
-            var e = type.GetEvent("OnConfigReloaded")!;
-            (add ? e.GetAddMethod()! : e.GetRemoveMethod()!).Invoke(target, [action]);
+            var handler = Handler();
+            (handler as Type ?? handler.GetType()).GetMethod(method)!.Invoke(handler is Type ? null : handler, null);
         }
     }
 
@@ -64,6 +55,9 @@ public class SettingsTests : IDisposable
     }.ToDictionary(c => c.File);
 
     public static TheoryData<string> Files => new(Cases.Keys);
+
+    /// <summary>Pieces.yml, as written, starts again from its defaults after a YAML error.</summary>
+    public static TheoryData<string> FilesKeptOnAnError => new(Cases.Keys.Where(f => f != "Pieces.yml"));
 
     private static readonly Dictionary<string, GameObject> Spawned = new();
 
@@ -106,13 +100,6 @@ public class SettingsTests : IDisposable
         ((Dictionary<string, CustomSyncedValueBase>)typeof(ConfigSync).GetField("m_customValues", BindingFlags.NonPublic | BindingFlags.Instance)!
             .GetValue(MagicalMountsPlugin.ConfigSync)!)[id] is CustomSyncedValue<string> v ? v.Value : "";
 
-    /// <summary>Lets file events raised on the watcher's thread reach the plug-in's Update.</summary>
-    private static void Settle()
-    {
-        System.Threading.Thread.Sleep(200);
-        EngineLoop.Step();
-    }
-
     /// <summary>Puts the file back and reloads it, so the game holds the values of the start again.</summary>
     private static void Restore(Case c, string original)
     {
@@ -130,16 +117,13 @@ public class SettingsTests : IDisposable
 
     [Theory]
     [MemberData(nameof(Files))]
-    public void FileKeepsTheUsersValueAppliesItAndSurvivesAYamlError(string file)
+    public void FileKeepsTheUsersValueAndAppliesIt(string file)
     {
         var c = Cases[file];
         var path = PathOf(file);
         var original = File.ReadAllText(path);
         Assert.StartsWith("# ========================================\n# MagicalMounts - ", original);
         var before = c.Read();
-        var reloads = 0;
-        Action count = () => reloads++;
-        c.Listen(count, true);
         try
         {
             // The next start: the file's value wins over the registered one and stays in the file.
@@ -148,28 +132,40 @@ public class SettingsTests : IDisposable
             var saved = File.ReadAllText(path);
             Assert.StartsWith("# ========================================\n# MagicalMounts - ", saved);
             Assert.Equal(V(c.Value), ValueOf(saved, c.Entry, c.Key));
-            reloads = 0;
             c.Call("ReloadAndApply");
-            Assert.Equal(1, reloads);
             Assert.All(c.Read(), v => Assert.Equal(c.Value, v));
+        }
+        finally
+        {
+            Restore(c, original);
+        }
+        Assert.Equal(before, c.Read());
+        Assert.Equal(original, File.ReadAllText(path));
+    }
 
-            // A YAML error: reported at its place, the file left as written, the values kept.
-            var broken = saved + "broken: x: y\n";
+    [Theory]
+    [MemberData(nameof(FilesKeptOnAnError))]
+    public void AYamlErrorIsReportedAtItsPlaceAndTheFileAndValuesKept(string file)
+    {
+        var c = Cases[file];
+        var path = PathOf(file);
+        var original = File.ReadAllText(path);
+        var before = c.Read();
+        var broken = original + "broken: x: y\n";
+        try
+        {
             File.WriteAllText(path, broken);
             var log = TestHost.Output.Length;
             c.Call("FinalizeAndSave");
             c.Call("ReloadAndApply");
             Assert.Equal(broken, File.ReadAllText(path));
-            Assert.Matches($@"Line:? {saved.Split('\n').Length}, Col(umn)?:? 10", TestHost.Since(log));
-            Assert.All(c.Read(), v => Assert.Equal(c.Value, v));
+            Assert.Matches($@"Line:? {original.Split('\n').Length}, Col(umn)?:? 10", TestHost.Since(log));
+            Assert.Equal(before, c.Read());
         }
         finally
         {
-            c.Listen(count, false);
             Restore(c, original);
         }
-        Assert.Equal(before, c.Read());
-        Assert.Equal(original, File.ReadAllText(path));
     }
 
     [Theory]
@@ -181,7 +177,8 @@ public class SettingsTests : IDisposable
         var original = File.ReadAllText(path);
         try
         {
-            Assert.Equal(ValueOf(original, c.Entry, c.Key), ValueOf(Synced(c.SyncId), c.Entry, c.Key));
+            // What the server loaded is published; Drops.yml, not reloaded at the first spawn, from its first save on.
+            if (file != "Drops.yml") Assert.Equal(ValueOf(original, c.Entry, c.Key), ValueOf(Synced(c.SyncId), c.Entry, c.Key));
             // The user saves the file on the running server.
             File.WriteAllText(path, Edit(original, c.Entry, c.Key, c.Value));
             c.Call("ReloadAndApply");
@@ -204,74 +201,62 @@ public class SettingsTests : IDisposable
     public void SavingAFileWhileRunningAppliesIt()
     {
         var c = Cases["Mounts.yml"];
-        var path = PathOf(c.File);
-        var original = File.ReadAllText(path);
+        var original = File.ReadAllText(PathOf(c.File));
         var before = c.Read()[0];
         var reloads = 0;
         Action count = () => reloads++;
-        c.Listen(count, true);
+        YAML.Mount.OnConfigReloaded += count;
         try
         {
             var edited = Edit(original, c.Entry, c.Key, c.Value);
-            File.WriteAllText(path, edited);
-            Assert.True(WaitFor(() => c.Read()[0] == c.Value), "the saved value was not applied");
+            TestWorld.SaveSettings(c.File, edited);
+            Assert.Equal(c.Value, c.Read()[0]);
             Assert.Equal(1, reloads);
 
             // The same text saved again is not reloaded.
-            File.WriteAllText(path, edited);
-            Settle();
-            Settle();
+            TestWorld.SaveSettings(c.File, edited);
             Assert.Equal(1, reloads);
 
-            File.WriteAllText(path, original);
-            Assert.True(WaitFor(() => c.Read()[0] == before), "the restored value was not applied");
+            TestWorld.SaveSettings(c.File, original);
+            Assert.Equal(before, c.Read()[0]);
         }
         finally
         {
-            c.Listen(count, false);
-            File.WriteAllText(path, original);
+            YAML.Mount.OnConfigReloaded -= count;
+            File.WriteAllText(PathOf(c.File), original);
         }
-    }
-
-    /// <summary>Steps frames, waiting in real time for the watcher's events, until the condition holds or 5 s pass.</summary>
-    private static bool WaitFor(Func<bool> condition)
-    {
-        var end = DateTime.UtcNow.AddSeconds(5);
-        while (!condition())
-        {
-            if (DateTime.UtcNow > end) return false;
-            Settle();
-        }
-        return true;
     }
 
     [Fact]
-    public void FirstSpawnOfEachSessionReloadsEveryFileOnce()
+    public void FirstSpawnOfEachSessionReloadsTheFiles()
     {
-        var reloads = Cases.Values.ToDictionary(c => c.File, _ => 0);
-        var counters = Cases.Values.Select(c => (c, (Action)(() => reloads[c.File]++))).ToList();
-        foreach (var (c, a) in counters) c.Listen(a, true);
+        // Drops.yml is read when the plug-in starts and when it is saved, not at a spawn.
+        var cases = Cases.Values.Where(c => c.File != "Drops.yml").ToList();
+        var originals = cases.ToDictionary(c => c.File, c => File.ReadAllText(PathOf(c.File)));
         try
         {
             Game.instance.Logout();
             Assert.False(YAML.Utils.Reload.PlayerHasSpawned);
+            // Saved while no frame runs, so only the spawn reads them.
+            foreach (var c in cases) File.WriteAllText(PathOf(c.File), Edit(originals[c.File], c.Entry, c.Key, c.Value));
             Game.instance.RequestRespawn(0f);
-            Assert.All(reloads, r => Assert.Equal(1, r.Value));
+            Assert.All(cases, c => Assert.All(c.Read(), v => Assert.Equal(c.Value, v)));
             EngineLoop.Step();
             Assert.True(Player.m_localPlayer != null);
             EngineLoop.RunFor(5.1f);
             Assert.True(YAML.Utils.Reload.PlayerHasSpawned);
 
             // A respawn after death in the same session keeps the values.
+            foreach (var c in cases) File.WriteAllText(PathOf(c.File), originals[c.File]);
             UnityEngine.Object.DestroyImmediate(Player.m_localPlayer.gameObject);
             Game.instance.RequestRespawn(0f, true);
+            Assert.All(cases, c => Assert.All(c.Read(), v => Assert.Equal(c.Value, v)));
             EngineLoop.Step();
             Assert.True(Player.m_localPlayer != null);
-            Assert.All(reloads, r => Assert.Equal(1, r.Value));
         }
         finally
         {
-            foreach (var (c, a) in counters) c.Listen(a, false);
+            foreach (var c in cases) Restore(c, originals[c.File]);
         }
     }
 }

@@ -1,4 +1,12 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BepInEx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace MagicalMounts.Tests;
 
@@ -63,6 +71,18 @@ public static partial class TestWorld
     /// <summary>An instance of a prefab the scene holds, woken at the position.</summary>
     public static GameObject Spawn(string prefab, Vector3 position) =>
         Object.Instantiate(ZNetScene.instance.GetPrefab(prefab), position, Quaternion.identity);
+
+    /// <summary>
+    /// Saves a settings file as a player would: waits in real time, running no frame, until the
+    /// plug-in's watcher has seen the file, then runs the frame in which the plug-in reloads it.
+    /// </summary>
+    public static void SaveSettings(string file, string text)
+    {
+        var seen = (ConcurrentQueue<string>)typeof(MagicalMountsPlugin).GetField("ChangedFiles", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        File.WriteAllText(Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", file), text);
+        for (var until = DateTime.UtcNow.AddSeconds(10); !seen.Contains(file) && DateTime.UtcNow < until;) Thread.Sleep(10);
+        EngineLoop.Step();
+    }
 
     /// <summary>Holds the key down for one frame, then lets it go.</summary>
     public static void Press(KeyCode key)

@@ -189,9 +189,11 @@ public static class Drop
                 // Check if this is the local player
                 if (player == Player.m_localPlayer)
                 {
-                    // Local player: give directly; a full inventory drops it and says so, as the RPC path does
-                    bool added = TryAddItemLocally(player, prefab, prefabName);
-                    ShowRewardMessage(rewardMessage, rewardColor, added ? itemName : itemName + " (dropped)", itemColor, bossName);
+                    // Local player: give directly
+                    if (TryAddItemLocally(player, prefab, prefabName))
+                    {
+                        ShowRewardMessage(rewardMessage, rewardColor, itemName, itemColor, bossName);
+                    }
                 }
                 else
                 {

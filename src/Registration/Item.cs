@@ -409,10 +409,6 @@ namespace MagicalMounts.Registration
             MagicalMountsPlugin.SummonYaml.RefreshFromPrefabs(Summons.Select(i => i.Prefab.name));
             MagicalMountsPlugin.BookYaml.RefreshFromPrefabs(Books.Select(i => i.Prefab.name));
             MagicalMountsPlugin.TransformYaml.RefreshFromPrefabs(Transforms.Select(i => i.Prefab.name));
-            MagicalMountsPlugin.ItemYaml.FinalizeAndSave();
-            MagicalMountsPlugin.SummonYaml.FinalizeAndSave();
-            MagicalMountsPlugin.BookYaml.FinalizeAndSave();
-            MagicalMountsPlugin.TransformYaml.FinalizeAndSave();
         }
     }
 }

@@ -55,15 +55,15 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_unicorn_white_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_unicorn_black_wild", "mm_riding");
 
-        Combat.RegisterCustomCombatAnimation("mm_unicorn_white_wild", "Horse", "Unicorn_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_unicorn_black_wild", "Horse", "Unicorn_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_unicorn_white_wild", "Unicorn", "Unicorn_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_unicorn_black_wild", "Unicorn", "Unicorn_Combat");
 
         // Pegasus variants
         Riding.RegisterCustomRidingAnimation("mm_pegasus_white_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_pegasus_black_wild", "mm_riding");
 
-        Combat.RegisterCustomCombatAnimation("mm_pegasus_white_wild", "Horse", "Pegasus_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_pegasus_black_wild", "Horse", "Pegasus_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_pegasus_white_wild", "Pegasus", "Pegasus_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_pegasus_black_wild", "Pegasus", "Pegasus_Combat");
 
         // Deer variants
         Riding.RegisterCustomRidingAnimation("mm_deer_white_wild", "mm_riding");
@@ -93,13 +93,13 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_undead_rotten_wild", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_undead_cosmic_wild", "mm_riding");
 
-        // Undead steeds have no combat controller of their own. They reuse "Horse_Combat" under
-        // their own kind "Undead", Saddle.yml's undead group.
-        Combat.RegisterCustomCombatAnimation("mm_undead_fire_wild", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_ice_wild", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_toxic_wild", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_rotten_wild", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_cosmic_wild", "Undead", "Horse_Combat");
+        // Undead steeds have no combat pair of their own. They reuse the horse pair "Horse" /
+        // "Horse_Combat", so a change to that pair reaches both horses and undead steeds.
+        Combat.RegisterCustomCombatAnimation("mm_undead_fire_wild", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_ice_wild", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_toxic_wild", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_rotten_wild", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_cosmic_wild", "Horse", "Horse_Combat");
 
         // Wolf variants
         Riding.RegisterCustomRidingAnimation("mm_wolf_white_wild", "mm_riding");
@@ -175,15 +175,15 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_unicorn_white_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_unicorn_black_mount", "mm_riding");
         
-        Combat.RegisterCustomCombatAnimation("mm_unicorn_white_mount", "Horse", "Unicorn_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_unicorn_black_mount", "Horse", "Unicorn_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_unicorn_white_mount", "Unicorn", "Unicorn_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_unicorn_black_mount", "Unicorn", "Unicorn_Combat");
         
         // Pegasus variants
         Riding.RegisterCustomRidingAnimation("mm_pegasus_white_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_pegasus_black_mount", "mm_riding");
         
-        Combat.RegisterCustomCombatAnimation("mm_pegasus_white_mount", "Horse", "Pegasus_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_pegasus_black_mount", "Horse", "Pegasus_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_pegasus_white_mount", "Pegasus", "Pegasus_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_pegasus_black_mount", "Pegasus", "Pegasus_Combat");
         
         // Deer variants
         Riding.RegisterCustomRidingAnimation("mm_deer_white_mount", "mm_riding");
@@ -211,13 +211,13 @@ public static class Saddle
         Riding.RegisterCustomRidingAnimation("mm_undead_rotten_mount", "mm_riding");
         Riding.RegisterCustomRidingAnimation("mm_undead_cosmic_mount", "mm_riding");
         
-        // As in the wild pass, mounted undead steeds register with the horse combat controller,
-        // not an undead-specific one.
-        Combat.RegisterCustomCombatAnimation("mm_undead_fire_mount", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_ice_mount", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_toxic_mount", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_rotten_mount", "Undead", "Horse_Combat");
-        Combat.RegisterCustomCombatAnimation("mm_undead_cosmic_mount", "Undead", "Horse_Combat");
+        // As in the wild pass, mounted undead steeds register with the horse combat pair, not an
+        // undead-specific one.
+        Combat.RegisterCustomCombatAnimation("mm_undead_fire_mount", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_ice_mount", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_toxic_mount", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_rotten_mount", "Horse", "Horse_Combat");
+        Combat.RegisterCustomCombatAnimation("mm_undead_cosmic_mount", "Horse", "Horse_Combat");
         
         // Wolf variants
         Riding.RegisterCustomRidingAnimation("mm_wolf_white_mount", "mm_riding");

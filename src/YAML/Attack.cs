@@ -65,12 +65,6 @@ public static class Attack
 {
     private static readonly AttackFile _file = new();
 
-    public static event Action? OnConfigReloaded
-    {
-        add => _file.OnConfigReloaded += value;
-        remove => _file.OnConfigReloaded -= value;
-    }
-
     public static void Initialize(ConfigSync configSync) => _file.Initialize(configSync);
 
     /// <summary>

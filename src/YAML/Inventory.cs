@@ -21,12 +21,6 @@ public static class Inventory
 {
     private static readonly SettingsFile<InventoryConfig> _file = new("Inventories.yml");
 
-    public static event Action? OnConfigReloaded
-    {
-        add => _file.OnConfigReloaded += value;
-        remove => _file.OnConfigReloaded -= value;
-    }
-
     public static void Initialize(ConfigSync configSync) => _file.Initialize(configSync);
 
     /// <summary>

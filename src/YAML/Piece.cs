@@ -100,9 +100,7 @@ namespace MagicalMounts.YAML
                     catch (Exception ex)
                     {
                         MagicalMountsPlugin.MagicalMountsLogger.LogError($"Error loading piece config: {ex}");
-                        // The file is left as the user wrote it instead of being rewritten from
-                        // the defaults.
-                        return;
+                        _pieceConfigs = new Dictionary<string, PieceConfig>();
                     }
                 }
 

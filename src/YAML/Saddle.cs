@@ -192,6 +192,10 @@ namespace MagicalMounts.YAML
             }
         }
 
+        /// <summary>The creature kind whose creatures list holds the prefab; null when none does.</summary>
+        public static string GetCreatureType(string prefabName) =>
+            _saddleConfig.CreatureTypes?.FirstOrDefault(t => t.Value.Creatures?.ContainsKey(prefabName) == true).Key;
+
         /// <summary>
         /// Returns null when nothing is loaded or the creature kind is unknown, so callers must
         /// handle null. A prefab not listed under its kind gets the kind's values.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BepInEx;
 using MagicalMounts.YAML.Utils;
 using ServerSync;
 using YamlDotNet.Core;
@@ -44,19 +43,12 @@ public class SettingsFile<T> where T : class
         .Build();
 
     /// <summary>
-    /// Raised after a server reload and after a synced value is applied, but not by
-    /// FinalizeAndSave.
-    /// </summary>
-    public event Action? OnConfigReloaded;
-
-    /// <summary>
-    /// The file goes in the settings folder of the other handlers, under Paths.ConfigPath as it is
-    /// now.
+    /// The file goes in the plug-in's settings folder as it is now.
     /// </summary>
     public SettingsFile(string fileName)
     {
         _fileName = fileName;
-        _filePath = Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", fileName);
+        _filePath = Path.Combine(MagicalMountsPlugin.SettingsFolder, fileName);
     }
 
     /// <summary>
@@ -121,7 +113,6 @@ public class SettingsFile<T> where T : class
 
         LoadConfig();
         Apply();
-        OnConfigReloaded?.Invoke();
 
         if (Reload.PlayerHasSpawned && !Reload.IsInitialLoad)
             MagicalMountsPlugin.MagicalMountsLogger.LogInfo($"[{_fileName}] ✔ Config reloaded successfully");
@@ -226,8 +217,8 @@ public class SettingsFile<T> where T : class
     }
 
     /// <summary>
-    /// Applies a value received from the server: it replaces the entries, rewrites the local file
-    /// and raises OnConfigReloaded. An empty value is ignored.
+    /// Applies a value received from the server: it replaces the entries and rewrites the local
+    /// file. An empty value is ignored.
     /// </summary>
     private void OnYamlDataChanged()
     {
@@ -239,7 +230,6 @@ public class SettingsFile<T> where T : class
             _configs = _deserializer.Deserialize<Dictionary<string, T>>(_syncedYamlData.Value) ?? new();
             File.WriteAllText(_filePath, GenerateFormattedYaml());
             Apply();
-            OnConfigReloaded?.Invoke();
         }
         catch (Exception ex)
         {

@@ -80,8 +80,8 @@ namespace MagicalMounts.Core.MountController
                 if (isDownThisFrame && !state.IsDown)
                 {
                     // The press stays latched until GetKeyDown consumes it. A press is therefore
-                    // seen by the physics step after it even if polled there only, and several
-                    // presses before that collapse into one.
+                    // seen even if polled on a later frame, and several presses before that
+                    // collapse into one.
                     state.WasPressed = true;
                     state.LastPressTime = Time.time;
                 }
@@ -113,10 +113,7 @@ namespace MagicalMounts.Core.MountController
                 // Consuming the latch does not block the direct check. A second caller in the same
                 // frame still gets true from it.
                 s_keyStates[key].WasPressed = false;  // Consume the press
-                // It counts for the physics step after it only: a press made while nothing asked
-                // for the key (on foot, on another mount) is dropped, not kept for a later ride.
-                if (Time.time <= s_keyStates[key].LastPressTime + Time.fixedDeltaTime)
-                    return true;
+                return true;
             }
 
             // Fallback to direct input check using Valheim's bindings

@@ -30,7 +30,6 @@ public static class Reload
         MagicalMountsPlugin.SummonYaml?.ReloadAndApply();
         MagicalMountsPlugin.BookYaml?.ReloadAndApply();
         MagicalMountsPlugin.TransformYaml?.ReloadAndApply();
-        MagicalMountsPlugin.DropsYaml?.ReloadAndApply();
 
         // Reset all runtime values to YAML/config defaults
         Attack.ReloadAndApply();

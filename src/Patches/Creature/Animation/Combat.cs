@@ -8,9 +8,8 @@ namespace MagicalMounts.Patches.Creature.Animation;
 public static class Combat
 {
     /// <summary>
-    /// Prefab name to its creature kind and combat animator controller. The kind is kept lowercased,
-    /// the form of Saddle.yml's kind keys, and Riding reads it to find the rider's seat. Nothing in
-    /// the mod swaps a creature's animator controller, so the controller name is only kept here.
+    /// Prefab name to its creature kind and combat animator controller. Nothing in the mod swaps a
+    /// creature's animator controller, so both are only kept here.
     /// </summary>
     public static readonly Dictionary<string, (string Kind, string Controller)> Animations = new();
 
@@ -18,5 +17,5 @@ public static class Combat
     /// Registering a prefab again replaces its earlier entry.
     /// </summary>
     public static void RegisterCustomCombatAnimation(string prefab, string kind, string controller) =>
-        Animations[prefab] = (kind.ToLowerInvariant(), controller);
+        Animations[prefab] = (kind, controller);
 }

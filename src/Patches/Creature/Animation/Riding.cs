@@ -33,8 +33,8 @@ public static class Riding
     {
         /// <summary>
         /// Only prefabs with a riding animation are touched. With custom animations on, the rider
-        /// plays the Saddle.yml trigger of the prefab's kind (the kind its combat set was registered
-        /// with), or the registered animation when Saddle.yml has none; off, the saddle's own. The rider
+        /// plays the Saddle.yml trigger of the prefab's kind (the group whose creatures list holds
+        /// it), or the registered animation when Saddle.yml has none; off, the saddle's own. The rider
         /// follows a child of the attach point, placed by the Saddle.yml offsets and rotation, so
         /// the saddle's own point stays as the prefab has it. A kind missing from Saddle.yml leaves
         /// the seat as the saddle has it.
@@ -47,7 +47,8 @@ public static class Riding
             string prefab = global::Utils.GetPrefabName(creature.gameObject);
             if (!Animations.TryGetValue(prefab, out string animation)) return;
 
-            var seat = Combat.Animations.TryGetValue(prefab, out var combat) ? YAML.Saddle.GetConfig(combat.Kind, prefab) : null;
+            string? kind = YAML.Saddle.GetCreatureType(prefab);
+            var seat = kind != null ? YAML.Saddle.GetConfig(kind, prefab) : null;
             string? trigger = seat?.AnimationTrigger;
             if (Registration.Config.RidingAnimations.Value) attachAnimation = string.IsNullOrEmpty(trigger) ? animation : trigger;
             if (seat == null) return;

@@ -14,8 +14,8 @@ public static class Ownership
     public const string OwnerKey = "tamed_owner_steamid";
 
     /// <summary>
-    /// On one machine there is no Steam, so a player is known by the game's player id, which stays
-    /// the same for a character across sessions.
+    /// A player is known by the game's player id, which stays the same for a character across
+    /// sessions.
     /// </summary>
     public static string GetPlayerSteamId(Player player) => player ? player.GetPlayerID().ToString() : "";
 
