@@ -281,6 +281,8 @@ public class RidingTests
             TestWorld.Press(KeyCode.Space);
             Assert.True(raven.transform.position.y > 0f);
             Assert.Equal(player.m_attachPoint.position, player.transform.position);
+            // On the ground, whatever was pressed before the ride (a take-off press stays latched).
+            TestWorld.Press(KeyCode.G);
             EngineLoop.RunFor(2f);
 
             // The raven maps its attacks in the air only.

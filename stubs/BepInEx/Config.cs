@@ -93,8 +93,6 @@ namespace BepInEx.Configuration
         }
 
         public string ConfigFilePath { get; }
-        public bool SaveOnConfigSet { get; set; } = true;
-        public IEnumerable<ConfigDefinition> Keys => m_entries.Keys;
         public ConfigEntryBase this[ConfigDefinition key] => m_entries[key];
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) =>
@@ -107,7 +105,7 @@ namespace BepInEx.Configuration
             var entry = new ConfigEntry<T>(this, definition, defaultValue, configDescription);
             m_entries[definition] = entry;
             if (m_orphaned.Remove(definition, out var stored)) SetFromFile(entry, stored);
-            if (SaveOnConfigSet) Save();
+            Save();
             return entry;
         }
 
@@ -177,10 +175,7 @@ namespace BepInEx.Configuration
             File.WriteAllText(ConfigFilePath, text.ToString());
         }
 
-        internal void OnSettingChanged(ConfigEntryBase entry)
-        {
-            if (SaveOnConfigSet) Save();
-        }
+        internal void OnSettingChanged(ConfigEntryBase entry) => Save();
     }
 
     /// <summary>Turns setting values into the text written in the file and back.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for BepInEx's plug-in side: BaseUnityPlugin, BepInPlugin, Paths, logging and the
 // Chainloader that creates each plug-in's component on its manager object.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -26,23 +25,15 @@ namespace BepInEx
         public string Version { get; }
     }
 
-    public sealed class PluginInfo
-    {
-        public BepInPlugin Metadata { get; internal set; }
-        public BaseUnityPlugin Instance { get; internal set; }
-    }
-
     public abstract class BaseUnityPlugin : MonoBehaviour
     {
         protected BaseUnityPlugin()
         {
             var metadata = GetType().GetCustomAttribute<BepInPlugin>();
-            Info = new PluginInfo { Metadata = metadata, Instance = this };
             Logger = BepInEx.Logging.Logger.CreateLogSource(metadata.Name);
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"), true, metadata);
         }
 
-        public PluginInfo Info { get; }
         public ConfigFile Config { get; }
         protected ManualLogSource Logger { get; }
     }
@@ -59,17 +50,13 @@ namespace BepInEx.Bootstrap
     public static class Chainloader
     {
         public static GameObject ManagerObject { get; private set; }
-        public static Dictionary<string, PluginInfo> PluginInfos { get; } = new();
 
         /// <summary>Creates the manager object and adds a component for each plug-in class in the assembly.</summary>
         public static void Start(Assembly pluginAssembly)
         {
             ManagerObject ??= new GameObject("BepInEx_Manager");
             foreach (var type in pluginAssembly.GetTypes().Where(t => typeof(BaseUnityPlugin).IsAssignableFrom(t) && !t.IsAbstract))
-            {
-                var plugin = (BaseUnityPlugin)ManagerObject.AddComponent(type);
-                PluginInfos[plugin.Info.Metadata.GUID] = plugin.Info;
-            }
+                ManagerObject.AddComponent(type);
         }
     }
 }
@@ -88,13 +75,7 @@ namespace BepInEx.Logging
         public ManualLogSource(string sourceName) => SourceName = sourceName;
         public string SourceName { get; }
 
-        public event Action<LogLevel, object> LogEvent;
-
-        public void Log(LogLevel level, object data)
-        {
-            System.Console.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
-            LogEvent?.Invoke(level, data);
-        }
+        public void Log(LogLevel level, object data) => System.Console.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
 
         public void LogError(object data) => Log(LogLevel.Error, data);
         public void LogWarning(object data) => Log(LogLevel.Warning, data);

@@ -94,7 +94,8 @@ namespace CreatureManager
 
         public readonly DropList Drops = new();
 
-        // Spawn settings, read each time a SpawnSystem wakes.
+        // Spawn settings. Each time a SpawnSystem wakes, CanSpawn, Biome and SpawnChance make the
+        // spawn entry; the others are kept for the plug-in to set and change nothing here.
         public bool CanSpawn { get; set; }
         public Heightmap.Biome Biome { get; set; }
         public SpawnArea SpecificSpawnArea { get; set; } = SpawnArea.Everywhere;
@@ -142,31 +143,7 @@ namespace CreatureManager
             }).Where(d => d.m_prefab).ToList();
         }
 
-        private SpawnSystem.SpawnData SpawnData() => new()
-        {
-            m_name = Prefab.name,
-            m_prefab = Prefab,
-            m_biome = Biome,
-            m_biomeArea = (Heightmap.BiomeArea)SpecificSpawnArea,
-            m_inForest = ForestSpawn != Forest.No,
-            m_outsideForest = ForestSpawn != Forest.Yes,
-            m_groundOffset = SpawnAltitude,
-            m_minAltitude = RequiredAltitude.min,
-            m_maxAltitude = RequiredAltitude.max,
-            m_minOceanDepth = RequiredOceanDepth.min,
-            m_maxOceanDepth = RequiredOceanDepth.max,
-            m_spawnAtDay = SpecificSpawnTime != SpawnTime.Night,
-            m_spawnAtNight = SpecificSpawnTime != SpawnTime.Day,
-            m_requiredGlobalKey = GameNames.GlobalKeys[(int)RequiredGlobalKey],
-            m_requiredEnvironments = RequiredWeather == Weather.None ? new() : new() { GameNames.Environments[(int)RequiredWeather] },
-            m_spawnChance = SpawnChance,
-            m_maxSpawned = Maximum,
-            m_spawnInterval = CheckSpawnInterval,
-            m_groupSizeMin = (int)GroupSize.min,
-            m_groupSizeMax = (int)GroupSize.max,
-            m_maxLevel = CanHaveStars ? 3 : 1,
-            m_huntPlayer = AttackImmediately
-        };
+        private SpawnSystem.SpawnData SpawnData() => new() { m_name = Prefab.name, m_prefab = Prefab, m_biome = Biome, m_spawnChance = SpawnChance };
 
         private static void Patch_ZNetSceneAwake(ZNetScene __instance)
         {

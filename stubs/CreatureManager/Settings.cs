@@ -1,6 +1,5 @@
 // Replacement for the CreatureManager library, written from the plug-in's calls: the value types
-// of a creature's settings (ranges, drops and the spawn condition enums) and the game values the
-// enums stand for.
+// of a creature's settings (ranges, drops and the spawn condition enums).
 using System.Collections.Generic;
 
 namespace CreatureManager
@@ -31,7 +30,7 @@ namespace CreatureManager
         public Drop this[string prefabName] => drops.TryGetValue(prefabName, out var drop) ? drop : drops[prefabName] = new Drop();
     }
 
-    /// <summary>Where in a biome it spawns; the values are those of Heightmap.BiomeArea.</summary>
+    /// <summary>Where in a biome it spawns.</summary>
     public enum SpawnArea { Edge = 1, Center = 2, Everywhere = 3 }
 
     /// <summary>In forest (Yes), outside forest (No) or both.</summary>
@@ -39,17 +38,9 @@ namespace CreatureManager
 
     public enum SpawnTime { Day, Night, Always }
 
-    /// <summary>The boss a player must have defeated first; GlobalKeys holds the game's key for each.</summary>
+    /// <summary>The boss a player must have defeated first.</summary>
     public enum GlobalKey { None, DefeatedEikthyr, DefeatedTheElder, DefeatedBonemass, DefeatedModer, DefeatedYagluth, DefeatedTheQueen, DefeatedFader }
 
-    /// <summary>The weather it spawns in (None: any); Environments holds the game's environment name for each.</summary>
+    /// <summary>The weather it spawns in (None: any).</summary>
     public enum Weather { None, ClearSkies, Rain, ThunderStorm, Snow, AshlandsAshrain }
-
-    internal static class GameNames
-    {
-        public static readonly string[] GlobalKeys =
-            { "", "defeated_eikthyr", "defeated_gdking", "defeated_bonemass", "defeated_dragon", "defeated_goblinking", "defeated_queen", "defeated_fader" };
-
-        public static readonly string[] Environments = { "", "Clear", "Rain", "ThunderStorm", "Snow", "Ashlands_ashrain" };
-    }
 }

@@ -13,9 +13,8 @@ namespace ServerSync
         private readonly List<OwnConfigEntryBase> m_configs = new();
         internal readonly Dictionary<string, CustomSyncedValueBase> m_customValues = new();
 
-        public ConfigSync(string name) => Name = name;
+        public ConfigSync(string name) { }
 
-        public string Name { get; }
         public string DisplayName { get; set; }
         public string CurrentVersion { get; set; }
         public string MinimumRequiredVersion { get; set; }
@@ -64,12 +63,10 @@ namespace ServerSync
 
         public CustomSyncedValue(ConfigSync configSync, string identifier, T value = default)
         {
-            Identifier = identifier;
             m_value = value;
             configSync.m_customValues[identifier] = this;
         }
 
-        public string Identifier { get; }
         public event Action ValueChanged;
 
         public T Value

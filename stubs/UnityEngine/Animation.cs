@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, float> m_floats = new();
         private readonly Dictionary<int, bool> m_bools = new();
-        private readonly Dictionary<int, int> m_ints = new();
         /// <summary>The controller's state behaviours; an animator in the scene plays its own copies of them.</summary>
         private Dictionary<string, List<StateMachineBehaviour>> m_stateBehaviours = new();
         private readonly Dictionary<int, (string name, float time)> m_layers = new();
@@ -40,16 +39,10 @@ namespace UnityEngine
         public bool GetBool(int id) => m_bools.TryGetValue(id, out var v) && v;
         public void SetBool(string name, bool value) { m_names.Add(name); SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) => m_bools[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => m_ints.TryGetValue(id, out var v) ? v : 0;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public void SetInteger(int id, int value) => m_ints[id] = value;
 
         /// <summary>A trigger stays set until something resets it; GetBool reads it, as in the engine.</summary>
         public void SetTrigger(string name) => SetBool(name, true);
-        public void SetTrigger(int id) => SetBool(id, true);
         public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
 
         public void Play(string stateName) => Play(stateName, 0);
 
@@ -68,8 +61,6 @@ namespace UnityEngine
             if (!m_stateBehaviours.TryGetValue(stateName, out var list)) m_stateBehaviours[stateName] = list = new List<StateMachineBehaviour>();
             list.Add(behaviour);
         }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => m_stateBehaviours.Values.SelectMany(l => l).OfType<T>().FirstOrDefault();
 
         private void Awake() => m_stateBehaviours = m_stateBehaviours.ToDictionary(p => p.Key, p => p.Value.Select(b => Instantiate(b)).ToList());
 

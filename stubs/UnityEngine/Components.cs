@@ -1,5 +1,7 @@
 // Stand-in for the engine's built-in components and assets that the plug-in reads or writes.
-// They hold their values; nothing is rendered or simulated.
+// They hold their values; nothing is rendered. The only simulation is the Rigidbody's: each physics
+// step integrates its velocity into its position, with gravity down to the ground plane, unless it
+// is kinematic.
 using System.Linq;
 
 namespace UnityEngine
@@ -14,7 +16,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
     }
 
     public class CanvasGroup : Behaviour
@@ -25,8 +26,8 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Velocity that the physics step integrates into the position, with gravity down
-    /// to the ground plane.</summary>
+    /// <summary>Velocity that each physics step integrates into the position, with gravity down
+    /// to the ground plane, unless the body is kinematic.</summary>
     public class Rigidbody : Component
     {
         public Vector3 linearVelocity { get; set; }
@@ -110,16 +111,14 @@ namespace UnityEngine
         public float reverbZoneMix { get; set; } = 1f;
         public bool bypassEffects { get; set; }
         public bool bypassListenerEffects { get; set; }
-        /// <summary>How often it has been played; nothing is heard.</summary>
-        public int playCount { get; private set; }
-        public void Play() => playCount++;
+        /// <summary>Nothing is heard.</summary>
+        public void Play() { }
     }
     public class Canvas : Behaviour
     {
         public static void ForceUpdateCanvases() { }
     }
     public class Camera : Behaviour { }
-    public class Gradient { }
     public class AnimatorControllerParameter
     {
         public string name { get; set; } = "";
@@ -190,7 +189,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => s_floats[key] = value;
         public static void Save() { }
     }
-    public static class GUI { }
 }
 
 namespace UnityEngine.Events
@@ -212,7 +210,6 @@ namespace UnityEngine.UI
     {
         public Events.UnityEvent onClick { get; } = new();
     }
-    public class Toggle : Behaviour { }
     public class ContentSizeFitter : Behaviour { }
 }
 

@@ -1,5 +1,4 @@
-// Stand-in for the engine's log: Debug writes to standard output and raises
-// Application.logMessageReceived, as the engine's log handler would.
+// Stand-in for the engine's log: Debug writes to standard output, as the engine's log handler would.
 using System;
 
 namespace UnityEngine
@@ -10,20 +9,13 @@ namespace UnityEngine
     {
         public static void Log(object message) => Application.Write(message?.ToString(), "", LogType.Log);
         public static void LogWarning(object message) => Application.Write(message?.ToString(), "", LogType.Warning);
-        public static void LogError(object message) => Application.Write(message?.ToString(), "", LogType.Error);
         public static void LogException(Exception exception) =>
             Application.Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
     }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-
-        internal static void Write(string message, string stackTrace, LogType type)
-        {
+        internal static void Write(string message, string stackTrace, LogType type) =>
             System.Console.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"{type}: {message}\n{stackTrace}" : $"{type}: {message}");
-            logMessageReceived?.Invoke(message, stackTrace, type);
-        }
     }
 }

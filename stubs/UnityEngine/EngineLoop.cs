@@ -18,8 +18,6 @@ namespace UnityEngine
         private static readonly List<(Object target, float time)> s_destroyQueue = new();
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new();
 
-        public static bool InFrame { get; private set; }
-
         internal static void Register(GameObject go) => s_objects.Add(go);
         internal static void Unregister(GameObject go) => s_objects.Remove(go);
         internal static void Register(Behaviour b) { if (!s_behaviours.Contains(b)) s_behaviours.Add(b); }
@@ -38,7 +36,6 @@ namespace UnityEngine
 
         private static void StepOnce()
         {
-            InFrame = true;
             try
             {
                 Time.Advance();
@@ -59,7 +56,6 @@ namespace UnityEngine
             }
             finally
             {
-                InFrame = false;
                 Input.EndFrame();
             }
         }
@@ -103,7 +99,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         private readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
         private readonly Stack<IEnumerator> m_stack = new();
         private object m_wait;
         private int m_yieldFrame;
@@ -112,7 +107,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
-            m_root = routine;
             m_stack.Push(routine);
         }
 
@@ -166,10 +160,8 @@ namespace UnityEngine
             switch (m_wait)
             {
                 case WaitForEndOfFrame: return phase == EngineLoop.Phase.EndOfFrame;
-                case WaitForFixedUpdate: return phase == EngineLoop.Phase.Fixed && Time.frameCount > m_yieldFrame;
                 case float until: return phase == EngineLoop.Phase.Update && Time.time >= until - 1e-5f;
                 case Coroutine other: return phase == EngineLoop.Phase.Update && other.m_done;
-                case CustomYieldInstruction custom: return phase == EngineLoop.Phase.Update && !custom.keepWaiting;
                 default: return phase == EngineLoop.Phase.Update && Time.frameCount > m_yieldFrame;
             }
         }
@@ -182,29 +174,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) => m_predicate = predicate;
-        public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) => m_predicate = predicate;
-        public override bool keepWaiting => m_predicate();
-    }
 
     public static class Time
     {

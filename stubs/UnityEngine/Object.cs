@@ -61,13 +61,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Clone(original, parent, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Clone(original, null, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Clone(original, parent, position, rotation);
-        public static Object Instantiate(Object original) => Clone(original, null, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Clone(original, null, position, rotation);
 
@@ -132,17 +127,12 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
-        public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf => m_activeSelf;
 
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
 
         /// <summary>Active and in the scene, not part of an asset: only such objects wake and update.</summary>
         internal bool Running => activeInHierarchy && !m_transform.root.gameObject.m_isAsset;
-
-        public bool CompareTag(string value) => tag == value;
 
         public void SetActive(bool value)
         {
@@ -171,8 +161,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var result = new List<T>();
@@ -262,15 +250,10 @@ namespace UnityEngine
 
         internal GameObject CloneTree(Dictionary<object, object> map)
         {
-            var copy = new GameObject(name) { m_activeSelf = m_activeSelf, layer = layer, tag = tag };
+            var copy = new GameObject(name) { m_activeSelf = m_activeSelf };
             copy.m_activeSelf = false;
             map[this] = copy;
-            if (m_transform is RectTransform rect)
-            {
-                var copyRect = copy.ReplaceTransform();
-                copyRect.anchoredPosition = rect.anchoredPosition;
-                copyRect.sizeDelta = rect.sizeDelta;
-            }
+            if (m_transform is RectTransform rect) copy.ReplaceTransform().anchoredPosition = rect.anchoredPosition;
             map[m_transform] = copy.m_transform;
             copy.m_transform.localPosition = m_transform.localPosition;
             copy.m_transform.localRotation = m_transform.localRotation;
@@ -299,18 +282,12 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.transform;
         public override string name { get => m_gameObject?.name ?? ""; set { if (m_gameObject != null) m_gameObject.name = value; } }
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        public bool CompareTag(string value) => m_gameObject.CompareTag(value);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => m_gameObject.GetComponentInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -390,21 +367,10 @@ namespace UnityEngine
             m_coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine) => m_coroutines.FindAll(c => c.m_root == routine).ForEach(StopCoroutine);
-
         public void StopAllCoroutines()
         {
             foreach (var c in m_coroutines) c.m_done = true;
             m_coroutines.Clear();
-        }
-
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(InvokeLater(methodName, time));
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineLoop.Call(this, methodName);
         }
 
         public static void print(object message) => Debug.Log(message);
@@ -436,7 +402,6 @@ namespace UnityEngine
             set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -474,10 +439,6 @@ namespace UnityEngine
             else if (wasActive && !gameObject.Running) gameObject.Deactivate();
         }
 
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-        public void LookAt(Transform target) => LookAt(target.position);
-
         public Transform Find(string n)
         {
             var parts = n.Split('/');
@@ -489,8 +450,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public bool IsChildOf(Transform p) => this == p || (m_parent != null && m_parent.IsChildOf(p));
     }
 
     /// <summary>Copies what Unity's serializer copies: public and [SerializeField] fields.</summary>

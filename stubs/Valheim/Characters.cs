@@ -10,20 +10,17 @@ using UnityEngine;
 
 public interface IDoodadController
 {
-    Component GetControlledComponent();
     void ApplyControlls(Vector3 moveDir, Vector3 lookDir, bool run, bool autoRun, bool block);
 }
 
 public interface Hoverable
 {
     string GetHoverText();
-    string GetHoverName();
 }
 
 public interface Interactable
 {
     bool Interact(Humanoid user, bool hold, bool alt);
-    bool UseItem(Humanoid user, ItemDrop.ItemData item);
 }
 
 public class Character : MonoBehaviour, Hoverable
@@ -47,7 +44,6 @@ public class Character : MonoBehaviour, Hoverable
     public float m_jumpForce = 10f, m_jumpForceForward, m_jumpForceTiredFactor = 0.7f, m_airControl = 0.1f;
     public float m_swimSpeed = 2f, m_swimTurnSpeed = 100f, m_swimAcceleration = 0.05f;
     public bool m_tolerateWater = true, m_tolerateFire, m_tolerateSmoke = true, m_tolerateTar;
-    public float m_staggerMultiplier = 1f;
     public HitData.DamageModifiers m_damageModifiers;
     public EffectList m_deathEffects = new();
 
@@ -64,11 +60,9 @@ public class Character : MonoBehaviour, Hoverable
     public bool m_sliding;
     public bool m_wallRunning;
     public float m_slippage;
-    public float m_lastGroundTouch;
     /// <summary>Seconds since the character was last damaged.</summary>
     public float m_timeSinceHurt = 99999f;
     public bool m_groundContact = true;
-    public Action<float, Character> m_onDamaged;
     public Action m_onDeath;
 
     /// <summary>The character itself, so code holding a character reads it like a component's owner.</summary>
@@ -116,7 +110,6 @@ public class Character : MonoBehaviour, Hoverable
     public Vector3 GetCenterPoint() => transform.position + Vector3.up;
     public bool IsOnGround() => m_groundContact && !m_flying;
     public bool InAttack() => false;
-    public bool IsRiding() => false;
 
     public float GetHealth() => m_nview && m_nview.IsValid() ? m_nview.GetZDO().GetFloat("health", GetMaxHealth()) : m_health;
     public void SetHealth(float health)
@@ -155,7 +148,6 @@ public class Character : MonoBehaviour, Hoverable
         var damage = hit.GetTotalDamage();
         m_timeSinceHurt = 0f;
         SetHealth(GetHealth() - damage);
-        m_onDamaged?.Invoke(damage, hit.GetAttacker());
         if (m_baseAI) m_baseAI.OnDamaged(damage, hit.GetAttacker());
         if (GetHealth() <= 0f) OnDeath();
     }
@@ -189,8 +181,6 @@ public class Character : MonoBehaviour, Hoverable
     protected void UpdateGroundContact(float dt)
     {
         m_groundContact = transform.position.y <= ZoneSystem.GroundHeight(transform.position) + 0.05f;
-        if (m_groundContact) m_lastGroundTouch = 0f;
-        else m_lastGroundTouch += dt;
     }
 
     public void ApplySlide(float dt, ref Vector3 currentVel, Vector3 bodyVel, bool running)
@@ -211,9 +201,6 @@ public class Character : MonoBehaviour, Hoverable
     }
 
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null) { }
-
-    public void Land() => m_flying = false;
-    public void UseStamina(float stamina) { }
 }
 
 public class Humanoid : Character
@@ -271,7 +258,6 @@ public class Humanoid : Character
     {
         if (item.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Shield) m_leftItem = item;
         else m_rightItem = item;
-        item.m_equipped = true;
         return true;
     }
 
@@ -280,7 +266,6 @@ public class Humanoid : Character
         if (item == null) return;
         if (m_rightItem == item) m_rightItem = null;
         if (m_leftItem == item) m_leftItem = null;
-        item.m_equipped = false;
     }
 
     public bool IsItemEquiped(ItemDrop.ItemData item) => item != null && (m_rightItem == item || m_leftItem == item);
@@ -324,7 +309,6 @@ public class Player : Humanoid
     public string m_attachAnimation = "";
     public Transform m_attachPoint;
     public GameObject m_visual;
-    public float m_maxStamina = 100f;
     public bool m_attack, m_attackHold, m_secondaryAttack, m_blocking, m_crouchToggled, m_jump, m_autoRun;
     /// <summary>What the crosshair points at: the host or a test sets it.</summary>
     public GameObject m_hovering;
@@ -335,11 +319,6 @@ public class Player : Humanoid
     public long m_playerID = 1L;
     /// <summary>Values other code keeps on the player; saved with the character.</summary>
     public Dictionary<string, string> m_customData = new();
-
-    public class Food
-    {
-        public ItemDrop.ItemData m_item;
-    }
 
     public override bool IsPlayer() => true;
 
@@ -469,10 +448,6 @@ public class Player : Humanoid
     {
         if (this == m_localPlayer && MessageHud.instance) MessageHud.instance.ShowMessage(type, msg, amount, icon);
     }
-
-    public float GetStamina() => m_maxStamina;
-    public float GetMaxStamina() => m_maxStamina;
-    public float GetSkillFactor(Skills.SkillType skill) => 0f;
 }
 
 /// <summary>Reads the player's buttons each physics frame and hands them to Player.SetControls.</summary>

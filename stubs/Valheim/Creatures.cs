@@ -24,8 +24,6 @@ public class BaseAI : MonoBehaviour
     public ZNetView m_nview;
     public bool m_alerted;
     public float m_timeSinceHurt = 99999f;
-    public Vector3 m_patrolPoint;
-    public bool m_patrol;
 
     public virtual void Awake()
     {
@@ -53,15 +51,10 @@ public class BaseAI : MonoBehaviour
         if (attacker) SetAlerted(true);
     }
 
-    public void SetPatrolPoint() => SetPatrolPoint(transform.position);
+    /// <summary>The stand-in's AI has no patrol: nothing keeps or reads a patrol point.</summary>
+    public void SetPatrolPoint() { }
 
-    private void SetPatrolPoint(Vector3 point)
-    {
-        m_patrol = true;
-        m_patrolPoint = point;
-    }
-
-    public void ResetPatrolPoint() => m_patrol = false;
+    public void ResetPatrolPoint() { }
 
     /// <summary>Walks toward the object, running when it is far.</summary>
     public void Follow(GameObject go, float dt)
@@ -131,7 +124,7 @@ public class MonsterAI : BaseAI
     public float m_fleeIfLowHealth;
     public bool m_tamable, m_huntPlayer;
     public float m_fleeTimeSinceHurt = 20f;
-    public bool m_circulateWhileCharging, m_circulateWhileChargingFlying, m_enableHuntPlayer, m_attackPlayerObjects = true;
+    public bool m_circulateWhileCharging, m_enableHuntPlayer, m_attackPlayerObjects = true;
     public float m_interceptTimeMax, m_interceptTimeMin, m_maxChaseDistance, m_minAttackInterval;
     public float m_circleTargetInterval, m_circleTargetDuration = 5f, m_circleTargetDistance = 10f;
     public bool m_sleeping;
@@ -312,8 +305,6 @@ public class Tameable : MonoBehaviour, Interactable, Hoverable
 
     public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 
-    public string GetHoverName() => m_character.GetHoverName();
-
     public string GetHoverText()
     {
         if (!m_nview.IsValid()) return "";
@@ -340,11 +331,10 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     public Transform m_attachPoint;
     public Vector3 m_detachOffset = new(0f, 0.5f, 0f);
     public string m_attachAnimation = "attach_chair";
-    public float m_maxStamina = 100f, m_runStaminaDrain = 10f, m_swimStaminaDrain = 10f, m_staminaRegen = 10f, m_staminaRegenHungry = 10f;
+    public float m_maxStamina = 100f, m_staminaRegen = 10f, m_staminaRegenHungry = 10f;
 
     public Character m_character;
     public ZNetView m_nview;
-    public Tameable m_tambable;
     public MonsterAI m_monsterAI;
     public Vector3 m_controlDir;
     public Speed m_speed;
@@ -353,7 +343,6 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     {
         m_character = gameObject.GetComponentInParent<Character>();
         m_nview = m_character ? m_character.GetComponent<ZNetView>() : null;
-        m_tambable = gameObject.GetComponentInParent<Tameable>();
         m_monsterAI = gameObject.GetComponentInParent<MonsterAI>();
         if (!m_nview || !m_nview.IsValid()) return;
         m_nview.Register<Vector3, int, float>("Controls", RPC_Controls);
@@ -361,14 +350,12 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
         m_nview.Register<long>("ReleaseControl", RPC_ReleaseControl);
     }
 
-    public Component GetControlledComponent() => m_character;
     public Character GetCharacter() => m_character;
     public void ResetControlls()
     {
         m_controlDir = Vector3.zero;
         m_speed = Speed.Stop;
     }
-    public bool IsValid() => this;
 
     public void FixedUpdate()
     {
@@ -448,14 +435,10 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
         return user != 0L && Player.GetAllPlayers().Any(p => p.GetPlayerID() == user && p.IsAttached() && (object)p.GetDoodadController() == this);
     }
 
-    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
     public string GetHoverText() => Localization.instance.Localize(m_hoverText + "\n[<color=yellow><b>$KEY_Use</b></color>] $hud_ride");
-    public string GetHoverName() => Localization.instance.Localize(m_hoverText);
 
     public float GetStamina() => m_nview.GetZDO().GetFloat("stamina", m_maxStamina);
-    public float GetMaxStamina() => m_maxStamina;
     public void SetStamina(float stamina) => m_nview.GetZDO().Set("stamina", Mathf.Clamp(stamina, 0f, m_maxStamina));
-    public void UseStamina(float stamina) => SetStamina(GetStamina() - stamina);
 }
 
 public class CharacterDrop : MonoBehaviour

@@ -18,7 +18,6 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
         public int m_stack = 1;
         public int m_quality = 1;
         public int m_variant;
-        public bool m_equipped;
         public Vector2i m_gridPos;
         public SharedData m_shared = new();
         [NonSerialized] public GameObject m_dropPrefab;
@@ -36,7 +35,6 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
             public bool m_teleportable = true;
             public float m_food;
             public HitData.DamageTypes m_damages;
-            public HitData.DamageModifiers m_damageModifiers;
             public Attack m_attack = new();
             public Attack m_secondaryAttack = new();
             public StatusEffect m_attackStatusEffect;
@@ -46,7 +44,6 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
             public float m_attackForce = 30f;
             public int m_toolTier;
             public PieceTable m_buildPieces;
-            public EffectList m_consumeItemEffects = new();
         }
 
         public ItemData Clone()
@@ -81,16 +78,12 @@ public class ItemDrop : MonoBehaviour, Hoverable, Interactable
     public string GetHoverText() => Localization.instance.Localize(m_itemData.m_shared.m_name + (m_itemData.m_stack > 1 ? " x" + m_itemData.m_stack : "") +
                                                                    "\n[<color=yellow><b>$KEY_Use</b></color>] $inventory_pickup");
 
-    public string GetHoverName() => m_itemData.m_shared.m_name;
-
     public bool Interact(Humanoid character, bool repeat, bool alt)
     {
         if (repeat || !character.GetInventory().AddItem(m_itemData)) return false;
         ZNetScene.instance.Destroy(gameObject);
         return true;
     }
-
-    public bool UseItem(Humanoid user, ItemData item) => false;
 
     public static ItemDrop DropItem(ItemData item, int amount, Vector3 position, Quaternion rotation)
     {
@@ -111,13 +104,11 @@ public struct Vector2i
 public class Inventory
 {
     public List<ItemDrop.ItemData> m_inventory = new();
-    public string m_name;
     public int m_width;
     public int m_height;
 
     public Inventory(string name, int w, int h)
     {
-        m_name = name;
         m_width = w;
         m_height = h;
     }
@@ -163,17 +154,6 @@ public class Inventory
         return true;
     }
 
-    public bool AddItem(ItemDrop.ItemData item, int amount, int x, int y)
-    {
-        if (GetItemAt(x, y) != null) return false;
-        var copy = item.Clone();
-        copy.m_stack = amount;
-        copy.m_gridPos = new Vector2i(x, y);
-        m_inventory.Add(copy);
-        Changed();
-        return true;
-    }
-
     public bool AddItem(GameObject prefab, int amount) => AddItem(prefab.name, amount, 1, 0, 0L, "") != null;
 
     /// <summary>Adds the named item prefab from ObjectDB; null when it does not fit or is unknown.</summary>
@@ -211,17 +191,6 @@ public class Inventory
         if (item.m_stack <= 0) m_inventory.Remove(item);
         Changed();
         return true;
-    }
-
-    public void RemoveItem(string name, int amount, int itemQuality = -1, bool worldLevelBased = true)
-    {
-        foreach (var item in m_inventory.Where(i => i.m_shared.m_name == name).ToList())
-        {
-            var take = Math.Min(item.m_stack, amount);
-            RemoveItem(item, take);
-            amount -= take;
-            if (amount <= 0) break;
-        }
     }
 
     public bool RemoveOneItem(ItemDrop.ItemData item) => RemoveItem(item, 1);
@@ -311,9 +280,7 @@ public class Container : MonoBehaviour, Interactable, Hoverable
         GetInventory().RemoveAll();
     }
 
-    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
     public string GetHoverText() => Localization.instance.Localize(m_name + "\n[<color=yellow><b>$KEY_Use</b></color>] $piece_container_open");
-    public string GetHoverName() => m_name;
 }
 
 public class ObjectDB : MonoBehaviour
@@ -325,14 +292,10 @@ public class ObjectDB : MonoBehaviour
     public void Awake() => instance = this;
 
     public GameObject GetItemPrefab(string name) => m_items.Find(i => i && i.name == name);
-    public GameObject GetItemPrefab(int hash) => m_items.Find(i => i && i.name.GetStableHashCode() == hash);
     public StatusEffect GetStatusEffect(int nameHash) => m_StatusEffects.Find(s => s && s.name.GetStableHashCode() == nameHash);
 }
 
-public class StatusEffect : ScriptableObject
-{
-    public string m_name = "";
-}
+public class StatusEffect : ScriptableObject { }
 
 public class HitData
 {

@@ -84,7 +84,7 @@ public class ZNetView : MonoBehaviour
 
     private void Awake()
     {
-        m_zdo = new ZDO { m_prefab = Utils.GetPrefabName(gameObject.name).GetStableHashCode() };
+        m_zdo = new ZDO();
         if (ZNetScene.instance) ZNetScene.instance.m_instances[m_zdo] = this;
     }
 
@@ -101,7 +101,6 @@ public class ZNetView : MonoBehaviour
 
     public void Register(string name, System.Action<long> f) => m_functions[name.GetStableHashCode()] = f;
     public void Register<T>(string name, System.Action<long, T> f) => m_functions[name.GetStableHashCode()] = f;
-    public void Register<T, U>(string name, System.Action<long, T, U> f) => m_functions[name.GetStableHashCode()] = f;
     public void Register<T, U, V>(string name, System.Action<long, T, U, V> f) => m_functions[name.GetStableHashCode()] = f;
 
     public const long Everybody = 0L;
@@ -150,11 +149,9 @@ public struct ZDOID : System.IEquatable<ZDOID>
 public class ZDO
 {
     private readonly Dictionary<int, object> m_values = new();
-    public int m_prefab;
     public ZDOID m_uid = ZDOMan.NextId();
     private long m_owner = ZDOMan.GetSessionID();
 
-    public int GetPrefab() => m_prefab;
     public long GetOwner() => m_owner;
     public void SetOwner(long uid) => m_owner = uid;
     public bool IsOwner() => m_owner == ZDOMan.GetSessionID();
@@ -164,7 +161,6 @@ public class ZDO
     public void Set(string name, long value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, float value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, string value) => Set(name.GetStableHashCode(), value);
-    public void Set(string name, Vector3 value) => Set(name.GetStableHashCode(), value);
     public void Set(int hash, bool value) => m_values[hash] = value;
     public void Set(int hash, int value) => m_values[hash] = value;
     public void Set(int hash, long value) => m_values[hash] = value;
@@ -177,7 +173,6 @@ public class ZDO
     public float GetFloat(string name, float defaultValue = 0f) => Get(name.GetStableHashCode(), defaultValue);
     public string GetString(string name, string defaultValue = "") => Get(name.GetStableHashCode(), defaultValue);
     public bool GetBool(int hash, bool defaultValue = false) => Get(hash, defaultValue);
-    public int GetInt(int hash, int defaultValue = 0) => Get(hash, defaultValue);
     public long GetLong(int hash, long defaultValue = 0L) => Get(hash, defaultValue);
     public float GetFloat(int hash, float defaultValue = 0f) => Get(hash, defaultValue);
     public string GetString(int hash, string defaultValue = "") => Get(hash, defaultValue);
@@ -206,9 +201,6 @@ public class ZRoutedRpc
     public void Register<T, U, V>(string name, System.Action<long, T, U, V> f) => m_functions[name] = f;
     public void Register<T, U, V, W, X>(string name, System.Action<long, T, U, V, W, X> f) => m_functions[name] = f;
 
-    public void InvokeRoutedRPC(ZDOID targetZDO, string methodName, params object[] parameters) =>
-        InvokeRoutedRPC(ZDOMan.GetSessionID(), methodName, parameters);
-
     public void InvokeRoutedRPC(long targetPeerID, string methodName, params object[] parameters)
     {
         if (!m_functions.TryGetValue(methodName, out var f)) return;
@@ -229,7 +221,6 @@ public class ZPackage
     public ZPackage(string base64) { foreach (var part in base64.Split('|')) if (part.Length > 0) m_values.Add(part); }
 
     public void Write(int v) => m_values.Add(v.ToString(System.Globalization.CultureInfo.InvariantCulture));
-    public void Write(float v) => m_values.Add(v.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
     public void Write(bool v) => m_values.Add(v ? "1" : "0");
     /// <summary>Marked, so an empty text is still a value when the package is read back.</summary>
     public void Write(string v) => m_values.Add("s" + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v ?? "")));

@@ -20,7 +20,6 @@ public class Piece : MonoBehaviour
 
     public string m_name = "";
     public string m_description = "";
-    public Sprite m_icon;
     public PieceCategory m_category;
     public CraftingStation m_craftingStation;
     public Requirement[] m_resources = Array.Empty<Requirement>();
@@ -75,20 +74,7 @@ public class SpawnSystem : MonoBehaviour
         public string m_name = "";
         public GameObject m_prefab;
         public Heightmap.Biome m_biome;
-        public Heightmap.BiomeArea m_biomeArea = Heightmap.BiomeArea.Everything;
-        public int m_maxSpawned = 1;
-        public float m_spawnInterval = 4f;
         public float m_spawnChance = 100f;
-        public string m_requiredGlobalKey = "";
-        public List<string> m_requiredEnvironments = new();
-        public int m_groupSizeMin = 1, m_groupSizeMax = 1;
-        public bool m_spawnAtDay = true, m_spawnAtNight = true;
-        public float m_minAltitude = -1000f, m_maxAltitude = 1000f;
-        public bool m_inForest = true, m_outsideForest = true;
-        public float m_minOceanDepth, m_maxOceanDepth;
-        public bool m_huntPlayer;
-        public float m_groundOffset = 0.5f;
-        public int m_maxLevel = 1;
     }
 
     public List<SpawnSystemList> m_spawnLists = new();

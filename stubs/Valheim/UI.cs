@@ -58,8 +58,6 @@ public class Hud : MonoBehaviour
         m_mountHealthBarFast.SetValue(character.GetHealthPercentage());
         m_mountHealthBarSlow.SetValue(character.GetHealthPercentage());
     }
-
-    public void ShowMessage(MessageHud.MessageType type, string text) => MessageHud.instance.ShowMessage(type, text);
 }
 
 public class GuiBar : MonoBehaviour
@@ -184,12 +182,9 @@ public class Minimap : MonoBehaviour
 
     public class PinData
     {
-        public string m_name;
-        public PinType m_type;
         public Sprite m_icon;
         public Vector3 m_pos;
         public bool m_save;
-        public bool m_checked;
         public RectTransform m_uiElement;
     }
 
@@ -205,7 +200,7 @@ public class Minimap : MonoBehaviour
 
     public PinData AddPin(Vector3 pos, PinType type, string name, bool save, bool isChecked, long ownerID = 0L, string author = "")
     {
-        var pin = new PinData { m_pos = pos, m_type = type, m_name = name, m_save = save, m_checked = isChecked };
+        var pin = new PinData { m_pos = pos, m_save = save };
         pin.m_uiElement = UIObjects.Child<RectTransform>(this, "pin_" + name);
         m_pins.Add(pin);
         return pin;
@@ -230,13 +225,11 @@ public class Terminal : MonoBehaviour
     {
         public ConsoleEventArgs(string line, Terminal context)
         {
-            FullLine = line;
             Args = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             Context = context;
         }
 
         public string[] Args { get; }
-        public string FullLine { get; }
         public Terminal Context { get; }
         public int Length => Args.Length;
         public string this[int i] => Args[i];
@@ -248,13 +241,11 @@ public class Terminal : MonoBehaviour
             bool onlyServer = false, bool isSecret = false, bool allowInDevBuild = false, Func<List<string>> optionsFetcher = null)
         {
             Command = command.ToLower();
-            Description = description;
             Action = action;
             commands[Command] = this;
         }
 
         public string Command { get; }
-        public string Description { get; }
         public ConsoleEvent Action { get; }
     }
 
@@ -371,16 +362,10 @@ public class UIInputHandler : MonoBehaviour
     public System.Action<UIInputHandler> m_onLeftClick, m_onPointerEnter, m_onPointerExit;
 }
 
+/// <summary>Shows nothing: the stand-in keeps no tooltip text.</summary>
 public class UITooltip : MonoBehaviour
 {
-    public string m_topic = "";
-    public string m_text = "";
-
-    public void Set(string topic, string text)
-    {
-        m_topic = topic;
-        m_text = text;
-    }
+    public void Set(string topic, string text) { }
 }
 
 public class Menu : Window

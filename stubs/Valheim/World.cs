@@ -26,8 +26,6 @@ public class Heightmap : MonoBehaviour
         None = 0, Meadows = 1, Swamp = 2, Mountain = 4, BlackForest = 8, Plains = 16, AshLands = 32, DeepNorth = 64,
         Ocean = 256, Mistlands = 512, All = 895
     }
-
-    public enum BiomeArea { Edge = 1, Median = 2, Everything = 3 }
 }
 
 public class ZoneSystem : MonoBehaviour
@@ -42,11 +40,6 @@ public class ZoneSystem : MonoBehaviour
     public static float GroundHeight(Vector3 p) => 0f;
 
     public float GetGroundHeight(Vector3 p) => GroundHeight(p);
-    public bool GetGroundHeight(Vector3 p, out float height)
-    {
-        height = GroundHeight(p);
-        return true;
-    }
 
     public Heightmap.Biome GetBiome(Vector3 point) => m_biome;
 }
@@ -73,14 +66,9 @@ public class Skills : MonoBehaviour
 
 public class AudioMan : MonoBehaviour
 {
-    public static AudioMan instance;
     public AudioMixer m_masterMixer;
 
-    public void Awake()
-    {
-        instance = this;
-        m_masterMixer ??= new AudioMixer();
-    }
+    public void Awake() => m_masterMixer ??= new AudioMixer();
 }
 
 public class FootStep : MonoBehaviour
@@ -107,15 +95,15 @@ public class FootStep : MonoBehaviour
     public void OnFoot(Transform foot) => m_footsteps++;
 }
 
-/// <summary>Which item models the character shows; the stand-in keeps their names.</summary>
+/// <summary>Which item models the character shows; the stand-in keeps the name of the right hand's.</summary>
 public class VisEquipment : MonoBehaviour
 {
-    public string m_rightItem = "", m_leftItem = "", m_rightBackItem = "", m_leftBackItem = "";
+    public string m_rightItem = "";
 
     public void SetRightItem(string name) => m_rightItem = name;
-    public void SetLeftItem(string name, int variant) => m_leftItem = name;
-    public void SetRightBackItem(string name) => m_rightBackItem = name;
-    public void SetLeftBackItem(string name, int variant) => m_leftBackItem = name;
+    public void SetLeftItem(string name, int variant) { }
+    public void SetRightBackItem(string name) { }
+    public void SetLeftBackItem(string name, int variant) { }
 }
 
 /// <summary>Effect prefabs played together; the stand-in instantiates them where asked.</summary>
@@ -154,8 +142,6 @@ public class ZSyncAnimation : MonoBehaviour
     private void Awake() => m_animator = GetComponentInChildren<Animator>();
 
     public void SetTrigger(string name) => m_animator?.SetTrigger(name);
-    public void SetBool(string name, bool value) => m_animator?.SetBool(name, value);
-    public void SetFloat(string name, float value) => m_animator?.SetFloat(name, value);
     public bool IsOwner() => GetComponent<ZNetView>()?.IsOwner() ?? true;
     public void SetBool(int hash, bool value) => m_animator?.SetBool(hash, value);
 }
