@@ -24,7 +24,7 @@ public class PrefabComponentTests
     {
         var horse = TestWorld.Spawn("mm_horse_white_wild", new Vector3(90f, 0f, 0f));
         var animator = horse.GetComponent<Character>().m_animator;
-        animator.Play("idle");
+        // The idle state plays from the spawn: it holds the base idle until a loop ends.
         animator.SetFloat("idle", 5f);
         EngineLoop.Step();
         Assert.Equal(0f, animator.GetFloat("idle"));

@@ -62,7 +62,12 @@ namespace UnityEngine
             list.Add(behaviour);
         }
 
-        private void Awake() => m_stateBehaviours = m_stateBehaviours.ToDictionary(p => p.Key, p => p.Value.Select(b => Instantiate(b)).ToList());
+        /// <summary>As the controller's entry, the first state with behaviours plays from the start.</summary>
+        private void Awake()
+        {
+            m_stateBehaviours = m_stateBehaviours.ToDictionary(p => p.Key, p => p.Value.Select(b => Instantiate(b)).ToList());
+            if (m_stateBehaviours.Count > 0) Play(m_stateBehaviours.Keys.First());
+        }
 
         private void Update()
         {
