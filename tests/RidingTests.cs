@@ -229,6 +229,9 @@ public class RidingTests
     {
         Config.JumpStaminaDrain.Value = true;
         Config.AttackStaminaDrain.Value = true;
+        // The mount spawns hungry: with no regeneration then, only jumps and attacks move its stamina.
+        var mounts = Rider.Edit("Mounts.yml", t => Rider.Set(Rider.Set(t, "mm_pegasus_white_mount", "stamina_regen", "5"),
+            "mm_pegasus_white_mount", "stamina_regen_hungry", "0"));
         var saddle = Rider.Mount("mm_pegasus_white_mount");
         var pegasus = (Humanoid)saddle.m_character;
         string? attacks = null;
@@ -258,6 +261,11 @@ public class RidingTests
             EngineLoop.RunFor(Config.AttackCooldown.Value);
             TestWorld.Press(KeyCode.Mouse0);
             Assert.Equal(100f - Config.AttackStaminaCost.Value - 35f, saddle.GetStamina());
+
+            // Fed, it gets its stamina back at the rate Mounts.yml gives.
+            pegasus.GetComponent<Tameable>().ResetFeedingTimer();
+            EngineLoop.RunFor(1f);
+            Assert.Equal(100f - Config.AttackStaminaCost.Value - 30f, saddle.GetStamina(), 1);
         }
         finally
         {
@@ -265,6 +273,7 @@ public class RidingTests
             Config.AttackStaminaDrain.Value = false;
             Config.UsePerAttackValues.Value = false;
             if (attacks != null) TestWorld.SaveSettings("Attacks.yml", attacks);
+            TestWorld.SaveSettings("Mounts.yml", mounts);
             Rider.Dismount(saddle);
         }
     }

@@ -91,7 +91,7 @@ public class TamedTests : IDisposable
     {
         var wolf = Tamed("mm_wolf_gray_wild", Vector3.right * 3f);
         var horse = Tamed("mm_horse_brown_wild", Vector3.left * 6f);
-        var pegasus = Tamed("mm_pegasus_black_wild", Vector3.forward * 80f);
+        var pegasus = Tamed("mm_pegasus_black_wild", Vector3.forward * 80f + Vector3.up * 20f);
         pegasus.m_flying = true;
         Tamed("mm_deer_red_wild", Vector3.back * 80f);
         EngineLoop.RunFor(1f);
@@ -107,8 +107,9 @@ public class TamedTests : IDisposable
         Assert.True(GameObject.Find("sfx_mm_horse_shout(Clone)"));
         EngineLoop.Step();
         Assert.Equal(Player.transform.position.y + 3f, pegasus.m_maxAirAltitude);
+        EngineLoop.RunFor(2f);
+        Assert.True(pegasus.transform.position.y <= pegasus.m_maxAirAltitude + 0.01f);
 
-        EngineLoop.RunFor(1f);
         TestWorld.Press(KeyCode.V);
         Assert.Equal("Your creatures will no longer follow you (3/4)", Message);
         Assert.All(new[] { wolf, horse, pegasus }, c => Assert.Null(Follower(c)));
@@ -252,7 +253,8 @@ public class TamedTests : IDisposable
             var (health, stamina, buffer) = (horse.GetHealth(), saddle.GetStamina(), armor.GetCurrentArmor());
             EngineLoop.RunFor(1f);
             Assert.Equal(health + 1f, horse.GetHealth(), 1);
-            Assert.Equal(stamina + 2f, saddle.GetStamina(), 1);
+            // The rest's regeneration comes on top of the saddle's own, the hungry one: the horse was never fed.
+            Assert.Equal(stamina + 2f + saddle.m_staminaRegenHungry, saddle.GetStamina(), 1);
             Assert.Equal(buffer + 3f, armor.GetCurrentArmor(), 1);
 
             EnvMan.instance.m_dayFraction = 0.5f;

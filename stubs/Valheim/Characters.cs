@@ -1,6 +1,7 @@
 // Stand-in for the game's creatures and player: Character, Humanoid and Player keep their health,
 // movement settings and controls; damage lowers health and a character dies at zero. Movement is
-// the rigidbody's velocity, integrated by the engine stand-in; nothing is animated.
+// the rigidbody's velocity, integrated by the engine stand-in, and a flyer stays under its altitude
+// cap; nothing is animated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,6 +175,8 @@ public class Character : MonoBehaviour, Hoverable
         var current = new Vector3(velocity.x, m_flying ? target.y : velocity.y, velocity.z);
         m_currentVel = Vector3.MoveTowards(current, new Vector3(target.x, current.y, target.z), speed * m_acceleration);
         ApplySlide(fixedDeltaTime, ref m_currentVel, velocity, m_run);
+        // A flyer rises no higher than its altitude cap and comes down at its flight speed when above it.
+        if (m_flying) m_currentVel.y = Mathf.Min(m_currentVel.y, Mathf.Max(-speed, (m_maxAirAltitude - transform.position.y) / fixedDeltaTime));
         m_body.linearVelocity = m_currentVel;
         if (m_moveDir.sqrMagnitude > 0.01f && !m_flying && CanWallRun()) m_wallRunning = false;
     }

@@ -1,6 +1,6 @@
 // Stand-in for the game's creature parts: the AI (BaseAI, MonsterAI) that follows, flees, eats
-// and picks targets in the plainest way, taming (Tameable), the saddle (Sadle) that a player rides,
-// and CharacterDrop that drops items on death.
+// and picks targets in the plainest way, taming (Tameable), the saddle (Sadle) that a player rides
+// and whose stamina comes back over time, and CharacterDrop that drops items on death.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -360,6 +360,7 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
     public void FixedUpdate()
     {
         if (!m_nview || !m_nview.IsValid()) return;
+        if (m_nview.IsOwner() && !m_character.IsDead()) UpdateStamina(Time.fixedDeltaTime);
         // Without a rider the creature's own AI moves it.
         if (!HaveValidUser())
         {
@@ -367,6 +368,15 @@ public class Sadle : MonoBehaviour, IDoodadController, Interactable, Hoverable
             return;
         }
         UpdateDrive(Time.fixedDeltaTime);
+    }
+
+    /// <summary>Stamina grows by the regeneration per second, the hungry one while the creature is hungry.</summary>
+    private void UpdateStamina(float dt)
+    {
+        var stamina = GetStamina();
+        if (stamina >= m_maxStamina) return;
+        var tameable = m_character.GetComponent<Tameable>();
+        SetStamina(stamina + (tameable && tameable.IsHungry() ? m_staminaRegenHungry : m_staminaRegen) * dt);
     }
 
     /// <summary>Steers the creature by the last controls received.</summary>
