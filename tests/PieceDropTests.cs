@@ -134,7 +134,7 @@ public class PieceDropTests
     {
         var pool = Pool;
         var saved = (pool.Enabled, pool.DropMode, pool.DropChance, pool.MinDrops, pool.MaxDrops, pool.ScaleWithPlayers,
-            pool.PlayerScaleMultiplier, pool.AddToInventory, pool.Items);
+            pool.PlayerScaleMultiplier, pool.AddToInventory, pool.Items, pool.DropPerPlayer);
         try
         {
             test(pool);
@@ -142,7 +142,7 @@ public class PieceDropTests
         finally
         {
             (pool.Enabled, pool.DropMode, pool.DropChance, pool.MinDrops, pool.MaxDrops, pool.ScaleWithPlayers,
-                pool.PlayerScaleMultiplier, pool.AddToInventory, pool.Items) = saved;
+                pool.PlayerScaleMultiplier, pool.AddToInventory, pool.Items, pool.DropPerPlayer) = saved;
             Sweep("sfx_mm_horse_idle(Clone)");
             Sweep("vfx_MeadTamer(Clone)");
         }
@@ -197,6 +197,22 @@ public class PieceDropTests
             Assert.Equal(2, KillBoss().Count);
             pool.ScaleWithPlayers = false;
             Assert.Empty(KillBoss());
+
+            // Dropped per player into the inventories, it is still one each.
+            pool.DropMode = "one";
+            pool.DropPerPlayer = true;
+            Assert.Equal(2, KillBoss().Count);
+
+            // In the session's next world, made with its own ZNet and Game, the other player's share still arrives.
+            var main = Game.instance.gameObject;
+            var playerPrefab = Game.instance.m_playerPrefab;
+            Game.instance.Logout();
+            Object.DestroyImmediate(Game.instance);
+            Object.DestroyImmediate(ZNet.instance);
+            main.AddComponent<ZNet>();
+            main.AddComponent<Game>().m_playerPrefab = playerPrefab;
+            EngineLoop.RunFor(5.1f);
+            Assert.Equal(2, KillBoss().Count);
         }
         finally
         {

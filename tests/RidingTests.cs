@@ -127,11 +127,14 @@ public class RidingTests
     [Fact]
     public void FlyerTakesOffClimbsDivesSprintsAndLands()
     {
+        // F pressed on foot (the feed key's default too) is no take-off for the ride after it.
+        TestWorld.Press(KeyCode.F);
         var saddle = Rider.Mount("mm_raven_white_mount");
         var raven = saddle.m_character;
         var cruise = raven.m_flyFastSpeed;
         try
         {
+            Assert.False(raven.m_flying);
             TestWorld.Press(KeyCode.F);
             Assert.True(raven.m_flying);
             Rider.Hold(50, KeyCode.Space);
@@ -182,6 +185,12 @@ public class RidingTests
             mounts = Rider.Edit("Mounts.yml", t => Rider.Set(t, "mm_horse_gray_mount", "type", "Flying"));
             TestWorld.Press(KeyCode.F);
             Assert.True(saddle.m_character.m_flying);
+
+            // With no flight settings of its own, a sky-pierce raises the nose and a power dive lowers it.
+            Rider.Hold(30, KeyCode.W, KeyCode.LeftShift, KeyCode.Space);
+            Assert.True(saddle.m_character.transform.forward.y > 0.5f);
+            Rider.Hold(30, KeyCode.W, KeyCode.LeftShift, KeyCode.LeftControl);
+            Assert.True(saddle.m_character.transform.forward.y < -0.5f);
         }
         finally
         {
@@ -290,8 +299,6 @@ public class RidingTests
             TestWorld.Press(KeyCode.Space);
             Assert.True(raven.transform.position.y > 0f);
             Assert.Equal(player.m_attachPoint.position, player.transform.position);
-            // On the ground, whatever was pressed before the ride (a take-off press stays latched).
-            TestWorld.Press(KeyCode.G);
             EngineLoop.RunFor(2f);
 
             // The raven maps its attacks in the air only.

@@ -14,14 +14,15 @@ public static class Drop
     // RPC Constants for cross-client item drops
     private const string RPC_AddItemToInventory = "MagicalMounts_AddItemToInventory";
     private const string RPC_PlayRewardEffects = "MagicalMounts_PlayRewardEffects";
-    private static bool _rpcRegistered = false;
+    // The routed-RPC instance the handlers went to; each world's ZNet makes a new one
+    private static ZRoutedRpc _rpcRegistered = null;
     
     /// <summary>
     /// Register RPC handlers - must be called after ZRoutedRpc is available (during Game.Start)
     /// </summary>
     public static void RegisterRPCs()
     {
-        if (_rpcRegistered) return;
+        if (_rpcRegistered == ZRoutedRpc.instance) return;
         
         // Client receives request to give item to its player
         ZRoutedRpc.instance?.Register<string, string, string, string, string>(RPC_AddItemToInventory, RPC_OnAddItemToInventory);
@@ -29,7 +30,7 @@ public static class Drop
         // Client receives request to play effects on its player
         ZRoutedRpc.instance?.Register<string, string, string>(RPC_PlayRewardEffects, RPC_OnPlayRewardEffects);
         
-        _rpcRegistered = true;
+        _rpcRegistered = ZRoutedRpc.instance;
     }
     
     /// <summary>
@@ -335,9 +336,9 @@ public static class Drop
         
         // Determine drop mode
         var dropMode = config.DropMode?.ToLower() ?? "chance";
-        int numIterations = dropPerPlayer ? playerCount : 1;
+        int numIterations = dropPerPlayer && !addToInventory ? playerCount : 1;
         
-        // Process drops (once per player if DropPerPlayer is true)
+        // Process drops (once per player if DropPerPlayer is true; an inventory reward already goes to each player near)
         for (int i = 0; i < numIterations; i++)
         {
             switch (dropMode)
@@ -485,7 +486,10 @@ public static class Drop
         List<Player> nearbyPlayers = GetNearbyPlayers(position);
         foreach (Player player in nearbyPlayers)
         {
-            PlayRewardEffects(player, sfx, vfx, emote);
+            // A remote player's effects play on its own machine
+            long zdoID = player == Player.m_localPlayer ? 0 : player?.m_nview?.GetZDO()?.GetOwner() ?? 0;
+            if (zdoID != 0) SendPlayEffectsRPC(zdoID, sfx, vfx, emote);
+            else PlayRewardEffects(player, sfx, vfx, emote);
         }
     }
     

@@ -95,6 +95,8 @@ namespace CreatureIcon
     private void OnDisable()
     {
       RemoveMapIcon();
+      // Enabled again, a tamed creature gets its pin back.
+      wasTamed = false;
     }
 
     private void OnDestroy()

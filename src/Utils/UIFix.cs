@@ -44,10 +44,11 @@ namespace MagicalMounts.Utils
                 {
                     Hud.instance.m_crosshair.gameObject.SetActive(false);
                 }
-            }
 
-            // The flag is set even when Hud.instance is null, and later calls then return early.
-            _isDisabled = true;
+                // Set only when the HUD was there to hide, so a call made before it exists is
+                // tried again by the next one.
+                _isDisabled = true;
+            }
         }
 
         /// <summary>

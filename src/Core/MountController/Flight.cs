@@ -66,12 +66,12 @@ namespace MagicalMounts.Core.MountController
         private float _powerDiveMultiplier;
 
         // Special maneuver pitches (now configurable)
-        private float _powerDivePitch = -80f;
+        private float _powerDivePitch = 80f;
         private Vector3 _rideDirection;
         private float _rollVelocity = 0f; // For SmoothDamp
         private Sadle _sadle;
         private float _skyPiercerMultiplier;
-        private float _skyPiercerPitch = 80f;
+        private float _skyPiercerPitch = -80f;
         private Sadle.Speed _speed;
 
         // Cruise power system

@@ -76,12 +76,17 @@ namespace MagicalMounts.Core.MountController
                 // This respects Valheim's game input bindings
                 bool isDownThisFrame = ZInput.GetKey(key, true);
 
+                // A press latched a physics step ago or more has had that step: nothing asked for
+                // it then (on foot, on another mount), so it is not kept for a later ride.
+                if (Time.time >= state.LastPressTime + Time.fixedDeltaTime)
+                    state.WasPressed = false;
+
                 // Track press events (edge detection)
                 if (isDownThisFrame && !state.IsDown)
                 {
-                    // The press stays latched until GetKeyDown consumes it. A press is therefore
-                    // seen even if polled on a later frame, and several presses before that
-                    // collapse into one.
+                    // The press stays latched until GetKeyDown consumes it or the physics step
+                    // after it has passed. A press is therefore seen by that step even if polled
+                    // there only, and several presses before that collapse into one.
                     state.WasPressed = true;
                     state.LastPressTime = Time.time;
                 }

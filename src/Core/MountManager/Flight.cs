@@ -434,9 +434,9 @@ public class Flight
                 if (Physics.SphereCast(currentPos, _collisionRadius, moveDir, out var hit,
                         moveMag + _collisionRadius, _collisionMask))
                 {
-                    // Stops half a radius short of the hit and drops all velocity. A hit closer
-                    // than that leaves the mount in place.
-                    var safeDist = Mathf.Max(0f, hit.distance - _collisionRadius * 0.5f);
+                    // Stops half a radius short of the hit, never past this step's move, and
+                    // drops all velocity. A hit closer than that leaves the mount in place.
+                    var safeDist = Mathf.Clamp(hit.distance - _collisionRadius * 0.5f, 0f, moveMag);
                     targetPos = currentPos + moveDir * safeDist;
                     _currentVelocity = Vector3.zero;
                     _currentSpeed = 0f;
@@ -553,7 +553,9 @@ public class Flight
 
     public void Stop()
     {
-        // Hover state, auto-run and the heading are left as they were.
+        // Auto-run and the heading are left as they were. Hovering ends, so the next hover
+        // anchors where the mount is then.
+        _isHovering = false;
         _currentVelocity = Vector3.zero;
         _currentSpeed = 0f;
         _currentBankAngle = 0f;
