@@ -54,6 +54,8 @@ public class MountManagerTests
         var boar = Mount.RegisteredMounts.Single(m => m.Prefab.name == "Boar");
         Assert.Equal(MountType.Land, Mount.MountConfigs[horse].Type.Value);
         Assert.Equal(MountType.Flying, Mount.MountConfigs[raven].Type.Value);
+        // Bundled mounts may be summoned in the void, as Mounts.yml says.
+        Assert.True(horse.UseInVoid);
         Assert.True(Mount.MountConfigs.ContainsKey(boar));
         Assert.True(MountsUI.Player_AddCollection("Boar"));
         var yml = File.ReadAllText(Path.Combine(Paths.ConfigPath, "WelriDor", "MagicalMounts", "Mounts.yml"));
@@ -76,7 +78,7 @@ public class MountManagerTests
     [Fact]
     public void TheWindowListsOwnedMountsOfACategoryAndPicksOne()
     {
-        foreach (var mount in new[] { "mm_horse_white_mount", "mm_wolf_white_mount", "mm_deer_white_mount", "Boar" }) MountsUI.Player_AddCollection(mount);
+        foreach (var mount in new[] { "mm_horse_white_mount", "mm_wolf_white_mount", "mm_deer_white_mount", "Boar", "BlobTar" }) MountsUI.Player_AddCollection(mount);
 
         TestWorld.Press(KeyCode.F9);
         Assert.True(MountsUI.IsVisible);
@@ -93,6 +95,7 @@ public class MountManagerTests
         }
         Assert.Equal(1, Listed("MagicalMounts/Subs/Deer"));
         Assert.Equal(1, Listed("Vanilla/Subs/Vanilla - Meadows"));
+        Assert.Equal(1, Listed("Vanilla/Subs/Vanilla - Plains"));
         // A category set in Mounts.yml moves the mount to that tab.
         var mounts = ItemTests.Edit("Mounts.yml", @"^mm_deer_white_mount:\n", "mm_deer_white_mount:\n  category: Wolves\n");
         YAML.Mount.ReloadAndApply();
@@ -331,5 +334,6 @@ public static partial class TestWorld
     static partial void AddMountInput()
     {
         Host.GamePrefabs.Add(Host.NewPrefab("fx_GP_Activation"));
+        Host.GamePrefabs.Add(Creature("BlobTar"));
     }
 }

@@ -59,6 +59,12 @@ public class PieceDropTests
             Assert.Same(Hammer, player.m_buildPieces);
             Assert.Contains(prefab, Hammer.m_pieces);
             Assert.Equal("Furniture", Hud.instance.m_pieceCategoryTabs[(int)piece.m_category].name);
+
+            // Costs left out of the file keep the piece's, also after the next start has saved the file.
+            ItemTests.Edit("Pieces.yml", @"^  required_items:\n    Wood: 3\n", "");
+            YAML.Piece.FinalizeAndSave();
+            YAML.Piece.ReloadAndApply();
+            Assert.Equal("Wood", Assert.Single(piece.m_resources).m_resItem.name);
         }
         finally
         {

@@ -56,9 +56,6 @@ public class SettingsTests : IDisposable
 
     public static TheoryData<string> Files => new(Cases.Keys);
 
-    /// <summary>Pieces.yml, as written, starts again from its defaults after a YAML error.</summary>
-    public static TheoryData<string> FilesKeptOnAnError => new(Cases.Keys.Where(f => f != "Pieces.yml"));
-
     private static readonly Dictionary<string, GameObject> Spawned = new();
 
     private static string PathOf(string file) => Path.Combine(BepInEx.Paths.ConfigPath, "WelriDor", "MagicalMounts", file);
@@ -144,7 +141,7 @@ public class SettingsTests : IDisposable
     }
 
     [Theory]
-    [MemberData(nameof(FilesKeptOnAnError))]
+    [MemberData(nameof(Files))]
     public void AYamlErrorIsReportedAtItsPlaceAndTheFileAndValuesKept(string file)
     {
         var c = Cases[file];
@@ -179,6 +176,14 @@ public class SettingsTests : IDisposable
         {
             // What the server loaded is published; Drops.yml, not reloaded at the first spawn, from its first save on.
             if (file != "Drops.yml") Assert.Equal(ValueOf(original, c.Entry, c.Key), ValueOf(Synced(c.SyncId), c.Entry, c.Key));
+            // A reload whose listener throws leaves later reloads publishing.
+            if ((c.Handler() as Type)?.GetEvent("OnConfigReloaded") is { } reloaded)
+            {
+                Action fail = () => throw new InvalidOperationException();
+                reloaded.AddEventHandler(null, fail);
+                try { Assert.ThrowsAny<Exception>(() => c.Call("ReloadAndApply")); }
+                finally { reloaded.RemoveEventHandler(null, fail); }
+            }
             // The user saves the file on the running server.
             File.WriteAllText(path, Edit(original, c.Entry, c.Key, c.Value));
             c.Call("ReloadAndApply");

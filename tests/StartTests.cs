@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using BepInEx.Configuration;
 using HarmonyLib;
 using MagicalMounts.Registration;
@@ -59,6 +60,11 @@ public class StartTests
         var scene = ZNetScene.instance;
         Assert.NotNull(Effect.HorseIdleSFX);
         Assert.Same(Effect.HorseIdleSFX, scene.GetPrefab("sfx_mm_horse_idle"));
+        // Every effect the plug-in declares is loaded, the mood and dragon ones too.
+        foreach (var effect in typeof(Effect).GetProperties(BindingFlags.Public | BindingFlags.Static))
+            Assert.True(effect.GetValue(null) is GameObject go && scene.GetPrefab(go.name) == go, effect.Name);
+        Assert.Same(Effect.WolfMoodAngryVFX, scene.GetPrefab("fx_mm_wolf_mood_angry"));
+        Assert.Same(Effect.DragonBlockerHitSFX, scene.GetPrefab("sfx_mm_dragon_blocker_hit"));
         Assert.Same(Registration.Object.CosmicBush, scene.GetPrefab("mm_cosmicbush"));
     }
 }

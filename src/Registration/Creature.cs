@@ -2011,6 +2011,8 @@ public static class Creature
         if (existing.FlyTurnSpeed == null) existing.FlyTurnSpeed = prefab.FlyTurnSpeed;
         if (existing.FlightMinAltitude == null) existing.FlightMinAltitude = prefab.FlightMinAltitude;
         if (existing.FlightGroundClearance == null) existing.FlightGroundClearance = prefab.FlightGroundClearance;
+        if (existing.FlightAltitudeDrift == null) existing.FlightAltitudeDrift = prefab.FlightAltitudeDrift;
+        if (existing.FlightAltitudeLift == null) existing.FlightAltitudeLift = prefab.FlightAltitudeLift;
         if (existing.FlightAscendSpeed == null) existing.FlightAscendSpeed = prefab.FlightAscendSpeed;
         if (existing.FlightDescendSpeed == null) existing.FlightDescendSpeed = prefab.FlightDescendSpeed;
         if (existing.FlightSprintMultiplier == null) existing.FlightSprintMultiplier = prefab.FlightSprintMultiplier;
@@ -2018,6 +2020,7 @@ public static class Creature
         if (existing.FlightPowerDiveMultiplier == null) existing.FlightPowerDiveMultiplier = prefab.FlightPowerDiveMultiplier;
         if (existing.FlightMaxSpeed == null) existing.FlightMaxSpeed = prefab.FlightMaxSpeed;
         if (existing.FlightMinSpeed == null) existing.FlightMinSpeed = prefab.FlightMinSpeed;
+        if (existing.FlightTurnSpeed == null) existing.FlightTurnSpeed = prefab.FlightTurnSpeed;
         if (existing.FlightAcceleration == null) existing.FlightAcceleration = prefab.FlightAcceleration;
         if (existing.FlightDeceleration == null) existing.FlightDeceleration = prefab.FlightDeceleration;
         if (existing.FlightAirDrag == null) existing.FlightAirDrag = prefab.FlightAirDrag;

@@ -365,6 +365,13 @@ namespace MagicalMounts.Registration
       HorseCorpseDestructionMediumVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_corpse_destruction_medium", "assets");
       HorseWaterSurfaceVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_water_surface", "assets");
 
+      HorseMoodHappyVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_happy", "assets");
+      HorseMoodHurtVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_hurt", "assets");
+      HorseMoodAngryVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_angry", "assets");
+      HorseMoodScaredVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_scared", "assets");
+      HorseMoodSuspiciousVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_suspicious", "assets");
+      HorseMoodContentVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_mood_content", "assets");
+
       // Every creature method registers its summon pair last, after its sound and visual groups.
       HorseMountSFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_horse_summon", "assets");
       HorseMountFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_horse_summon", "assets");
@@ -411,6 +418,13 @@ namespace MagicalMounts.Registration
       DeerCorpseDestructionMediumVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_corpse_destruction_medium", "assets");
       DeerWaterSurfaceVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_water_surface", "assets");
 
+      DeerMoodHappyVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_happy", "assets");
+      DeerMoodHurtVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_hurt", "assets");
+      DeerMoodAngryVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_angry", "assets");
+      DeerMoodScaredVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_scared", "assets");
+      DeerMoodSuspiciousVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_suspicious", "assets");
+      DeerMoodContentVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_mood_content", "assets");
+
       DeerMountSFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_deer_summon", "assets");
       DeerMountFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_deer_summon", "assets");
     }
@@ -446,6 +460,13 @@ namespace MagicalMounts.Registration
       WolfCorpseDestructionSmallVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_corpse_destruction_small", "assets");
       WolfCorpseDestructionMediumVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_corpse_destruction_medium", "assets");
       WolfWaterSurfaceVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_water_surface", "assets");
+
+      WolfMoodHappyVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_happy", "assets");
+      WolfMoodHurtVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_hurt", "assets");
+      WolfMoodAngryVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_angry", "assets");
+      WolfMoodScaredVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_scared", "assets");
+      WolfMoodSuspiciousVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_suspicious", "assets");
+      WolfMoodContentVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_mood_content", "assets");
 
       WolfMountSFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_wolf_summon", "assets");
       WolfMountFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_wolf_summon", "assets");
@@ -503,6 +524,12 @@ namespace MagicalMounts.Registration
       DragonCorpseDestructionMediumSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_corpse_destruction_medium", "assets");
       DragonAttackHitSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_attack_hit", "assets");
       DragonAttackMeleeSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_attack_melee", "assets");
+      DragonAttackRangedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_attack_ranged", "assets");
+      DragonRockDestroyedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_rock_destroyed", "assets");
+      DragonProjectileLaunchSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_projectile_launch", "assets");
+      DragonProjectileExplodeSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_projectile_explode", "assets");
+      DragonBlockerHitSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_blocker_hit", "assets");
+      DragonBlockerDestroyedSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_blocker_destroyed", "assets");
       // DragonFlyingSFX is a sound with no visual counterpart in this class.
       DragonFlyingSFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_flying", "assets");
 
@@ -520,6 +547,10 @@ namespace MagicalMounts.Registration
       DragonCorpseDestructionMediumVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_corpse_destruction_medium", "assets");
       // The roar exists only as a visual here; no roar sound property is declared.
       DragonRoarVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_roar", "assets");
+      DragonAttackMeleeVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_attack_melee", "assets");
+      DragonAttackRangedVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_attack_ranged", "assets");
+      DragonBlockerHitVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_blocker_hit", "assets");
+      DragonBlockerDestroyedVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_blocker_destroyed", "assets");
       DragonWaterSurfaceVFX = ItemManager.PrefabManager.RegisterPrefab(bundleName, "fx_mm_dragon_water_surface", "assets");
 
       DragonMountSFXEffect = ItemManager.PrefabManager.RegisterPrefab(bundleName, "sfx_mm_dragon_summon", "assets");

@@ -277,7 +277,7 @@ namespace MagicalMounts.Registration
             config.DungeonBlocker = true;
             config.Type = mount.Type.ToString();
             config.UseInCombat = "Enabled";
-            config.UseInVoid = "Disabled";
+            config.UseInVoid = "Enabled";
 
             return config;
         }

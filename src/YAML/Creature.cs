@@ -164,11 +164,16 @@ public static class Creature
         // On the server, LoadConfig pushes the reloaded file to the clients.
         LoadConfig();
 
-        // Listeners run while the flag is set.
+        // Listeners run while the flag is set; it is cleared even when one throws.
         _isUpdatingFromSync = true;
-        OnConfigReloaded?.Invoke();
-
-        _isUpdatingFromSync = false;
+        try
+        {
+            OnConfigReloaded?.Invoke();
+        }
+        finally
+        {
+            _isUpdatingFromSync = false;
+        }
 
         // Logs only once the player has spawned and this is not the initial load.
         if (MagicalMounts.YAML.Utils.Reload.PlayerHasSpawned && !MagicalMounts.YAML.Utils.Reload.IsInitialLoad)

@@ -184,10 +184,16 @@ namespace MagicalMounts.YAML
             // reloaded file to the clients.
             LoadConfig();
             _isUpdatingFromSync = true;
-            ApplyMountSettings();
-            MagicalMounts.Patches.MountController.Controls.Flight.UpdateAllFlightConfigs();
-            OnConfigReloaded?.Invoke();
-            _isUpdatingFromSync = false;
+            try
+            {
+                ApplyMountSettings();
+                MagicalMounts.Patches.MountController.Controls.Flight.UpdateAllFlightConfigs();
+                OnConfigReloaded?.Invoke();
+            }
+            finally
+            {
+                _isUpdatingFromSync = false;
+            }
             
             // The message is logged only for reloads after the player has spawned, not during
             // startup.

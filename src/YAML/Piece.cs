@@ -100,7 +100,7 @@ namespace MagicalMounts.YAML
                     catch (Exception ex)
                     {
                         MagicalMountsPlugin.MagicalMountsLogger.LogError($"Error loading piece config: {ex}");
-                        _pieceConfigs = new Dictionary<string, PieceConfig>();
+                        return;
                     }
                 }
 
@@ -126,29 +126,34 @@ namespace MagicalMounts.YAML
             
             // On the server, LoadConfig pushes the reloaded file to the clients. While this flag
             // is set, SaveConfig leaves the synced value alone. It is cleared at the end of this
-            // method, after OnConfigReloaded has run.
+            // method, after OnConfigReloaded has run, even when something before it throws.
             LoadConfig();
             _isUpdatingFromSync = true;
-            
-            // Refresh categories before applying settings
-            if (Hud.instance != null)
+            try
             {
-                PiecePrefabManager.CategoryRefreshNeeded = true;
-                PiecePrefabManager.CreateCategoryTabs();
+                // Refresh categories before applying settings
+                if (Hud.instance != null)
+                {
+                    PiecePrefabManager.CategoryRefreshNeeded = true;
+                    PiecePrefabManager.CreateCategoryTabs();
+                }
+            
+                ApplyPieceSettings();
+            
+                // Refresh build menu AFTER tools are updated
+                if (Hud.instance != null && Player.m_localPlayer != null && Player.m_localPlayer.m_buildPieces != null)
+                {
+                    PiecePrefabManager.CategoryRefreshNeeded = true;
+                    PiecePrefabManager.CreateCategoryTabs();
+                    Player.m_localPlayer.SetPlaceMode(Player.m_localPlayer.m_buildPieces);
+                }
+            
+                OnConfigReloaded?.Invoke();
             }
-            
-            ApplyPieceSettings();
-            
-            // Refresh build menu AFTER tools are updated
-            if (Hud.instance != null && Player.m_localPlayer != null && Player.m_localPlayer.m_buildPieces != null)
+            finally
             {
-                PiecePrefabManager.CategoryRefreshNeeded = true;
-                PiecePrefabManager.CreateCategoryTabs();
-                Player.m_localPlayer.SetPlaceMode(Player.m_localPlayer.m_buildPieces);
+                _isUpdatingFromSync = false;
             }
-            
-            OnConfigReloaded?.Invoke();
-            _isUpdatingFromSync = false;
             
             // Only logged for reloads made during play, not for the first load at startup.
             if (MagicalMounts.YAML.Utils.Reload.PlayerHasSpawned && !MagicalMounts.YAML.Utils.Reload.IsInitialLoad)
@@ -769,10 +774,11 @@ namespace MagicalMounts.YAML
                     }
                     else
                     {
-                        // The doubled braces write a literal {}. That reads back as an empty map,
-                        // which still counts as set, so the piece ends up with no costs rather
-                        // than keeping its old ones.
-                        sb.AppendLine($"{PadToColumn($"  required_items: {{}}", 100)}# Default: {{}} | Materials needed");
+                        // The doubled braces write a literal {} for an empty map, which reads back
+                        // as set, so the piece has no costs. An unset map is written with no value
+                        // and reads back unset, so the piece keeps its costs.
+                        string empty = pieceConfig.RequiredItems != null ? "{}" : "";
+                        sb.AppendLine($"{PadToColumn($"  required_items: {empty}", 100)}# Default: {empty} | Materials needed");
                     }
                     
                     // The extension block, including max_station_distance, is written only when

@@ -181,11 +181,17 @@ namespace MagicalMounts.YAML
                 return;
 
             // On the server, LoadConfig pushes the reloaded config to the clients. The flag covers
-            // the OnConfigReloaded handlers.
+            // the OnConfigReloaded handlers, and is cleared even when one throws.
             LoadConfig();
             _isUpdatingFromSync = true;
-            OnConfigReloaded?.Invoke();
-            _isUpdatingFromSync = false;
+            try
+            {
+                OnConfigReloaded?.Invoke();
+            }
+            finally
+            {
+                _isUpdatingFromSync = false;
+            }
             if (Utils.Reload.PlayerHasSpawned && !Utils.Reload.IsInitialLoad)
             {
                 MagicalMountsPlugin.MagicalMountsLogger.LogInfo($"[Saddle.yml] ✔ Config reloaded successfully");
@@ -503,8 +509,8 @@ namespace MagicalMounts.YAML
         }
 
         /// <summary>
-        /// Skips a kind missing from the config. Creatures are grouped by the _wild or _mount
-        /// ending and sorted by key within each group.
+        /// Skips a kind missing from the config. Creatures are grouped by the _wild ending (all
+        /// others with the _mount ones) and sorted by key within each group.
         /// </summary>
         private static void WriteCreatureType(StringBuilder sb, string typeName, string displayName)
         {
@@ -533,7 +539,7 @@ namespace MagicalMounts.YAML
                 sb.AppendLine("    creatures:");
                 // Wild variants
                 var wildCreatures = typeConfig.Creatures.Where(c => c.Key.EndsWith("_wild")).OrderBy(c => c.Key);
-                var mountCreatures = typeConfig.Creatures.Where(c => c.Key.EndsWith("_mount")).OrderBy(c => c.Key);
+                var mountCreatures = typeConfig.Creatures.Where(c => !c.Key.EndsWith("_wild")).OrderBy(c => c.Key);
 
                 // The queries are lazy, so Any() and the foreach each run them again over the
                 // dictionary.

@@ -117,7 +117,7 @@ namespace MagicalMounts.YAML.Utils
                 return "Vanilla - Black Forest";
             
             // ===== BIOME 3: SWAMP =====
-            if (prefabName == "Abomination" || prefabName.Contains("Blob") || prefabName.Contains("Draugr") || 
+            if (prefabName == "Abomination" || (prefabName.Contains("Blob") && prefabName != "BlobTar" && prefabName != "BlobLava") || prefabName.Contains("Draugr") || 
                 prefabName == "Leech" || prefabName == "Surtling" || prefabName == "Wraith" || 
                 prefabName == "BogWitchKvastur")
                 return "Vanilla - Swamp";
