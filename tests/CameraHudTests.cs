@@ -151,6 +151,17 @@ public class CameraHudTests
             EngineLoop.Step();
             Assert.False(bar.gameObject.activeSelf);
             Assert.True(fast.activeSelf && slow.activeSelf);
+
+            // Got off while the armor shows, the next mount's panel shows its own health.
+            armor.RestoreArmor(50f);
+            EngineLoop.Step();
+            Player.m_localPlayer.AttachStop();
+            saddle.OnUseStop(Player.m_localPlayer);
+            var other = Rider.Mount("mm_wolf_black_mount");
+            EngineLoop.Step();
+            Assert.False(bar.gameObject.activeSelf);
+            Assert.True(fast.activeSelf && slow.activeSelf);
+            Rider.Dismount(other);
         }
         finally
         {

@@ -280,6 +280,14 @@ public class UtilityPatchTests
         Assert.Equal(10, inventory.CountItems("Raspberry"));
         Assert.Equal(10, inventory.CountItems("Blueberries"));
         inventory.RemoveAll();
+
+        // With no room for either stack, the berry is kept.
+        berry = inventory.AddItem("mm_cosmic_berry", 2, 1, 0, 0L, "");
+        while (inventory.HaveEmptySlot()) inventory.AddItem("Wood", 50, 1, 0, 0L, "");
+        player.UseItem(inventory, berry, true);
+        Assert.Equal(2, berry.m_stack);
+        Assert.Equal("$msg_noroom", MessageHud.instance.m_messages[^1]);
+        inventory.RemoveAll();
     }
 
     [Fact]

@@ -117,6 +117,16 @@ public class RidingTests
             TestWorld.Press(KeyCode.S);
             EngineLoop.Step(2);
             Assert.NotEqual(Sadle.Speed.Run, saddle.m_speed);
+
+            // Got off while auto-running, and on again: the mount waits for the key.
+            TestWorld.Press(KeyCode.R);
+            player.AttachStop();
+            saddle.OnUseStop(player);
+            EngineLoop.Step();
+            player.m_hovering = saddle.gameObject;
+            TestWorld.Press(KeyCode.E);
+            EngineLoop.Step(3);
+            Assert.NotEqual(Sadle.Speed.Run, saddle.m_speed);
         }
         finally
         {
@@ -162,6 +172,23 @@ public class RidingTests
             // Landing ends air auto-run: taken off again, the mount is not auto-running.
             TestWorld.Press(KeyCode.F);
             Assert.True(raven.m_flying);
+            Assert.False(Core.MountController.Flight.IsAutoRunEnabled);
+
+            // Taking off ends ground auto-run: in the air the flight controls alone steer.
+            TestWorld.Press(KeyCode.G);
+            TestWorld.Press(KeyCode.R);
+            TestWorld.Press(KeyCode.F);
+            Rider.Hold(3, KeyCode.W);
+            EngineLoop.Step(2);
+            Assert.Equal(Sadle.Speed.Walk, saddle.m_speed);
+
+            // Getting off ends air auto-run: on again, the mount is not auto-running.
+            TestWorld.Press(KeyCode.R);
+            Player.m_localPlayer.AttachStop();
+            saddle.OnUseStop(Player.m_localPlayer);
+            EngineLoop.Step();
+            Player.m_localPlayer.m_hovering = saddle.gameObject;
+            TestWorld.Press(KeyCode.E);
             Assert.False(Core.MountController.Flight.IsAutoRunEnabled);
         }
         finally

@@ -261,6 +261,18 @@ public class TamedTests : IDisposable
             EngineLoop.Step();
             Assert.False(Sleep.IsAsleep(horse));
             Assert.Same(Player.gameObject, Follower(horse));
+
+            // Put to sleep by the key before the window, it rests asleep where it is and follows after.
+            Player.m_hovering = horse.gameObject;
+            TestWorld.Press(KeyCode.P);
+            EnvMan.instance.m_dayFraction = 0.9f;
+            EngineLoop.Step(3);
+            Assert.True(Sleep.IsAsleep(horse));
+            Assert.Same(Player.gameObject, Follower(horse));
+            EnvMan.instance.m_dayFraction = 0.5f;
+            EngineLoop.Step();
+            Assert.False(Sleep.IsAsleep(horse));
+            Assert.Same(Player.gameObject, Follower(horse));
         }
         finally
         {
@@ -357,6 +369,13 @@ public class TamedTests : IDisposable
             EngineLoop.RunFor(5f);
             Assert.Equal(10f, wolf.GetHealth());
             Assert.Equal(0, saddlebag.NrOfItems());
+
+            // With no whitelist, ordinary food in its inventory counts too, once the cooldown is over.
+            config.FlatHealItems = new();
+            EngineLoop.RunFor(6f);
+            Hit(wolf, 6f);
+            Assert.Equal(10f, wolf.GetHealth());
+            Assert.Equal(0, wolf.GetInventory().CountItems("Raspberry"));
         }
         finally
         {

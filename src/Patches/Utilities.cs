@@ -219,22 +219,25 @@ namespace MagicalMounts.Patches {
             GameObject Raspberry = ObjectDB.instance.GetItemPrefab("Raspberry");
             GameObject Blueberries = ObjectDB.instance.GetItemPrefab("Blueberries");
 
-            // Case-insensitive substring match on the item name. One berry is consumed, and 10
-            // Raspberry plus 10 Blueberries are offered.
+            // Case-insensitive substring match on the item name. 10 Raspberry plus 10 Blueberries
+            // are offered, and one berry is consumed when either is added.
             if (item.m_shared.m_name.ToLower().Contains("mm_cosmic_berry")) {
                 bool raspberryAdded = inventory.AddItem(Raspberry, 10);
                 bool blueberryAdded = inventory.AddItem(Blueberries, 10);
 
                 if (raspberryAdded || blueberryAdded) {
-                    __instance.ShowPickupMessage(
-                        Raspberry.GetComponent<ItemDrop>().m_itemData,
-                        1);
-                    __instance.ShowPickupMessage(
-                        Blueberries.GetComponent<ItemDrop>().m_itemData,
-                        2);
+                    if (raspberryAdded)
+                        __instance.ShowPickupMessage(
+                            Raspberry.GetComponent<ItemDrop>().m_itemData,
+                            10);
+                    if (blueberryAdded)
+                        __instance.ShowPickupMessage(
+                            Blueberries.GetComponent<ItemDrop>().m_itemData,
+                            10);
                 } else {
-                    // Shown only when neither stack could be added.
+                    // Shown only when neither stack could be added; the berry is then kept.
                     __instance.Message(MessageHud.MessageType.Center, "$msg_noroom");
+                    return;
                 }
 
                 UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("fx_GP_Activation"), __instance.GetHeadPoint(),

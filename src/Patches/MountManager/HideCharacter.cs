@@ -182,8 +182,10 @@ namespace MagicalMounts.Patches.MountManager {
                             }
                         }
                     } else {
-                        // Show / Enable character rendering
+                        // Show / Enable character rendering. A hide on spawn deactivated the
+                        // model itself (DelayInvokeSMR), so it is activated again too.
                         if (__instance.m_visual != null) {
+                            __instance.m_visual.SetActive(true);
                             var renderers = __instance.m_visual.GetComponentsInChildren<Renderer>(true);
                             foreach (var r in renderers) {
                                 r.enabled = true;

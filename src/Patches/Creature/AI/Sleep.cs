@@ -269,9 +269,11 @@ namespace MagicalMounts.Patches.Creature.AI
             {
                 if (!shouldRest && isManuallyAwake) nview.GetZDO().Set(ZDO_MANUAL_WAKEUP, false);
 
+                // The ZDO flag is read as well: a rest begun before the creature was unloaded or
+                // changed owner is still ended once its window has passed.
                 if (!isResting && shouldRest && !isManuallyAwake)
                     StartResting();
-                else if (isResting && !shouldRest)
+                else if ((isResting || IsResting()) && !shouldRest)
                     StopResting();
 
                 if (isResting)
@@ -318,13 +320,14 @@ namespace MagicalMounts.Patches.Creature.AI
 
         private void StartResting()
         {
-            // A creature already asleep counts as having arrived. No piece is searched for and no
-            // follow target is saved.
+            // A creature already asleep counts as having arrived and rests where it sleeps. No
+            // piece is searched for; its follow target is kept and saved so StopResting restores it.
             if (Sleep.IsAsleep(character))
             {
                 isResting = true;
                 hasReachedRestPiece = true;
                 nview.GetZDO().Set(ZDO_RESTING, true);
+                if (monsterAI != null) savedFollowTarget = monsterAI.GetFollowTarget();
             }
             else
             {
@@ -393,6 +396,10 @@ namespace MagicalMounts.Patches.Creature.AI
 
         private void UpdateResting()
         {
+            // A rest begun asleep has no piece (restPiece was never set): it goes on while the
+            // creature sleeps.
+            if (restPiece is null && Sleep.IsAsleep(character)) return;
+
             // If the piece is destroyed or disabled, the rest ends, along with the saved follow
             // target being restored.
             if (restPiece == null || !restPiece.gameObject.activeInHierarchy)

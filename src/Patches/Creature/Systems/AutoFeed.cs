@@ -69,8 +69,10 @@ public static class AutoFeed
             if (config.FoodBlacklist != null && config.FoodBlacklist.Contains(prefabName))
                 continue;
 
-            // If whitelist exists, must be in it or flat heal items
-            bool inWhitelist = config.FoodWhitelist != null && config.FoodWhitelist.Contains(prefabName);
+            // If whitelist exists, must be in it or flat heal items; without one, any food counts.
+            // Either way the item needs a food value, as its heal comes from it.
+            bool hasWhitelist = config.FoodWhitelist != null && config.FoodWhitelist.Count > 0;
+            bool inWhitelist = item.m_shared.m_food > 0 && (!hasWhitelist || config.FoodWhitelist.Contains(prefabName));
             bool isFlatHeal = config.FlatHealItems != null && config.FlatHealItems.ContainsKey(prefabName);
 
             if (inWhitelist || isFlatHeal)

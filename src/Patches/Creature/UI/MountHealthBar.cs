@@ -19,7 +19,15 @@ public static class MountHealthBar
     private static void Postfix(Hud __instance, Player player, float dt)
     {
         if (player == null || !player.IsRiding())
+        {
+            // Off the mount, the shared panel goes back to the game's own: no armor bar of the
+            // last mount stays up over the next one, and both health bars show again.
+            foreach (var bar in MountArmorBars.Values)
+                if (bar != null) bar.gameObject.SetActive(false);
+            (AccessTools.Field(typeof(Hud), "m_mountHealthBarFast")?.GetValue(__instance) as GuiBar)?.gameObject.SetActive(true);
+            (AccessTools.Field(typeof(Hud), "m_mountHealthBarSlow")?.GetValue(__instance) as GuiBar)?.gameObject.SetActive(true);
             return;
+        }
 
         // The mount is found through the saddle the player is using. Riding anything that is not a
         // Sadle leaves the display untouched.

@@ -46,15 +46,18 @@ namespace MagicalMounts.Patches.MountController.Controls
         {
             private static void Prefix(Player __instance)
             {
-                if (__instance == null || !__instance.IsRiding()) return;
+                if (__instance == null) return;
+                // Getting off ends auto-run, so the next mount waits for the key.
+                if (!__instance.IsRiding()) { s_autoRunEnabled = false; return; }
 
                 Sadle sadle = __instance.m_doodadController as Sadle;
                 if (sadle == null) return;
 
                 if (!Core.ShouldManageCreature(sadle)) return;
                 // Airborne flying mounts are skipped. For them, the same keys drive Flight's own
-                // auto-run in FlyingTogglePatch, so one press never toggles both states.
-                if (Core.IsFlyingCreature(sadle) && sadle.m_character != null && sadle.m_character.m_flying) return;
+                // auto-run in FlyingTogglePatch, so one press never toggles both states. Taking off
+                // ends this auto-run, as landing ends Flight's, so only Flight's controls fly.
+                if (Core.IsFlyingCreature(sadle) && sadle.m_character != null && sadle.m_character.m_flying) { s_autoRunEnabled = false; return; }
 
                 // Toggle auto-run on key press
                 if (Config.AutoRunKey != null && Input.GetKeyDown(Config.AutoRunKey.Value.MainKey))

@@ -83,7 +83,9 @@ namespace MagicalMounts.Patches.MountController.Controls
         {
             private static void Prefix(Player __instance)
             {
-                if (__instance == null || !__instance.IsRiding()) return;
+                if (__instance == null) return;
+                // Getting off ends air auto-run, so the next flight waits for the key.
+                if (!__instance.IsRiding()) { MagicalMounts.Core.MountController.Flight.DisableAutoRun(); return; }
 
                 Sadle sadle = __instance.m_doodadController as Sadle;
                 if (sadle == null) return;
