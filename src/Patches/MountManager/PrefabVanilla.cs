@@ -29,12 +29,12 @@ namespace MagicalMounts.Patches.MountManager
         };
 
         // Turns a live creature into a rideable mount: adds the RPC, saddle hierarchy, taming data
-        // and calmer AI, then claims ownership and adds the manager component. A Sadle anywhere
-        // under the creature, as on the "saddle" child built here, counts as already set up.
+        // and calmer AI, then claims ownership and adds the manager component. A Sadle on the root
+        // object, or the manager component this setup adds last, counts as already set up.
         public static void SetupVanillaMount(GameObject creature, string creatureName)
         {
-            // If it already has a Sadle, it's already set up.
-            if (creature.GetComponentInChildren<Sadle>() != null) return;
+            // If it already has a Sadle, or this setup already ran (its Sadle sits on a child), it's already set up.
+            if (creature.GetComponent<Sadle>() != null || creature.GetComponent<MagicalMounts.Core.MountManager.Component>() != null) return;
 
             // Register RPC handlers for Shared NPCs
             var nview = creature.GetComponent<ZNetView>();
