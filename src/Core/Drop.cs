@@ -15,14 +15,14 @@ public static class Drop
     private const string RPC_AddItemToInventory = "MagicalMounts_AddItemToInventory";
     private const string RPC_PlayRewardEffects = "MagicalMounts_PlayRewardEffects";
     // The routed-RPC instance the handlers went to; each world's ZNet makes a new one
-    private static ZRoutedRpc _rpcRegistered = null;
+    private static ZRoutedRpc _registeredRpc = null;
     
     /// <summary>
     /// Register RPC handlers - must be called after ZRoutedRpc is available (during Game.Start)
     /// </summary>
     public static void RegisterRPCs()
     {
-        if (_rpcRegistered == ZRoutedRpc.instance) return;
+        if (_registeredRpc == ZRoutedRpc.instance) return;
         
         // Client receives request to give item to its player
         ZRoutedRpc.instance?.Register<string, string, string, string, string>(RPC_AddItemToInventory, RPC_OnAddItemToInventory);
@@ -30,7 +30,7 @@ public static class Drop
         // Client receives request to play effects on its player
         ZRoutedRpc.instance?.Register<string, string, string>(RPC_PlayRewardEffects, RPC_OnPlayRewardEffects);
         
-        _rpcRegistered = ZRoutedRpc.instance;
+        _registeredRpc = ZRoutedRpc.instance;
     }
     
     /// <summary>
@@ -79,17 +79,17 @@ public static class Drop
     /// <summary>
     /// Send RPC to give item to a specific player (call on server)
     /// </summary>
-    private static void SendAddItemRPC(long playerZDOID, string prefabName, string rewardMessage, string rewardColor, string itemColor, string bossName)
+    private static void SendAddItemRPC(long ownerID, string prefabName, string rewardMessage, string rewardColor, string itemColor, string bossName)
     {
-        ZRoutedRpc.instance?.InvokeRoutedRPC(playerZDOID, RPC_AddItemToInventory, prefabName, rewardMessage, rewardColor, itemColor, bossName);
+        ZRoutedRpc.instance?.InvokeRoutedRPC(ownerID, RPC_AddItemToInventory, prefabName, rewardMessage, rewardColor, itemColor, bossName);
     }
     
     /// <summary>
     /// Send RPC to play effects on a specific player (call on server)
     /// </summary>
-    private static void SendPlayEffectsRPC(long playerZDOID, string sfx, string vfx, string emote)
+    private static void SendPlayEffectsRPC(long ownerID, string sfx, string vfx, string emote)
     {
-        ZRoutedRpc.instance?.InvokeRoutedRPC(playerZDOID, RPC_PlayRewardEffects, sfx ?? "", vfx ?? "", emote ?? "");
+        ZRoutedRpc.instance?.InvokeRoutedRPC(ownerID, RPC_PlayRewardEffects, sfx ?? "", vfx ?? "", emote ?? "");
     }
     
     /// <summary>
@@ -199,10 +199,10 @@ public static class Drop
                 else
                 {
                     // Send RPC to remote client
-                    long zdoID = player.m_nview?.GetZDO()?.GetOwner() ?? 0;
-                    if (zdoID != 0)
+                    long ownerID = player.m_nview?.GetZDO()?.GetOwner() ?? 0;
+                    if (ownerID != 0)
                     {
-                        SendAddItemRPC(zdoID, prefabName, rewardMessage, rewardColor, itemColor, bossName);
+                        SendAddItemRPC(ownerID, prefabName, rewardMessage, rewardColor, itemColor, bossName);
                     }
                 }
             }
@@ -487,8 +487,8 @@ public static class Drop
         foreach (Player player in nearbyPlayers)
         {
             // A remote player's effects play on its own machine
-            long zdoID = player == Player.m_localPlayer ? 0 : player?.m_nview?.GetZDO()?.GetOwner() ?? 0;
-            if (zdoID != 0) SendPlayEffectsRPC(zdoID, sfx, vfx, emote);
+            long ownerID = player == Player.m_localPlayer ? 0 : player?.m_nview?.GetZDO()?.GetOwner() ?? 0;
+            if (ownerID != 0) SendPlayEffectsRPC(ownerID, sfx, vfx, emote);
             else PlayRewardEffects(player, sfx, vfx, emote);
         }
     }

@@ -611,20 +611,20 @@ namespace MagicalMounts.Core.MountController
                 else
                 {
                     // Normal mode: detect if player is TURNING (cross product of smoothed vs. character heading)
-                    Vector3 characterForward = cameraForward;
+                    Vector3 cameraHeading = cameraForward;
                     // Unity's Normalize leaves a near-zero vector at zero. Looking straight down
                     // therefore gives a cross of 0 and no roll.
+                    cameraHeading.y = 0;
+                    cameraHeading.Normalize();
+
+                    Vector3 characterForward = _character.transform.forward;
                     characterForward.y = 0;
                     characterForward.Normalize();
-
-                    Vector3 charFwd = _character.transform.forward;
-                    charFwd.y = 0;
-                    charFwd.Normalize();
 
                     // Both vectors are flat unit vectors, so y is the sine of the angle between
                     // them. It is positive when the camera heading lies to the right of the
                     // character's.
-                    float cross = Vector3.Cross(charFwd, characterForward).y;
+                    float cross = Vector3.Cross(characterForward, cameraHeading).y;
                     // Scaling by 3 saturates at a gap of about 19.5° (asin(1/3)). Anything wider
                     // gives full bank.
                     leftRightInput = Mathf.Clamp(cross * 3f, -1f, 1f);

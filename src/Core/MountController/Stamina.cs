@@ -32,8 +32,8 @@ namespace MagicalMounts.Core.MountController
     {
       if (m_saddle != null)
       {
-        float stam = m_saddle.GetStamina();
-        if (stam < Config.AttackStaminaCost.Value)
+        float stamina = m_saddle.GetStamina();
+        if (stamina < Config.AttackStaminaCost.Value)
           m_wasStaminaDrained = true;
       }
     }
@@ -43,10 +43,10 @@ namespace MagicalMounts.Core.MountController
       // Only the owner writes the ZDO. On any other client the attack or jump still goes ahead,
       // but nothing is deducted.
       if (!m_saddle || !m_nview || !m_nview.IsValid() || !m_nview.IsOwner()) return;
-      float cur = m_saddle.GetStamina();
+      float currentStamina = m_saddle.GetStamina();
       // There is no partial spend: with less than the cost, stamina is left unchanged.
-      if (cur < amount) return;
-      float newStamina = Mathf.Max(0f, cur - amount);
+      if (currentStamina < amount) return;
+      float newStamina = Mathf.Max(0f, currentStamina - amount);
       m_nview.GetZDO()?.Set(ZDOVars.s_stamina, newStamina);
     }
 
@@ -64,9 +64,9 @@ namespace MagicalMounts.Core.MountController
     {
       if (!Config.JumpStaminaDrain.Value) return true;
       // A missing saddle counts as zero stamina, so any positive jump cost blocks the jump.
-      var cur = m_saddle ? m_saddle.GetStamina() : 0f;
+      var currentStamina = m_saddle ? m_saddle.GetStamina() : 0f;
       var cost = Config.JumpStaminaCost.Value;
-      bool can = cur >= cost;
+      bool can = currentStamina >= cost;
       return can;
     }
 
@@ -157,8 +157,8 @@ namespace MagicalMounts.Core.MountController
           {
             // The rider path checks cooldown before stamina, the reverse of the creature path.
             // Either failure cancels the attack.
-            float pCooldown = GetAttackCooldown(prefabName);
-            if (Time.time - s_lastAttackTime < pCooldown) return false;
+            float cooldown = GetAttackCooldown(prefabName);
+            if (Time.time - s_lastAttackTime < cooldown) return false;
             if (!staminaComp.CanAttack(prefabName)) return false;
             staminaComp.OnAttackStart(prefabName);
             s_lastAttackTime = Time.time;

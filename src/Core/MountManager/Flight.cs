@@ -237,13 +237,13 @@ public class Flight
 
         if (_isSkyPiercing || _isPowerDiving)
         {
-            var smoothedDir = cameraForward;
-            smoothedDir.y = 0f;
-            if (smoothedDir.sqrMagnitude > 0.01f)
+            var cameraHorizontal = cameraForward;
+            cameraHorizontal.y = 0f;
+            if (cameraHorizontal.sqrMagnitude > 0.01f)
             {
-                smoothedDir.Normalize();
+                cameraHorizontal.Normalize();
                 _smoothedForward =
-                    Vector3.Slerp(_smoothedForward, smoothedDir, deltaTime * 3f);
+                    Vector3.Slerp(_smoothedForward, cameraHorizontal, deltaTime * 3f);
             }
 
             if (_isSkyPiercing)
@@ -367,14 +367,14 @@ public class Flight
             horizontal.y = 0f;
             if (horizontal.sqrMagnitude > 0.01f) horizontal.Normalize();
 
-            var velDir = cameraForward;
-            velDir.y = 0f;
-            if (velDir.sqrMagnitude > 0.01f) velDir.Normalize();
+            var cameraHorizontal = cameraForward;
+            cameraHorizontal.y = 0f;
+            if (cameraHorizontal.sqrMagnitude > 0.01f) cameraHorizontal.Normalize();
 
             // The bank comes from how far the camera leads the smoothed heading, not from the
             // velocity. With the camera 30° right of the heading, turnAngle is +30 and the target
             // bank is -24°, then clamped to the bank limit.
-            var turnAngle = Vector3.SignedAngle(horizontal, velDir, Vector3.up);
+            var turnAngle = Vector3.SignedAngle(horizontal, cameraHorizontal, Vector3.up);
             targetBank = Mathf.Clamp(-turnAngle * 0.8f, -_bankAngleMax, _bankAngleMax);
         }
 
