@@ -198,8 +198,7 @@ namespace CreatureIcon
       var character = m_characterField.GetValue(tameable);
       if (character == null || isTamedMethod == null) return false;
 
-      var isTamed = (bool)isTamedMethod.Invoke(character, null);
-      return isTamed;
+      return (bool)isTamedMethod.Invoke(character, null);
     }
   }
 }

@@ -56,8 +56,7 @@ namespace MagicalMounts.Core.MountController
       if (!m_saddle || !m_nview || !m_nview.IsValid()) return false;
       float currentStamina = m_saddle.GetStamina();
       float cost = GetAttackStaminaCost(attackPrefabName);
-      bool can = currentStamina >= cost;
-      return can;
+      return currentStamina >= cost;
     }
 
     public bool CanJump()
@@ -66,8 +65,7 @@ namespace MagicalMounts.Core.MountController
       // A missing saddle counts as zero stamina, so any positive jump cost blocks the jump.
       var currentStamina = m_saddle ? m_saddle.GetStamina() : 0f;
       var cost = Config.JumpStaminaCost.Value;
-      bool can = currentStamina >= cost;
-      return can;
+      return currentStamina >= cost;
     }
 
     public void OnAttackStart(string attackPrefabName = null)

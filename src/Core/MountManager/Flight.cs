@@ -142,7 +142,6 @@ public class Flight
         ReadInput();
 
         var cameraForward = GameCamera.instance.transform.forward;
-        var cameraRight = GameCamera.instance.transform.right;
 
         DetectSpecialManeuvers();
         var targetVelocity = CalculateTargetVelocity(cameraForward, deltaTime);
