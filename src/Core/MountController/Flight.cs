@@ -22,10 +22,10 @@ namespace MagicalMounts.Core.MountController
 
         private float _altitudeDrift;
 
-        // Flight physics constants (now configurable)
+        // Flight physics constants
         private float _ascendSpeed;
 
-        // Pitch and roll configuration (now configurable)
+        // Pitch and roll configuration
         private float _bankAngleMax = 30f;
         private float _bankSpeed = 2f;
 
@@ -57,7 +57,7 @@ namespace MagicalMounts.Core.MountController
         private Vector3 _lastPosition = Vector3.zero;
         private float _maxSpeed;
 
-        // Speed (now configurable)
+        // Speed
         private float _minAltitude;
         private float _minSpeed;
         private float _pitchAngleMax = 45f;
@@ -65,7 +65,7 @@ namespace MagicalMounts.Core.MountController
         private float _pitchVelocity = 0f; // For SmoothDamp
         private float _powerDiveMultiplier;
 
-        // Special maneuver pitches (now configurable)
+        // Special maneuver pitches
         private float _powerDivePitch = 80f;
         private Vector3 _rideDirection;
         private float _rollVelocity = 0f; // For SmoothDamp
@@ -77,7 +77,7 @@ namespace MagicalMounts.Core.MountController
         // Cruise power system
         private float _sprintMultiplier;
 
-        // Tilt reset smoothing (now configurable)
+        // Tilt reset smoothing
         private float _tiltReturnSmoothTime;
 
         // World-space lock: Track FORWARD based on aim, then FREEZE it
@@ -184,7 +184,7 @@ namespace MagicalMounts.Core.MountController
             }
         }
 
-        // Auto-run state (Variant B: tap-based engagement)
+        // Auto-run state (tap-based engagement)
         public static bool IsAutoRunEnabled { get; private set; }
         /// <summary>
         /// Both flags are static, so all Flight instances share them. Stop on any instance clears
