@@ -7,7 +7,7 @@ public static class Core
 {
     private static readonly string ModPrefix = "MagicalMounts";
     
-    // LegacyÂÝĺŕęöčîííűĺ őýřč äë˙ čńňîđč÷ĺńęčő ŕíčěŕöčé (ńîőđŕíĺíű äë˙ ńîâěĺńňčěîńňč ń ćčâîňíűěč)
+    // LegacyВЭеакционные хэши для исторических анимаций (сохранены для совместимости с животными)
     private static readonly int Ascending = Animator.StringToHash("ascending");
     /// <summary>
     /// Hashed once; these must match the animator's bool parameter names.
@@ -15,7 +15,7 @@ public static class Core
     private static readonly int Descending = Animator.StringToHash("descending");
 
     /// <summary>
-    /// Ăĺíĺđčđóĺň ďîëíîĺ čěý RPC
+    /// Генерирует полное имэ RPC
     /// </summary>
     public static string GetRpcName(string baseName)
     {
@@ -24,7 +24,7 @@ public static class Core
     }
 
     /// <summary>
-    /// Ďđîâĺđ˙ĺň, ˙âë˙ĺňń˙ ëč ńóůĺńňâî óďđŕâë˙ĺěűě
+    /// Проверяет, является ли существо управляемым
     /// </summary>
     public static bool ShouldManageCreature(GameObject creature)
     {
@@ -37,17 +37,17 @@ public static class Core
     }
 
     /// <summary>
-    /// Ďđîâĺđ˙ĺň, ˙âë˙ĺňń˙ ëč ňĺęóůĺĺ ńóůĺńňâî (Sadle) óďđŕâë˙ĺěűě
+    /// Проверяет, является ли текущее существо (Sadle) управляемым
     /// </summary>
     public static bool ShouldManageCreature(Sadle instance)
     {
         if (instance == null) return false;
 
-        // Ďđîâĺđ˙ĺě ÷ĺđĺç Character (äë˙ ëĺňŕţůčő ńóůĺńňâ)
+        // Проверяем через Character (для летающих существ)
         if (instance.m_character != null && ShouldManageCreature(instance.m_character.gameObject))
             return true;
 
-        // Ďđîâĺđ˙ĺě ÷ĺđĺç MonsterAI (äë˙ çŕńňĺâřčő ńóůĺńňâ)
+        // Проверяем через MonsterAI (для застевших существ)
         if (instance.m_monsterAI != null && ShouldManageCreature(instance.m_monsterAI.gameObject))
             return true;
 
@@ -55,7 +55,7 @@ public static class Core
     }
 
     /// <summary>
-    /// Ďđîâĺđ˙ĺň, ˙âë˙ĺňń˙ ëč ńóůĺńňâî ëĺňŕţůčě
+    /// Проверяет, является ли существо летающим
     /// </summary>
     public static bool IsFlyingCreature(Sadle instance)
     {
@@ -64,7 +64,7 @@ public static class Core
         if (!ShouldManageCreature(instance))
             return false;
 
-        // Ďîëó÷ŕĺě čě˙ čç MonsterAI (ďđčîđčňĺň) čëč Character
+        // Получаем имя из MonsterAI (приоритет) или Character
         string monsterName;
         // The MonsterAI name wins here even when only the Character name matched in
         // ShouldManageCreature.
@@ -85,7 +85,7 @@ public static class Core
     }
 
     /// <summary>
-    /// Óäîáńňâî: Óńňŕíŕâëčâŕĺň ďŕđŕěĺňđű âĺđňčęŕëüíîé ŕíčěŕöčč äë˙ ëţáîăî ěîíńňđŕ
+    /// Удобство: Устанавливает параметры вертикальной анимации для любого монстра
     /// </summary>
     public static void SetVerticalAnimationParams(Character character, bool ascending, bool descending)
     {
