@@ -60,7 +60,7 @@ public class CraftingStationList
 [PublicAPI]
 public class RequiredResourcesList
 {
-  public readonly List< Requirement> Requirements = new();
+  public readonly List<Requirement> Requirements = new();
 
   public void Add(string item, int amount, bool recover)
   {
