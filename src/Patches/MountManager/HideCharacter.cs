@@ -13,7 +13,7 @@ namespace MagicalMounts.Patches.MountManager {
     /// players. The others apply only to the local player.
     /// </summary>
     public static class HideCharacter {
-        private static IEnumerator DelayInvokeSMR(Player p) {
+        private static IEnumerator HideModelAtEndOfFrame(Player p) {
             // Waits until end of frame so spawn setup has finished before the model is
             // deactivated.
             yield return new WaitForEndOfFrame();
@@ -28,7 +28,7 @@ namespace MagicalMounts.Patches.MountManager {
         private static readonly int Wakeup = Animator.StringToHash("wakeup");
 
         [HarmonyPatch(typeof(Character), nameof(Character.CustomFixedUpdate))]
-        private static class MageCancelTP {
+        private static class Character_CustomFixedUpdate_Patch {
             private static void Postfix(Character __instance) {
                 // Applies only to the local player, and only while the hide flag is set.
                 if (__instance == null || Player.m_localPlayer == null || __instance != Player.m_localPlayer) return;
@@ -111,7 +111,7 @@ namespace MagicalMounts.Patches.MountManager {
         }
 
         [HarmonyPatch(typeof(Humanoid), nameof(Humanoid.IsTeleportable))]
-        private static class TeleportDebugFix {
+        private static class Humanoid_IsTeleportable_Patch {
             private static void Postfix(Humanoid __instance, ref bool __result) {
                 if (__instance == null || Player.m_localPlayer == null) return;
                 if (__instance != Player.m_localPlayer) return;
@@ -126,7 +126,7 @@ namespace MagicalMounts.Patches.MountManager {
         }
 
         [HarmonyPatch(typeof(Player), nameof(Player.TeleportTo))]
-        private static class TeleportDebugFix2 {
+        private static class Player_TeleportTo_Patch {
             /// <summary>
             /// Returning false blocks the teleport while hidden. Unlike IsTeleportable, a missing
             /// view or ZDO lets the teleport proceed.
@@ -142,7 +142,7 @@ namespace MagicalMounts.Patches.MountManager {
         }
 
         [HarmonyPatch(typeof(FootStep), nameof(FootStep.UpdateFootstep))]
-        private static class WalkCancelRaven2 {
+        private static class FootStep_UpdateFootstep_Patch {
             /// <summary>
             /// Footstep updates stop for the hidden local player only.
             /// </summary>
@@ -183,7 +183,7 @@ namespace MagicalMounts.Patches.MountManager {
                         }
                     } else {
                         // Show / Enable character rendering. A hide on spawn deactivated the
-                        // model itself (DelayInvokeSMR), so it is activated again too.
+                        // model itself (HideModelAtEndOfFrame), so it is activated again too.
                         if (__instance.m_visual != null) {
                             __instance.m_visual.SetActive(true);
                             var renderers = __instance.m_visual.GetComponentsInChildren<Renderer>(true);
@@ -203,12 +203,12 @@ namespace MagicalMounts.Patches.MountManager {
                 });
                 
                 // Hide the model if the ZDO already indicates the mounted state when the object is spawned.
-                if (__instance.m_nview?.m_zdo?.GetBool("MM_HideCharacter") ?? false) __instance.StartCoroutine(DelayInvokeSMR(__instance));
+                if (__instance.m_nview?.m_zdo?.GetBool("MM_HideCharacter") ?? false) __instance.StartCoroutine(HideModelAtEndOfFrame(__instance));
             }
         }
         
         [HarmonyPatch(typeof(Character), nameof(Character.OnDeath))]
-        private static class Humanoid_OnDeath_Postfix {
+        private static class Character_OnDeath_Patch {
             private static void Postfix(Character __instance) {
                 // Only characters carrying the mount Component are handled.
                 if (!__instance.TryGetComponent<Core.MountManager.Component>(out var deadComp)) return;

@@ -339,7 +339,7 @@ public static class Collect
     /// </summary>
     [HarmonyPatch(typeof(ItemDrop.ItemData), nameof(ItemDrop.ItemData.GetTooltip),
         [typeof(ItemDrop.ItemData), typeof(int), typeof(bool), typeof(float), typeof(int)])]
-    private static class ItemDrop__Patch
+    private static class ItemData_GetTooltip_Patch
     {
         [UsedImplicitly]
         private static void Postfix(ItemDrop.ItemData item, bool crafting, ref string __result)
@@ -351,7 +351,7 @@ public static class Collect
     }
 
     [HarmonyPatch(typeof(InventoryGui), nameof(InventoryGui.OnRightClickItem))]
-    private static class Player_ConsumeItem_PatchDItem
+    private static class InventoryGui_OnRightClickItem_Patch
     {
         private static bool Prefix(InventoryGrid grid, ItemDrop.ItemData item)
         {
@@ -430,7 +430,7 @@ public static class Collect
     }
 
     [HarmonyPatch(typeof(Tameable), "UseItem")]
-    private static class Player_UseItem_Patch2
+    private static class Tameable_UseItem_Patch
     {
         [UsedImplicitly]
         private static void Postfix(Player __instance, ItemDrop.ItemData item, ref bool __result)

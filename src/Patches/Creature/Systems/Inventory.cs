@@ -23,7 +23,7 @@ namespace MagicalMounts.Patches.Creature.Systems {
         /// Instantiates an inventory container when a creature loads in.
         /// </summary>
         [HarmonyPatch(typeof(Tameable), "Awake")]
-        private static class Tameable_Awake_Patchx {
+        private static class Tameable_Awake_Patch {
             private static void Postfix(Tameable __instance) {
                 string prefabName = __instance.gameObject.GetPrefabName();
 
@@ -81,7 +81,7 @@ namespace MagicalMounts.Patches.Creature.Systems {
         /// Overrides interact to allow opening the inventory when holding the inventory key.
         /// </summary>
         [HarmonyPatch(typeof(Tameable), "Interact")]
-        private static class Tameable_Interact_Patchx {
+        private static class Tameable_Interact_Patch {
             private static bool Prefix(Tameable __instance) {
                 if (__instance.m_character == null) return true;
                 if (!__instance.m_character.IsTamed()) return true;
