@@ -73,12 +73,12 @@ namespace MagicalMounts.Patches {
                     // Loads every GameObject in the bundle. All their AudioSources, including
                     // those on inactive children, are sent to the SFX group so the effects volume
                     // controls mount sounds.
-                    GameObject[] temporalLotusMXG =
+                    GameObject[] bundlePrefabs =
                         ItemManager.PrefabManager.RegisterAssetBundle(
                                 "mm_bundle", "assets")
                             .LoadAllAssets<GameObject>();
 
-                    foreach (var asset in temporalLotusMXG) {
+                    foreach (var asset in bundlePrefabs) {
                         if (asset == null) {
                             continue;
                         }
@@ -212,35 +212,35 @@ namespace MagicalMounts.Patches {
             if (!inventory.ContainsItem(item)) return;
             if (!fromInventoryGui) return;
 
-            Set1(__instance, inventory, item);
+            UseCosmicBerry(__instance, inventory, item);
         }
 
-        private static void Set1(Humanoid __instance, Inventory inventory, ItemDrop.ItemData item) {
-            GameObject Raspberry = ObjectDB.instance.GetItemPrefab("Raspberry");
-            GameObject Blueberries = ObjectDB.instance.GetItemPrefab("Blueberries");
+        private static void UseCosmicBerry(Humanoid user, Inventory inventory, ItemDrop.ItemData item) {
+            GameObject raspberry = ObjectDB.instance.GetItemPrefab("Raspberry");
+            GameObject blueberries = ObjectDB.instance.GetItemPrefab("Blueberries");
 
             // Case-insensitive substring match on the item name. 10 Raspberry plus 10 Blueberries
             // are offered, and one berry is consumed when either is added.
             if (item.m_shared.m_name.ToLower().Contains("mm_cosmic_berry")) {
-                bool raspberryAdded = inventory.AddItem(Raspberry, 10);
-                bool blueberryAdded = inventory.AddItem(Blueberries, 10);
+                bool raspberryAdded = inventory.AddItem(raspberry, 10);
+                bool blueberryAdded = inventory.AddItem(blueberries, 10);
 
                 if (raspberryAdded || blueberryAdded) {
                     if (raspberryAdded)
-                        __instance.ShowPickupMessage(
-                            Raspberry.GetComponent<ItemDrop>().m_itemData,
+                        user.ShowPickupMessage(
+                            raspberry.GetComponent<ItemDrop>().m_itemData,
                             10);
                     if (blueberryAdded)
-                        __instance.ShowPickupMessage(
-                            Blueberries.GetComponent<ItemDrop>().m_itemData,
+                        user.ShowPickupMessage(
+                            blueberries.GetComponent<ItemDrop>().m_itemData,
                             10);
                 } else {
                     // Shown only when neither stack could be added; the berry is then kept.
-                    __instance.Message(MessageHud.MessageType.Center, "$msg_noroom");
+                    user.Message(MessageHud.MessageType.Center, "$msg_noroom");
                     return;
                 }
 
-                UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("fx_GP_Activation"), __instance.GetHeadPoint(),
+                UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("fx_GP_Activation"), user.GetHeadPoint(),
                     Quaternion.identity);
 
                 inventory.RemoveOneItem(item);
