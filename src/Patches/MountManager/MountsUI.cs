@@ -18,9 +18,9 @@ public static class MountsUI
 {
     private static readonly GameObject UI;
     private static readonly GameObject MountSlot;
-    public static AudioSource AUsrc;
+    public static AudioSource ClickSource;
 
-    private static readonly AssetBundle asset;
+    private static readonly AssetBundle bundle;
     private static readonly Transform Content;
     private static List<Button> TypeButtons = new(4);
     private static readonly Transform InfoPanel;
@@ -30,50 +30,50 @@ public static class MountsUI
 
     static MountsUI()
     {
-        // Returning early leaves UI, Content, InfoPanel, MountSlot and AUsrc null, so IsVisible
+        // Returning early leaves UI, Content, InfoPanel, MountSlot and ClickSource null, so IsVisible
         // stays false and Show/Hide only reset state.
-        asset = MagicalMountsPlugin.GetAssetBundle("mm_bundle");
-        if (asset == null)
+        bundle = MagicalMountsPlugin.GetAssetBundle("mm_bundle");
+        if (bundle == null)
             return;
 
-        UI = UnityEngine.Object.Instantiate(asset.LoadAsset<GameObject>("CookieMountsUI"));
+        UI = UnityEngine.Object.Instantiate(bundle.LoadAsset<GameObject>("CookieMountsUI"));
         // The menu survives scene loads and stays hidden until Show is called.
         UnityEngine.Object.DontDestroyOnLoad(UI);
         UI.SetActive(false);
-        MountSlot = asset.LoadAsset<GameObject>("CookieMountElement");
+        MountSlot = bundle.LoadAsset<GameObject>("CookieMountElement");
         Content = UI.transform.Find("Canvas/MainTab/ItemList/ListPanel/Scroll View/Viewport/Content");
         InfoPanel = UI.transform.Find("Canvas/MainTab/PieceInfo/InfoPanel");
 
         // The click source sits on the BepInEx manager object, which lives for the whole session.
-        AUsrc = Chainloader.ManagerObject.AddComponent<AudioSource>();
-        AudioClip AUclip = asset.LoadAsset<AudioClip>("CookieMountsClick");
+        ClickSource = Chainloader.ManagerObject.AddComponent<AudioSource>();
+        AudioClip clickClip = bundle.LoadAsset<AudioClip>("CookieMountsClick");
 
-        if (AUclip != null)
-            AUsrc.clip = AUclip;
-        if (AUsrc != null)
+        if (clickClip != null)
+            ClickSource.clip = clickClip;
+        if (ClickSource != null)
         {
             // Fully 2D with effects bypassed, so the click sounds the same wherever the listener
             // is.
-            AUsrc.reverbZoneMix = 0;
-            AUsrc.spatialBlend = 0;
-            AUsrc.bypassListenerEffects = true;
-            AUsrc.bypassEffects = true;
-            AUsrc.volume = 0.8f;
+            ClickSource.reverbZoneMix = 0;
+            ClickSource.spatialBlend = 0;
+            ClickSource.bypassListenerEffects = true;
+            ClickSource.bypassEffects = true;
+            ClickSource.volume = 0.8f;
         }
 
-        Transform Categories = UI.transform.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content");
-        // Each foreach iteration captures its own Category and Sub, so every button's lambda acts
+        Transform categories = UI.transform.Find("Canvas/SelectItemTab/Background/ListPanel/Scroll View/Viewport/Content");
+        // Each foreach iteration captures its own category and sub, so every button's lambda acts
         // on its own row.
-        foreach (Transform Category in Categories)
+        foreach (Transform category in categories)
         {
-            Category.Find("CookieButton").GetComponent<Button>().onClick
-                .AddListener(() => HideShowCategory(Category.gameObject));
+            category.Find("CookieButton").GetComponent<Button>().onClick
+                .AddListener(() => HideShowCategory(category.gameObject));
 
             // The sub-button's GameObject name is the category key; it must match a value in
             // Mount.MountCategories for any mount to appear.
-            foreach (Transform Sub in Category.Find("Subs"))
-                Sub.GetComponent<Button>().onClick
-                    .AddListener(() => LoadMounts(Sub.name));
+            foreach (Transform sub in category.Find("Subs"))
+                sub.GetComponent<Button>().onClick
+                    .AddListener(() => LoadMounts(sub.name));
         }
 
         // Inactive children are included so fitters under collapsed categories are also toggled by
@@ -85,7 +85,7 @@ public static class MountsUI
 
     private static void HideShowCategory(GameObject cat)
     {
-        AUsrc?.Play();
+        ClickSource?.Play();
         Transform sub = cat.transform.Find("Subs");
         sub.gameObject.SetActive(!sub.gameObject.activeSelf);
         UpdateCanvases();
@@ -93,7 +93,7 @@ public static class MountsUI
 
     private static void ChooseMount()
     {
-        AUsrc?.Play();
+        ClickSource?.Play();
         // With no choice the menu just closes and the current mount stays as it was.
         if (CurrentChoice is null)
         {
@@ -124,13 +124,13 @@ public static class MountsUI
         }
     }
 
-    private static bool GetMountType(string prefab, out string Category)
+    private static bool GetMountType(string prefab, out string category)
     {
-        Category = null;
+        category = null;
         if (Mount.MountCategories.ContainsKey(prefab))
         {
             // The category as Mounts.yml holds it, which is how the tabs are named.
-            Category = MagicalMounts.YAML.Mount.GetMountCategory(prefab);
+            category = MagicalMounts.YAML.Mount.GetMountCategory(prefab);
             return true;
         }
 
@@ -365,12 +365,12 @@ public static class MountsUI
     {
         private static void Postfix(AudioMan __instance)
         {
-            // Reading AUsrc runs the static constructor if it has not run yet, so the menu and
+            // Reading ClickSource runs the static constructor if it has not run yet, so the menu and
             // click source exist by the time AudioMan wakes. The click is routed to the game's
             // master mixer output.
-            if (AUsrc != null && __instance.m_masterMixer != null)
+            if (ClickSource != null && __instance.m_masterMixer != null)
             {
-                AUsrc.outputAudioMixerGroup = __instance.m_masterMixer.outputAudioMixerGroup;
+                ClickSource.outputAudioMixerGroup = __instance.m_masterMixer.outputAudioMixerGroup;
             }
         }
     }
