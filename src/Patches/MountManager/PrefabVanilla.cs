@@ -48,8 +48,8 @@ namespace MagicalMounts.Patches.MountManager
                     // none yet, so repeated calls change nothing.
                     nview.Register("AddSaddle", (sender) =>
                     {
-                        Tameable ts = creature.GetComponent<Tameable>();
-                        if (ts != null && !ts.HaveSaddle()) ts.SetSaddle(true);
+                        Tameable tameable = creature.GetComponent<Tameable>();
+                        if (tameable != null && !tameable.HaveSaddle()) tameable.SetSaddle(true);
                     });
                 }
             }
@@ -494,16 +494,16 @@ namespace MagicalMounts.Patches.MountManager
             if (item == null || item.m_dropPrefab != null) return;
             if (ObjectDB.instance == null) return;
 
-            foreach (GameObject obj in ObjectDB.instance.m_items)
+            foreach (GameObject prefab in ObjectDB.instance.m_items)
             {
-                if (obj == null) continue;
-                ItemDrop id = obj.GetComponent<ItemDrop>();
-                if (id == null) continue;
+                if (prefab == null) continue;
+                ItemDrop itemDrop = prefab.GetComponent<ItemDrop>();
+                if (itemDrop == null) continue;
                 // Matched by reference identity of the shared data, not by name. Only the ObjectDB
                 // entry sharing this exact object qualifies, and the first match wins.
-                if (ReferenceEquals(id.m_itemData.m_shared, item.m_shared))
+                if (ReferenceEquals(itemDrop.m_itemData.m_shared, item.m_shared))
                 {
-                    item.m_dropPrefab = obj;
+                    item.m_dropPrefab = prefab;
                     break;
                 }
             }

@@ -654,10 +654,10 @@ public static class Follow
                     // Tameable.Command is used as a toggle here. It is sent only where the
                     // creature's live follow target disagrees with _isFollowing, so creatures
                     // already in the wanted state are left alone.
-                    foreach (Character? kv in inRange)
+                    foreach (Character? creature in inRange)
                     {
-                        Tameable? tameable = kv.GetComponent<Tameable>();
-                        MonsterAI? monsterAI = kv.GetComponent<MonsterAI>();
+                        Tameable? tameable = creature.GetComponent<Tameable>();
+                        MonsterAI? monsterAI = creature.GetComponent<MonsterAI>();
                         if (tameable != null && tameable.m_commandable && monsterAI != null)
                         {
                             // Check the creature's actual follow state, not our cached state

@@ -219,7 +219,7 @@ public static class Collect
             }
             // Health is truncated to int. The other fields are read from the creature's ZDO before
             // it is destroyed below.
-            CollectedMonster mon = new()
+            CollectedMonster captured = new()
             {
                 Prefab = name!,
                 HP = (int)Player.m_localPlayer.m_hoveringCreature.GetHealth(),
@@ -232,7 +232,7 @@ public static class Collect
                 LovePoints = Player.m_localPlayer.m_hoveringCreature.m_nview.m_zdo.GetFloat("lovePoints"),
                 PregnancyProgress = Player.m_localPlayer.m_hoveringCreature.m_nview.m_zdo.GetFloat("pregnant")
             };
-            Assign(mon);
+            Assign(captured);
             var monsterName = Localization.instance.Localize(Player.m_localPlayer.m_hoveringCreature.m_name);
             MessageHud.instance.ShowMessage(MessageHud.MessageType.Center,
                 $"Creature captured ({monsterName})");

@@ -460,10 +460,10 @@ public static class Camera
         if (s_cameraOffset != Vector3.zero)
         {
             // Transform offset from local space to world space using the player's rotation
-            var creatureTransform = Player.m_localPlayer.transform;
+            var playerTransform = Player.m_localPlayer.transform;
             // The offset is rotated by the local player's transform, not the mount's. Scale is
             // ignored: (1,0,0) moves one unit to the player's right.
-            Vector3 worldOffset = creatureTransform.TransformDirection(s_cameraOffset);
+            Vector3 worldOffset = playerTransform.TransformDirection(s_cameraOffset);
             GameCamera.instance.transform.position += worldOffset;
         }
 
