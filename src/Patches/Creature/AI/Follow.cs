@@ -47,7 +47,7 @@ public static class Follow
         // Handle flying creature landing logic for all species if FlyToGround is enabled
         if (character.m_flying && MagicalMounts.Registration.Config.FlyToGround?.Value == true)
         {
-            // 1. Check if a landing routine is already running for this character
+            // Check if a landing routine is already running for this character
             if (_landingRoutines.TryGetValue(character, out var existingRoutine))
             {
                 // Stop the existing routine
@@ -60,7 +60,7 @@ public static class Follow
                 _landingRoutines.Remove(character);
             }
 
-            // 2. If follow is enabled, start the landing routine
+            // If follow is enabled, start the landing routine
             if (follow && Player.m_localPlayer != null)
             {
                 // The routine runs on the local player, so it ends if that player object is
@@ -456,7 +456,7 @@ public static class Follow
             // Debounce check: if toggle occurred recently, skip to prevent spam exploit
             if (Time.time - _lastToggleTime < ToggleCooldown) return;
 
-            // REQUIREMENT: Player cannot issue commands while mounted
+            // Player cannot issue commands while mounted
             // They must dismount first to prevent conflicts with riding mechanics
             if (__instance.IsRiding())
             {
@@ -511,14 +511,14 @@ public static class Follow
                     // creatures with no recorded owner are excluded.
                     string tamedBySteamId = zdo.GetString("tamed_owner_steamid", "");
                     
-                    // NECESSARY: Check if creature prefab name is in our valid MagicalMounts creatures list
+                    // Check if creature prefab name is in our valid MagicalMounts creatures list
                     // This ensures only MagicalMounts creatures can be commanded
                     string prefabName = global::Utils.GetPrefabName(x.gameObject);
                     // Matching ignores case. A second try strips the "(Clone)" suffix.
                     bool isValidCreature = Follow.ValidCreatureNames.Contains(prefabName) || 
                                          Follow.ValidCreatureNames.Contains(prefabName.Replace("(Clone)", ""));
 
-                    // NECESSARY: Creature must be tamed by current player
+                    // Creature must be tamed by current player
                     return !string.IsNullOrEmpty(tamedBySteamId) && tamedBySteamId == currentPlayerSteamId && isValidCreature;
                 })
                 .ToList();
@@ -559,7 +559,7 @@ public static class Follow
             }
             else
             {
-                // NECESSARY: Validate against both maximum distance and ground distance for flying creatures
+                // Validate against both maximum distance and ground distance for flying creatures
                 // The Range config applies to ground distance
                 // The AirRange config applies to total distance (for flying creatures)
                 float maxDistance = MagicalMounts.Registration.Config.Range?.Value ?? 75f; // Ground distance
@@ -590,20 +590,20 @@ public static class Follow
                     else
                     {
                         // For ground creatures, use the ground distance limit
-                        // NECESSARY: Range config acts as true ground distance for ground creatures
+                        // Range config acts as true ground distance for ground creatures
                         applicableDistance = maxDistance;
                     }
                     
                     // Apply a small tolerance on top of the configured range
                     float tolerance = 5f; // Small tolerance in meters
                     
-                    // NECESSARY: Compare against the applicable distance limit with tolerance
+                    // Compare against the applicable distance limit with tolerance
                     return totalDistance <= applicableDistance + tolerance;
                 }).ToList();
 
                 if (inRange.Count() == 0)
                 {
-                    // NECESSARY: More descriptive message that accounts for both ground and air distance limits
+                    // The message accounts for both ground and air distance limits
                     MessageHud.instance.ShowMessage(MessageHud.MessageType.Center, 
                         $"No tamed creatures in range (max: {maxDistance}m, air: {maxAirDistance}m). Total owned: {tameables.Count()}");
                 }
