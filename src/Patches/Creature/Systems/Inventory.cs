@@ -53,8 +53,7 @@ namespace MagicalMounts.Patches.Creature.Systems {
 
                     NextSpawnInventorySize = null;
                 } else {
-                    var znetView = __instance.m_nview;
-                    var zdo = znetView?.GetZDO();
+                    var zdo = __instance.m_nview?.GetZDO();
 
                     int width = zdo?.GetInt("InventoryWidth", 0) ?? 0;
                     int height = zdo?.GetInt("InventoryHeight", 0) ?? 0;
