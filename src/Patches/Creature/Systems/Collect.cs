@@ -57,9 +57,9 @@ public static class Collect
         }
 
         
-        public void SetForMonster(string onlyformonster)
+        public void SetForMonster(string onlyForMonster)
         {
-            OnlyForMonster = onlyformonster;
+            OnlyForMonster = onlyForMonster;
             Save();
         }
         
