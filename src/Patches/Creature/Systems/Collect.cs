@@ -57,9 +57,9 @@ public static class Collect
         }
 
         
-        public void SetForMonster(string onlyformonster)
+        public void SetForMonster(string onlyForMonster)
         {
-            OnlyForMonster = onlyformonster;
+            OnlyForMonster = onlyForMonster;
             Save();
         }
         
@@ -219,7 +219,7 @@ public static class Collect
             }
             // Health is truncated to int. The other fields are read from the creature's ZDO before
             // it is destroyed below.
-            CollectedMonster mon = new()
+            CollectedMonster captured = new()
             {
                 Prefab = name!,
                 HP = (int)Player.m_localPlayer.m_hoveringCreature.GetHealth(),
@@ -232,7 +232,7 @@ public static class Collect
                 LovePoints = Player.m_localPlayer.m_hoveringCreature.m_nview.m_zdo.GetFloat("lovePoints"),
                 PregnancyProgress = Player.m_localPlayer.m_hoveringCreature.m_nview.m_zdo.GetFloat("pregnant")
             };
-            Assign(mon);
+            Assign(captured);
             var monsterName = Localization.instance.Localize(Player.m_localPlayer.m_hoveringCreature.m_name);
             MessageHud.instance.ShowMessage(MessageHud.MessageType.Center,
                 $"Creature captured ({monsterName})");
@@ -339,7 +339,7 @@ public static class Collect
     /// </summary>
     [HarmonyPatch(typeof(ItemDrop.ItemData), nameof(ItemDrop.ItemData.GetTooltip),
         [typeof(ItemDrop.ItemData), typeof(int), typeof(bool), typeof(float), typeof(int)])]
-    private static class ItemDrop__Patch
+    private static class ItemData_GetTooltip_Patch
     {
         [UsedImplicitly]
         private static void Postfix(ItemDrop.ItemData item, bool crafting, ref string __result)
@@ -351,7 +351,7 @@ public static class Collect
     }
 
     [HarmonyPatch(typeof(InventoryGui), nameof(InventoryGui.OnRightClickItem))]
-    private static class Player_ConsumeItem_PatchDItem
+    private static class InventoryGui_OnRightClickItem_Patch
     {
         private static bool Prefix(InventoryGrid grid, ItemDrop.ItemData item)
         {
@@ -430,7 +430,7 @@ public static class Collect
     }
 
     [HarmonyPatch(typeof(Tameable), "UseItem")]
-    private static class Player_UseItem_Patch2
+    private static class Tameable_UseItem_Patch
     {
         [UsedImplicitly]
         private static void Postfix(Player __instance, ItemDrop.ItemData item, ref bool __result)
