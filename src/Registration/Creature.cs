@@ -16,7 +16,7 @@ namespace MagicalMounts.Registration;
 /// </summary>
 public static class Creature
 {
-    #region GridGeneratedCode:Prefab Storage
+    #region Prefab Storage
     /// <summary>
     /// The setters are private, so only the Register methods below assign these properties. A
     /// property stays null until its Register method has run, which is why every loop over them
@@ -74,7 +74,7 @@ public static class Creature
     /// </summary>
     public static void RegisterAll(string bundleName)
     {
-#region GridGeneratedCode:Registration
+#region Registration
         RegisterHorses(bundleName);
         RegisterUnicorns(bundleName);
         RegisterPegasus(bundleName);
@@ -112,7 +112,7 @@ public static class Creature
     /// </summary>
     private static void RegisterHorses(string bundleName)
     {
-        #region GridGeneratedCode:HorseWhiteWild
+        #region HorseWhiteWild
         // ConfigurationEnabled false keeps CreatureManager from binding its own settings for this
         // creature, so the YAML file is the only settings source. The spawn fields are filled in
         // even with CanSpawn false because extraction writes all of them to the settings file.
@@ -149,7 +149,7 @@ public static class Creature
         HorseWhiteWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         HorseWhiteWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:HorseBlackWild
+        #region HorseBlackWild
         HorseBlackWild = new(bundleName, "mm_horse_black_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -179,7 +179,7 @@ public static class Creature
         HorseBlackWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         HorseBlackWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:HorseGrayWild
+        #region HorseGrayWild
         HorseGrayWild = new(bundleName, "mm_horse_gray_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -209,7 +209,7 @@ public static class Creature
         HorseGrayWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         HorseGrayWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:HorseBrownWild
+        #region HorseBrownWild
         HorseBrownWild = new(bundleName, "mm_horse_brown_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -239,7 +239,7 @@ public static class Creature
         HorseBrownWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         HorseBrownWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:HorsePalominoWild
+        #region HorsePalominoWild
         // One of the two horses with CanSpawn true. It has SpawnChance 30, against 100 for the
         // variants that don't spawn.
         HorsePalominoWild = new(bundleName, "mm_horse_palomino_wild", "assets")
@@ -271,7 +271,7 @@ public static class Creature
         HorsePalominoWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         HorsePalominoWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:HorseCosmicWild
+        #region HorseCosmicWild
         // The rarest horse: SpawnChance 0.5 with the same Meadows, altitude 5 to 1000 and
         // clear-skies conditions as the palomino.
         HorseCosmicWild = new(bundleName, "mm_horse_cosmic_wild", "assets")
@@ -311,7 +311,7 @@ public static class Creature
     /// </summary>
     private static void RegisterUnicorns(string bundleName)
     {
-#region GridGeneratedCode:UnicornWhiteWild
+#region UnicornWhiteWild
         UnicornWhiteWild = new(bundleName, "mm_unicorn_white_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -341,7 +341,7 @@ public static class Creature
         UnicornWhiteWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         UnicornWhiteWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:UnicornBlackWild
+        #region UnicornBlackWild
         UnicornBlackWild = new(bundleName, "mm_unicorn_black_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -379,7 +379,7 @@ public static class Creature
     /// </summary>
     private static void RegisterPegasus(string bundleName)
     {
-#region GridGeneratedCode:PegasusWhiteWild
+#region PegasusWhiteWild
         PegasusWhiteWild = new(bundleName, "mm_pegasus_white_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -409,7 +409,7 @@ public static class Creature
         PegasusWhiteWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         PegasusWhiteWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:PegasusBlackWild
+        #region PegasusBlackWild
         PegasusBlackWild = new(bundleName, "mm_pegasus_black_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -447,7 +447,7 @@ public static class Creature
     /// </summary>
     private static void RegisterUndeadHorses(string bundleName)
     {
-#region GridGeneratedCode:UndeadFireWild
+#region UndeadFireWild
         UndeadFireWild = new(bundleName, "mm_undead_fire_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -477,7 +477,7 @@ public static class Creature
         UndeadFireWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         UndeadFireWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:UndeadIceWild
+        #region UndeadIceWild
         UndeadIceWild = new(bundleName, "mm_undead_ice_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -507,7 +507,7 @@ public static class Creature
         UndeadIceWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         UndeadIceWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:UndeadToxicWild
+        #region UndeadToxicWild
         UndeadToxicWild = new(bundleName, "mm_undead_toxic_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -537,7 +537,7 @@ public static class Creature
         UndeadToxicWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         UndeadToxicWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:UndeadRottenWild
+        #region UndeadRottenWild
         // The only creature here bound to the Swamp biome. It spawns at chance 100, subject to the
         // Maximum of 1 and the 600 check interval.
         UndeadRottenWild = new(bundleName, "mm_undead_rotten_wild", "assets")
@@ -569,7 +569,7 @@ public static class Creature
         UndeadRottenWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         UndeadRottenWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:UndeadCosmicWild
+        #region UndeadCosmicWild
         // Spawns in Meadows at 0.2. Against the palomino's 30 that is 150 times less likely per
         // check (30 / 0.2 = 150).
         UndeadCosmicWild = new(bundleName, "mm_undead_cosmic_wild", "assets")
@@ -609,7 +609,7 @@ public static class Creature
     /// </summary>
     private static void RegisterDeer(string bundleName)
     {
-        #region GridGeneratedCode:DeerWhiteWild
+        #region DeerWhiteWild
         DeerWhiteWild = new(bundleName, "mm_deer_white_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -639,7 +639,7 @@ public static class Creature
         DeerWhiteWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerWhiteWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerBlackWild
+        #region DeerBlackWild
         DeerBlackWild = new(bundleName, "mm_deer_black_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -669,7 +669,7 @@ public static class Creature
         DeerBlackWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerBlackWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerRedWild
+        #region DeerRedWild
         // Spawns in BlackForest at chance 100. It is the common counterpart of the cosmic deer
         // below.
         DeerRedWild = new(bundleName, "mm_deer_red_wild", "assets")
@@ -701,7 +701,7 @@ public static class Creature
         DeerRedWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerRedWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerBrownWild
+        #region DeerBrownWild
         DeerBrownWild = new(bundleName, "mm_deer_brown_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -731,7 +731,7 @@ public static class Creature
         DeerBrownWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerBrownWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerWhiteMagicWild
+        #region DeerWhiteMagicWild
         DeerWhiteMagicWild = new(bundleName, "mm_deer_white_magic_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -761,7 +761,7 @@ public static class Creature
         DeerWhiteMagicWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerWhiteMagicWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerBlackMagicWild
+        #region DeerBlackMagicWild
         DeerBlackMagicWild = new(bundleName, "mm_deer_black_magic_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -791,7 +791,7 @@ public static class Creature
         DeerBlackMagicWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerBlackMagicWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerRedMagicWild
+        #region DeerRedMagicWild
         DeerRedMagicWild = new(bundleName, "mm_deer_red_magic_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -821,7 +821,7 @@ public static class Creature
         DeerRedMagicWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DeerRedMagicWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DeerCosmicWild
+        #region DeerCosmicWild
         // Shares the red deer's BlackForest setting at 0.2, which is 500 times less likely than
         // the red deer's 100 (100 / 0.2 = 500).
         DeerCosmicWild = new(bundleName, "mm_deer_cosmic_wild", "assets")
@@ -862,7 +862,7 @@ public static class Creature
     /// </summary>
     private static void RegisterWolves(string bundleName)
     {
-        #region GridGeneratedCode:WolfWhiteWild
+        #region WolfWhiteWild
         WolfWhiteWild = new(bundleName, "mm_wolf_white_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -892,7 +892,7 @@ public static class Creature
         WolfWhiteWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         WolfWhiteWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:WolfBlackWild
+        #region WolfBlackWild
         // The only block that requires a weather other than ClearSkies. With CanSpawn false, that
         // value only appears in the settings file until spawning is enabled there.
         WolfBlackWild = new(bundleName, "mm_wolf_black_wild", "assets")
@@ -924,7 +924,7 @@ public static class Creature
         WolfBlackWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         WolfBlackWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:WolfGrayWild
+        #region WolfGrayWild
         WolfGrayWild = new(bundleName, "mm_wolf_gray_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -954,7 +954,7 @@ public static class Creature
         WolfGrayWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         WolfGrayWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:WolfTimberWild
+        #region WolfTimberWild
         // Spawns in the Mountain biome at chance 100 and uses MountainMonsters, matching the
         // cosmic wolf's biome and faction.
         WolfTimberWild = new(bundleName, "mm_wolf_timber_wild", "assets")
@@ -986,7 +986,7 @@ public static class Creature
         WolfTimberWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         WolfTimberWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:WolfStarWild
+        #region WolfStarWild
         WolfStarWild = new(bundleName, "mm_wolf_star_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -1016,7 +1016,7 @@ public static class Creature
         WolfStarWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         WolfStarWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:WolfCosmicWild
+        #region WolfCosmicWild
         // Mountain spawn at 0.2, which is 500 times less likely than the timber wolf's 100 in the
         // same biome.
         WolfCosmicWild = new(bundleName, "mm_wolf_cosmic_wild", "assets")
@@ -1056,7 +1056,7 @@ public static class Creature
     /// </summary>
     private static void RegisterDragons(string bundleName)
     {
-        #region GridGeneratedCode:DragonRedWild
+        #region DragonRedWild
         DragonRedWild = new(bundleName, "mm_dragon_red_wild", "assets")
         {
             ConfigurationEnabled = false,
@@ -1086,7 +1086,7 @@ public static class Creature
         DragonRedWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DragonRedWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DragonBlackWild
+        #region DragonBlackWild
         DragonBlackWild = new(bundleName, "mm_dragon_black_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -1116,7 +1116,7 @@ public static class Creature
         DragonBlackWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DragonBlackWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DragonGreenWild
+        #region DragonGreenWild
         DragonGreenWild = new(bundleName, "mm_dragon_green_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -1146,7 +1146,7 @@ public static class Creature
         DragonGreenWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DragonGreenWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DragonBrownWild
+        #region DragonBrownWild
         DragonBrownWild = new(bundleName, "mm_dragon_brown_wild", "assets")
 		{
 			ConfigurationEnabled = false,
@@ -1176,7 +1176,7 @@ public static class Creature
         DragonBrownWild.Drops["Tar"].Amount = new CreatureManager.Range(1f, 2f);
         DragonBrownWild.Drops["Tar"].DropChance = 0f;
         #endregion
-        #region GridGeneratedCode:DragonCosmicWild
+        #region DragonCosmicWild
         DragonCosmicWild = new(bundleName, "mm_dragon_cosmic_wild", "assets")
 		{
 			ConfigurationEnabled = false,
