@@ -27,8 +27,8 @@ public static class Creature
     {
         get
         {
-            var mounts = MountManager.Mount.RegisteredMounts.Where(m => m.Prefab && m.Type == MountManager.MountType.Flying).Select(m => m.Prefab.name).ToHashSet();
-            return ManagedCreatures.Where(p => Flight.HasConfig(p) || mounts.Contains(p)).ToHashSet();
+            var flyingMounts = MountManager.Mount.RegisteredMounts.Where(m => m.Prefab && m.Type == MountManager.MountType.Flying).Select(m => m.Prefab.name).ToHashSet();
+            return ManagedCreatures.Where(p => Flight.HasConfig(p) || flyingMounts.Contains(p)).ToHashSet();
         }
     }
 }
