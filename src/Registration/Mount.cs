@@ -30,11 +30,11 @@ namespace MagicalMounts.Registration
            string attach,
            string name,
            string description,
-           float multiplierIcon,
+           float iconMultiplier,
            string category,
            string ridingAnimation = "attach_lox")
         {
-            var mount = new MountManager.Mount(bundleName, prefab, name, description, multiplierIcon, category, itemForBook.name, "assets")
+            var mount = new MountManager.Mount(bundleName, prefab, name, description, iconMultiplier, category, itemForBook.name, "assets")
             {
                 Type = type,
                 SummonItem = itemToSpawn.name,
@@ -419,7 +419,7 @@ namespace MagicalMounts.Registration
             string attachPoint,
             string displayName,
             string description,
-            float snapshotMultiplier,
+            float iconMultiplier,
             string category,
             string ridingAnimation = "attach_lox",
             float? health = null,
@@ -451,7 +451,7 @@ namespace MagicalMounts.Registration
             // The null is cast to AssetBundle to pick the constructor overload that takes a bundle
             // object. These prefabs come from the running scene, not from a bundle, so there is
             // none to pass.
-            var mount = new MountManager.Mount((AssetBundle)null, creatureName, displayName, description, snapshotMultiplier, category, itemForBook.name)
+            var mount = new MountManager.Mount((AssetBundle)null, creatureName, displayName, description, iconMultiplier, category, itemForBook.name)
             {
                 Type = type,
                 SummonItem = itemToSpawn.name,
