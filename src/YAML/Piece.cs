@@ -460,7 +460,7 @@ namespace MagicalMounts.YAML
                             }
                             else if (Enum.TryParse<PieceManager.BuildPieceCategory>(config.Category, out var category))
                             {
-                                buildPiece.Category.Set((PieceManager.BuildPieceCategory)category);
+                                buildPiece.Category.Set(category);
                             }
                         }
 
