@@ -552,14 +552,14 @@ public static class Creature
                 // These names must match the switch cases in ApplyConfig exactly, or a written
                 // value is never applied.
                 var damageTypes = new[] { "Blunt", "Slash", "Pierce", "Chop", "Pickaxe", "Fire", "Frost", "Lightning", "Poison", "Spirit" };
-                foreach (var dt in damageTypes)
+                foreach (var damageType in damageTypes)
                 {
                     string value = "Normal";
-                    if (c.DamageModifiers != null && c.DamageModifiers.ContainsKey(dt))
+                    if (c.DamageModifiers != null && c.DamageModifiers.ContainsKey(damageType))
                     {
-                        value = c.DamageModifiers[dt];
+                        value = c.DamageModifiers[damageType];
                     }
-                    sb.AppendLine(PadToColumn($"    {dt}: {value}", 100) + $"# Default: {value} | Options: Normal, Resistant, Weak, Immune, Ignore, VeryResistant, VeryWeak | Damage resistance type");
+                    sb.AppendLine(PadToColumn($"    {damageType}: {value}", 100) + $"# Default: {value} | Options: Normal, Resistant, Weak, Immune, Ignore, VeryResistant, VeryWeak | Damage resistance type");
                 }
                 sb.AppendLine();
 

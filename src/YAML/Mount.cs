@@ -494,7 +494,7 @@ namespace MagicalMounts.YAML
                     // These are case-sensitive substring tests on the prefab key. A key containing
                     // "pegasus" gets the ground, jump, swim and fly-speed sections plus flight
                     // tuning. A key containing "raven" or "dragon" gets only flight tuning.
-                    bool isFlyingOrWater = kvp.Key.Contains("pegasus") || kvp.Key.Contains("dragon") || kvp.Key.Contains("raven");
+                    bool canFly = kvp.Key.Contains("pegasus") || kvp.Key.Contains("dragon") || kvp.Key.Contains("raven");
                     
                     // When the prefab was never registered, the Default column repeats the current
                     // value. It does the same while both dictionaries still share one object.
@@ -547,7 +547,7 @@ namespace MagicalMounts.YAML
                             result.AppendLine($"{PadToColumn($"  swim_acceleration: {config.SwimAcceleration?.ToString(CultureInfo.InvariantCulture)}", 100)}# Default: {defaults.SwimAcceleration?.ToString(CultureInfo.InvariantCulture)} | Swimming acceleration");
                             result.AppendLine();
                         
-                        if (isFlyingOrWater)
+                        if (canFly)
                         {
                             result.AppendLine("  # ===== MOVEMENT - FLYING =====");
                                 result.AppendLine($"{PadToColumn($"  fly_slow_speed: {config.FlySlowSpeed?.ToString(CultureInfo.InvariantCulture)}", 100)}# Default: {defaults.FlySlowSpeed?.ToString(CultureInfo.InvariantCulture)} | Slow flying speed");
