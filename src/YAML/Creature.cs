@@ -410,10 +410,9 @@ public static class Creature
                 // A document the deserializer turns into null becomes an empty dictionary, so
                 // every creature loses its entry. Deserialize exceptions go to the catch below and
                 // leave the previous dictionary in place.
-                var configs = _deserializer.Deserialize<Dictionary<string, CreatureConfig>>(content) ?? new Dictionary<string, CreatureConfig>();
                 // Replaces the whole dictionary with the file's contents. Registered defaults are
                 // not merged back here; only FinalizeAndSave merges them.
-                _creatureConfigs = configs;
+                _creatureConfigs = _deserializer.Deserialize<Dictionary<string, CreatureConfig>>(content) ?? new Dictionary<string, CreatureConfig>();
 
                 // Pushes the raw file text, comments included, and does so only on the server,
                 // outside a sync, and only when it differs, so an unchanged file raises

@@ -113,9 +113,7 @@ namespace MagicalMounts.YAML
             {
                 _isInitialSave = true;
                 
-                bool configExists = File.Exists(ConfigFilePath);
-                
-                if (configExists)
+                if (File.Exists(ConfigFilePath))
                 {
                     string yamlContent = File.ReadAllText(ConfigFilePath);
                     
@@ -375,8 +373,7 @@ namespace MagicalMounts.YAML
                     // A document with no mappings, such as one holding only comments, deserializes
                     // to null. It becomes an empty dictionary, which replaces every entry in
                     // memory.
-                    var loadedConfigs = _deserializer.Deserialize<Dictionary<string, MountConfig>>(yamlContent) ?? new Dictionary<string, MountConfig>();
-                    _mountConfigs = loadedConfigs;
+                    _mountConfigs = _deserializer.Deserialize<Dictionary<string, MountConfig>>(yamlContent) ?? new Dictionary<string, MountConfig>();
                     
                     // Only the server publishes. It skips the publish when the text already
                     // matches the shared value, so an unchanged reload sends nothing.

@@ -88,8 +88,7 @@ namespace MagicalMounts.YAML
                 // _pieceConfigs with the file's contents.
                 Dictionary<string, PieceConfig> newConfigs = new Dictionary<string, PieceConfig>(_pieceConfigs);
                 
-                bool configExists = File.Exists(ConfigFilePath);
-                if (configExists)
+                if (File.Exists(ConfigFilePath))
                 {
                     string existingContent = File.ReadAllText(ConfigFilePath);
                     try
@@ -682,9 +681,7 @@ namespace MagicalMounts.YAML
                 categorized[category].Add(item);
             }
             
-            string[] categoryOrder = MagicalMounts.YAML.Utils.Category.CategoryOrder;
-            
-            foreach (var category in categoryOrder)
+            foreach (var category in MagicalMounts.YAML.Utils.Category.CategoryOrder)
             {
                 if (!categorized.ContainsKey(category)) 
                     continue;
