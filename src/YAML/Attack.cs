@@ -103,19 +103,19 @@ public static class Attack
                 var shared = ObjectDB.instance?.GetItemPrefab(prefabName)?.GetComponent<ItemDrop>()?.m_itemData.m_shared;
                 if (shared == null || stats == null) continue;
 
-                if (stats.Damage is { } d)
+                if (stats.Damage is { } damage)
                 {
-                    Set(ref shared.m_damages.m_damage, d.True);
-                    Set(ref shared.m_damages.m_slash, d.Slash);
-                    Set(ref shared.m_damages.m_pierce, d.Pierce);
-                    Set(ref shared.m_damages.m_blunt, d.Blunt);
-                    Set(ref shared.m_damages.m_chop, d.Chop);
-                    Set(ref shared.m_damages.m_pickaxe, d.Pickaxe);
-                    Set(ref shared.m_damages.m_fire, d.Fire);
-                    Set(ref shared.m_damages.m_poison, d.Poison);
-                    Set(ref shared.m_damages.m_frost, d.Frost);
-                    Set(ref shared.m_damages.m_lightning, d.Lightning);
-                    Set(ref shared.m_damages.m_spirit, d.Spirit);
+                    Set(ref shared.m_damages.m_damage, damage.True);
+                    Set(ref shared.m_damages.m_slash, damage.Slash);
+                    Set(ref shared.m_damages.m_pierce, damage.Pierce);
+                    Set(ref shared.m_damages.m_blunt, damage.Blunt);
+                    Set(ref shared.m_damages.m_chop, damage.Chop);
+                    Set(ref shared.m_damages.m_pickaxe, damage.Pickaxe);
+                    Set(ref shared.m_damages.m_fire, damage.Fire);
+                    Set(ref shared.m_damages.m_poison, damage.Poison);
+                    Set(ref shared.m_damages.m_frost, damage.Frost);
+                    Set(ref shared.m_damages.m_lightning, damage.Lightning);
+                    Set(ref shared.m_damages.m_spirit, damage.Spirit);
                 }
 
                 Set(ref shared.m_attackForce, stats.Knockback);

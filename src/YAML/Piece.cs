@@ -86,7 +86,7 @@ namespace MagicalMounts.YAML
             {
                 // Copy the code-registered defaults first, because the next step replaces
                 // _pieceConfigs with the file's contents.
-                Dictionary<string, PieceConfig> newConfigs = new Dictionary<string, PieceConfig>(_pieceConfigs);
+                Dictionary<string, PieceConfig> defaultConfigs = new Dictionary<string, PieceConfig>(_pieceConfigs);
                 
                 if (File.Exists(ConfigFilePath))
                 {
@@ -105,7 +105,7 @@ namespace MagicalMounts.YAML
 
                 // Entries from the file win. Defaults only fill in prefab names the file does not
                 // have yet, so new pieces get added without resetting user edits.
-                foreach (var kvp in newConfigs)
+                foreach (var kvp in defaultConfigs)
                 {
                     if (!_pieceConfigs.ContainsKey(kvp.Key))
                     {
