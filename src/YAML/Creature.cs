@@ -410,10 +410,9 @@ public static class Creature
                 // A document the deserializer turns into null becomes an empty dictionary, so
                 // every creature loses its entry. Deserialize exceptions go to the catch below and
                 // leave the previous dictionary in place.
-                var configs = _deserializer.Deserialize<Dictionary<string, CreatureConfig>>(content) ?? new Dictionary<string, CreatureConfig>();
                 // Replaces the whole dictionary with the file's contents. Registered defaults are
                 // not merged back here; only FinalizeAndSave merges them.
-                _creatureConfigs = configs;
+                _creatureConfigs = _deserializer.Deserialize<Dictionary<string, CreatureConfig>>(content) ?? new Dictionary<string, CreatureConfig>();
 
                 // Pushes the raw file text, comments included, and does so only on the server,
                 // outside a sync, and only when it differs, so an unchanged file raises
@@ -552,14 +551,14 @@ public static class Creature
                 // These names must match the switch cases in ApplyConfig exactly, or a written
                 // value is never applied.
                 var damageTypes = new[] { "Blunt", "Slash", "Pierce", "Chop", "Pickaxe", "Fire", "Frost", "Lightning", "Poison", "Spirit" };
-                foreach (var dt in damageTypes)
+                foreach (var damageType in damageTypes)
                 {
                     string value = "Normal";
-                    if (c.DamageModifiers != null && c.DamageModifiers.ContainsKey(dt))
+                    if (c.DamageModifiers != null && c.DamageModifiers.ContainsKey(damageType))
                     {
-                        value = c.DamageModifiers[dt];
+                        value = c.DamageModifiers[damageType];
                     }
-                    sb.AppendLine(PadToColumn($"    {dt}: {value}", 100) + $"# Default: {value} | Options: Normal, Resistant, Weak, Immune, Ignore, VeryResistant, VeryWeak | Damage resistance type");
+                    sb.AppendLine(PadToColumn($"    {damageType}: {value}", 100) + $"# Default: {value} | Options: Normal, Resistant, Weak, Immune, Ignore, VeryResistant, VeryWeak | Damage resistance type");
                 }
                 sb.AppendLine();
 

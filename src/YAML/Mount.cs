@@ -113,9 +113,7 @@ namespace MagicalMounts.YAML
             {
                 _isInitialSave = true;
                 
-                bool configExists = File.Exists(ConfigFilePath);
-                
-                if (configExists)
+                if (File.Exists(ConfigFilePath))
                 {
                     string yamlContent = File.ReadAllText(ConfigFilePath);
                     
@@ -375,8 +373,7 @@ namespace MagicalMounts.YAML
                     // A document with no mappings, such as one holding only comments, deserializes
                     // to null. It becomes an empty dictionary, which replaces every entry in
                     // memory.
-                    var loadedConfigs = _deserializer.Deserialize<Dictionary<string, MountConfig>>(yamlContent) ?? new Dictionary<string, MountConfig>();
-                    _mountConfigs = loadedConfigs;
+                    _mountConfigs = _deserializer.Deserialize<Dictionary<string, MountConfig>>(yamlContent) ?? new Dictionary<string, MountConfig>();
                     
                     // Only the server publishes. It skips the publish when the text already
                     // matches the shared value, so an unchanged reload sends nothing.
@@ -494,7 +491,7 @@ namespace MagicalMounts.YAML
                     // These are case-sensitive substring tests on the prefab key. A key containing
                     // "pegasus" gets the ground, jump, swim and fly-speed sections plus flight
                     // tuning. A key containing "raven" or "dragon" gets only flight tuning.
-                    bool isFlyingOrWater = kvp.Key.Contains("pegasus") || kvp.Key.Contains("dragon") || kvp.Key.Contains("raven");
+                    bool canFly = kvp.Key.Contains("pegasus") || kvp.Key.Contains("dragon") || kvp.Key.Contains("raven");
                     
                     // When the prefab was never registered, the Default column repeats the current
                     // value. It does the same while both dictionaries still share one object.
@@ -547,7 +544,7 @@ namespace MagicalMounts.YAML
                             result.AppendLine($"{PadToColumn($"  swim_acceleration: {config.SwimAcceleration?.ToString(CultureInfo.InvariantCulture)}", 100)}# Default: {defaults.SwimAcceleration?.ToString(CultureInfo.InvariantCulture)} | Swimming acceleration");
                             result.AppendLine();
                         
-                        if (isFlyingOrWater)
+                        if (canFly)
                         {
                             result.AppendLine("  # ===== MOVEMENT - FLYING =====");
                                 result.AppendLine($"{PadToColumn($"  fly_slow_speed: {config.FlySlowSpeed?.ToString(CultureInfo.InvariantCulture)}", 100)}# Default: {defaults.FlySlowSpeed?.ToString(CultureInfo.InvariantCulture)} | Slow flying speed");

@@ -86,10 +86,9 @@ namespace MagicalMounts.YAML
             {
                 // Copy the code-registered defaults first, because the next step replaces
                 // _pieceConfigs with the file's contents.
-                Dictionary<string, PieceConfig> newConfigs = new Dictionary<string, PieceConfig>(_pieceConfigs);
+                Dictionary<string, PieceConfig> defaultConfigs = new Dictionary<string, PieceConfig>(_pieceConfigs);
                 
-                bool configExists = File.Exists(ConfigFilePath);
-                if (configExists)
+                if (File.Exists(ConfigFilePath))
                 {
                     string existingContent = File.ReadAllText(ConfigFilePath);
                     try
@@ -106,7 +105,7 @@ namespace MagicalMounts.YAML
 
                 // Entries from the file win. Defaults only fill in prefab names the file does not
                 // have yet, so new pieces get added without resetting user edits.
-                foreach (var kvp in newConfigs)
+                foreach (var kvp in defaultConfigs)
                 {
                     if (!_pieceConfigs.ContainsKey(kvp.Key))
                     {
@@ -460,7 +459,7 @@ namespace MagicalMounts.YAML
                             }
                             else if (Enum.TryParse<PieceManager.BuildPieceCategory>(config.Category, out var category))
                             {
-                                buildPiece.Category.Set((PieceManager.BuildPieceCategory)category);
+                                buildPiece.Category.Set(category);
                             }
                         }
 
@@ -682,9 +681,7 @@ namespace MagicalMounts.YAML
                 categorized[category].Add(item);
             }
             
-            string[] categoryOrder = MagicalMounts.YAML.Utils.Category.CategoryOrder;
-            
-            foreach (var category in categoryOrder)
+            foreach (var category in MagicalMounts.YAML.Utils.Category.CategoryOrder)
             {
                 if (!categorized.ContainsKey(category)) 
                     continue;
